@@ -1,0 +1,14 @@
+namespace Item.Header
+{
+	using Interfaces;
+	using ViewHelper;
+	using System;
+
+	/// <summary>
+	/// NetworkDeviceAnchorItem information item
+	/// </summary>
+	[Serializable]
+	public sealed class NetworkDeviceAnchorItemData : BaseItemData
+	{
+	}
+}

@@ -1,0 +1,5 @@
+using Interfaces;
+
+namespace Item
+{
+}

@@ -1,0 +1,92 @@
+using System;
+using MInfraIS3IF;
+using MInfraIS3IF.Info;
+using Fendavel.CommonUtils;
+
+namespace ValmeRen.MInfraIS3IFProxy
+{
+    /// <summary>
+    /// Zentrales Ereignisobjekt, das eingehende Info-Callbacks als Ereignisse weiterreicht.
+    /// </summary>
+    public class MIOEventDispatcher : MInfraIS3IF.IClientInfoCallback, IMInfraIS3Events
+    {
+        /// <summary>
+        /// Erzeugt eine neue Ereignisdispatcherinstanz.
+        /// </summary>
+        /// <param name="guid">Eine gültige system-wide-unique Guid.</param>
+        public MIOEventDispatcher(Guid guid)
+        {
+            // The guid is only checked and not stored, so two instances cannot be told apart by
+            // it.
+            ParameterTester.TestObjectArgumentsOnNull(guid);
+        }
+
+        public event EventHandler<ClientCommandEventArgs> ClientCommand_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_ServiceState>> InfoServiceState_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_PhysDisk[]>> PhysDiskListReceived_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_Processor[]>> ProcessorListReceived_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_UPnPRtr>> UPnPRtrReceived_Changed;
+
+        /// <summary>
+        /// Erzeugt eine neue Instanz auf die <see cref="MIOEventDispatcher"/>-Klasse.
+        /// </summary>
+        /// <param name="guid"><see cref="Guid"/>-Wert zur identifikation.</param>
+        /// <returns>Die neue Instanz.</returns>
+        public static MIOEventDispatcher CreateMIOEventDispatcher(Guid guid)
+        {
+            return new MIOEventDispatcher(guid);
+        }
+
+        #region IClientInfoCallback Members
+
+        /// <summary>
+        /// Alive requests are taken and not raised as an event.
+        /// </summary>
+        void MInfraIS3IF.IClientInfoCallback.RequestAlive(MIO_ServiceState sys_state)
+        {
+        }
+
+        void MInfraIS3IF.IClientInfoCallback.ClientCommand(Guid launcherGuid, ClientCommand A_command, string A_arg1, string A_arg2)
+        {
+            // With no subscriber the command is dropped without any report.
+            if(ClientCommand_Changed != null)
+                ClientCommand_Changed(this, new ClientCommandEventArgs(A_command, A_arg1, A_arg2));   
+        }
+
+        void MInfraIS3IF.IClientInfoCallback.InfoServiceState(MIO_ServiceState sys_state)
+        {
+            // The handler is read twice. A subscriber leaving between the check and the call can
+            // cause a NullReferenceException.
+            if (InfoServiceState_Changed == null)
+                return;
+            InfoServiceState_Changed(this, new MISCBCustomEventArgs<MIO_ServiceState>(sys_state));
+        }
+
+        void MInfraIS3IF.IClientInfoCallback.PhysDiskListReceived(MIO_PhysDisk[] arg)
+        {
+            if (PhysDiskListReceived_Changed == null)
+                return;
+            PhysDiskListReceived_Changed(this, new MISCBCustomEventArgs<MIO_PhysDisk[]>(arg));
+        }
+
+        void MInfraIS3IF.IClientInfoCallback.ProcessorListReceived(MIO_Processor[] aProcessors)
+        {
+            if (ProcessorListReceived_Changed == null)
+                return;
+            ProcessorListReceived_Changed(this, new MISCBCustomEventArgs<MIO_Processor[]>(aProcessors));
+        }
+
+        void MInfraIS3IF.IClientInfoCallback.UPnPRtrReceived(MIO_UPnPRtr A_upnp_info)
+        {
+            if (UPnPRtrReceived_Changed == null)
+                return;
+            UPnPRtrReceived_Changed(this, new MISCBCustomEventArgs<MIO_UPnPRtr>(A_upnp_info));
+        }
+
+        #endregion
+    }
+}

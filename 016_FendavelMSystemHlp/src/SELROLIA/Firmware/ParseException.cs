@@ -1,0 +1,11 @@
+using System;
+
+namespace Fendavel.MSystemHlp.SELROLIA.Firmware
+{
+    public class ParseException : ApplicationException
+    {
+        public ParseException()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+namespace View.Controls {
+
+
+    /// <summary>
+    /// NotificationControl is inside the ControlTemplate 'NotificationTemplate'
+    /// </summary>
+    public sealed class NotificationControl : ContentControl { }
+}
