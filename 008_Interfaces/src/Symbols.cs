@@ -386,14 +386,6 @@ namespace Interfaces
         AUTOMATICALLY_CONFIGURED
     }
 
-    public enum Overlay
-    {
-        None,
-        Info,
-        Attention,
-        Error
-    }
-
     public delegate void NotificationAction(NotificationCtrlData notification);
 
     public enum RedirectWebUriType

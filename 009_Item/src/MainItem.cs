@@ -198,7 +198,7 @@ namespace Item
         /// </summary>
         void updateMainItemOverlay(Overlay combinedOverlay, Overlay connectionOverlay, bool updateAvailable)
         {
-            Overlay updateOverlay = updateAvailable ? Overlay.Success : Overlay.Empty;
+            Overlay updateOverlay = updateAvailable ? Overlay.Success : Overlay.None;
             Overlay higherOverlay = _combinedOverlay.GetHigherOverlay(combinedOverlay, connectionOverlay);
 
             higherOverlay = _combinedOverlay.GetHigherOverlay(higherOverlay, updateOverlay);
@@ -219,7 +219,7 @@ namespace Item
 
         void setOnlineStateOnline(object sender, EventArgs e)
         {
-            _connectionOverlay = Overlay.Empty;
+            _connectionOverlay = Overlay.None;
             updateMainItemOverlay(_combinedOverlay.GetOverlay(), _connectionOverlay);
             Data.OnlineImage.Value = ImagesEnum.C96;
         }
@@ -230,7 +230,7 @@ namespace Item
             // information arrives. createNormalizerForLineChart registers the same kind of
             // handler.
             _transferRate.RegisterWithSource(new BwInfoHandler(dataFromTransferRate), _tracer, error, "MainItem");
-            _connectionOverlay = Overlay.Empty;
+            _connectionOverlay = Overlay.None;
             updateMainItemOverlay(_combinedOverlay.GetOverlay(), _connectionOverlay);
             Data.OnlineImage.Value = ImagesEnum.C96;
         }

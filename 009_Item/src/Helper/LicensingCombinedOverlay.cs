@@ -66,7 +66,7 @@ namespace Item.Helper
         /// </summary>
         private Overlay GetOverlay(LicState LicState, ReducedWanState WANState, bool updateAviable, bool notificationState, out bool notification)
         {
-            var overlay = Overlay.none;
+            var overlay = Overlay.None;
             notification = false;
             // A pending update or notification raises the overlay to notification level; the out
             // flag reports only the notification, not the update.
@@ -86,12 +86,12 @@ namespace Item.Helper
             }
             else if (LicState == LicState.noUserData && (WANState == ReducedWanState.notAvailable || WANState == ReducedWanState.notChecked))
             {
-                overlay = GetHigherOverlay(overlay, Overlay.none);
+                overlay = GetHigherOverlay(overlay, Overlay.None);
                 return overlay;
             }
             else if (LicState == LicState.LicValid && (WANState == ReducedWanState.notAvailable || WANState == ReducedWanState.notChecked))
             {
-                overlay = GetHigherOverlay(overlay, Overlay.none);
+                overlay = GetHigherOverlay(overlay, Overlay.None);
                 return overlay;
             }
             else
@@ -146,7 +146,7 @@ namespace Item.Helper
         {
             switch (overlay)
             {
-                case Overlay.none:
+                case Overlay.None:
                     return ImagesEnum.empty;
                 case Overlay.iconLocked:
                     return ImagesEnum.overlay_locked;
