@@ -54,6 +54,14 @@ namespace MInfraIS3IF.Info
     [EnumMember]
     ERROR_UNSUPPORTED_BITSPERSECOND = 21, 
     [EnumMember]
-    ERROR_TOO_MANY_LINE_ERRORS = 22
+    ERROR_TOO_MANY_LINE_ERRORS = 22,
+    [EnumMember]
+    ERROR_ROUTER_RESTART = 23,
+    [EnumMember]
+    ERROR_RECONNECT_INPROGRESS = 24,
+    [EnumMember]
+    ERROR_COOLDOWN_NOT_PASSED = 25,
+    [EnumMember]
+    ERROR_INTERNET_BLACKLIST = 26
   }
 }
