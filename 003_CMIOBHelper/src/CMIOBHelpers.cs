@@ -151,14 +151,14 @@ namespace CMIOBHelper
 				}
 				if (wanAccessMode == "ADSL")
 				{
-					return WideAreaNetworkType.ISDN;
+					return WideAreaNetworkType.ISDN_Analog;
 				}
 				if (wanAccessMode == "Cable")
 				{
 					return WideAreaNetworkType.DSL;
 				}
 			}
-			return WideAreaNetworkType.Unknown;
+			return WideAreaNetworkType.Undefined;
 		}
 
 		public string TR64RouterUptime2String(long lTR64Uptime)
@@ -280,7 +280,7 @@ namespace CMIOBHelper
 			image = ImagesEnum.ANLogoutList_0;
 			string friendlyName = upnpIGDRef.FriendlyName;
 			bool result = false;
-			typ = NWIGDRouterType.UNKNOWN;
+			typ = NWIGDRouterType.Unknown;
 			// Throws NullReferenceException when the friendly name is null. The prefix match sets
 			// the generic AVM values; the Contains checks below then refine them in order, first
 			// match wins.
@@ -289,30 +289,30 @@ namespace CMIOBHelper
 				result = true;
 				name = friendlyName;
 				image = ImagesEnum.wndrtr_0;
-				typ = NWIGDRouterType.AVM;
+				typ = NWIGDRouterType.fritzBox_any;
 				if (friendlyName.Contains("FRITZ!Box Fon WLAN 7270"))
 				{
 					name = "FRITZ!Box Fon WLAN 7270";
 					image = ImagesEnum.wndrtr_0;
-					typ = NWIGDRouterType.AVM7270;
+					typ = NWIGDRouterType.fritzBox_FonWLAN7270;
 				}
 				else if (friendlyName.Contains("FRITZ!Box Fon WLAN 7170"))
 				{
 					name = "FRITZ!Box Fon WLAN 7170";
 					image = ImagesEnum.mwndrtr_0;
-					typ = NWIGDRouterType.AVM7170;
+					typ = NWIGDRouterType.fritzBox_FonWLAN7170;
 				}
 				else if (friendlyName.Contains("FRITZ!Box WLAN 3270"))
 				{
 					name = "FRITZ!Box WLAN 3270";
 					image = ImagesEnum.wndrtr_0;
-					typ = NWIGDRouterType.AVM3270;
+					typ = NWIGDRouterType.fritzBox_WLAN3270;
 				}
 				else if (friendlyName.Contains("FRITZ!Box WLAN 3170"))
 				{
 					name = "FRITZ!Box WLAN 3170";
 					image = ImagesEnum.mwndrtr_0;
-					typ = NWIGDRouterType.AVM3170;
+					typ = NWIGDRouterType.fritzBox_WLAN3170;
 				}
 				else if (friendlyName.Contains("FRITZ!Box Fon WLAN 7390"))
 				{
@@ -320,7 +320,7 @@ namespace CMIOBHelper
 					// The 7390 model is given the image constant named for a 3270 LCD unit, as
 					// coded.
 					image = ImagesEnum.fritzboxLCDWLan3270_0;
-					typ = NWIGDRouterType.AVM7390;
+					typ = NWIGDRouterType.fritzBox_FonWLAN7390;
 				}
 			}
 			return result;
@@ -723,11 +723,11 @@ namespace CMIOBHelper
 			case ConnectionType.WLAN:
 				if (!IsHotspotConnection(cmiob))
 				{
-					return WideAreaNetworkType.Unknown;
+					return WideAreaNetworkType.Undefined;
 				}
-				return WideAreaNetworkType.HotSpot;
+				return WideAreaNetworkType.HOTSPOT;
 			case ConnectionType.Router:
-				return WideAreaNetworkType.Unknown;
+				return WideAreaNetworkType.Undefined;
 			default:
 				throw new ArgumentOutOfRangeException($"unknown connection-type: {cmiob.eConnectionType}");
 			}
@@ -740,9 +740,9 @@ namespace CMIOBHelper
 			case ConnectionType.RAS:
 				return LocalAreaNetworkType.LAN;
 			case ConnectionType.Router:
-				return LocalAreaNetworkType.HomePlug;
+				return LocalAreaNetworkType.HOMEPLUG;
 			case ConnectionType.WLAN:
-				return LocalAreaNetworkType.WIFI;
+				return LocalAreaNetworkType.WLAN;
 			default:
 				throw new ApplicationException("unknown connection-type");
 			}
@@ -754,11 +754,11 @@ namespace CMIOBHelper
 			switch (dwType)
 			{
 			case RasEntryTypes.Phone:
-				return WideAreaNetworkType.ISDN;
+				return WideAreaNetworkType.ISDN_Analog;
 			case RasEntryTypes.Broadband:
 				return WideAreaNetworkType.DSL;
 			default:
-				return WideAreaNetworkType.Unknown;
+				return WideAreaNetworkType.Undefined;
 			}
 		}
 

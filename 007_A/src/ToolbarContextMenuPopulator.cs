@@ -57,7 +57,7 @@ namespace A {
         private void AddDockingItem(global::System.Windows.Controls.ContextMenu menu) {
             // Only the opposite edge is offered. Any position other than LEFT gets the dock-left
             // entry.
-            if ((this.settings.ToolbarDockingPosition == global::Interfaces.ToolBarPosition.LEFT)) {
+            if ((this.settings.ToolbarDockingPosition == global::Interfaces.ToolBarPosition.Left)) {
                 global::System.Windows.Controls.MenuItem dockRightItem = new System.Windows.Controls.MenuItem();
                 dockRightItem.Header = global::A.PV.A(50);
                 dockRightItem.Click += new global::System.Windows.RoutedEventHandler(this.OnDockRightClick);
@@ -127,12 +127,12 @@ namespace A {
         
         private void OnDockRightClick(object sender, global::System.Windows.RoutedEventArgs args) {
             this.toolbarInteraction.CloseAllButToolbar();
-            this.settings.ToolbarDockingPosition = global::Interfaces.ToolBarPosition.RIGHT;
+            this.settings.ToolbarDockingPosition = global::Interfaces.ToolBarPosition.Right;
         }
         
         private void OnDockLeftClick(object sender, global::System.Windows.RoutedEventArgs args) {
             this.toolbarInteraction.CloseAllButToolbar();
-            this.settings.ToolbarDockingPosition = global::Interfaces.ToolBarPosition.LEFT;
+            this.settings.ToolbarDockingPosition = global::Interfaces.ToolBarPosition.Left;
         }
         
         /// <summary>

@@ -47,7 +47,12 @@ namespace Interfaces
         /// <summary>Verification has been successful and SelfUpdateOfNWLicenseCache started</summary>
         Ok,
         /// <summary>Another SelfUpdateOfNWLicenseCache is currently in progress, do not proceed Verification</summary>
-        AlreadyProcessing
+        AlreadyProcessing,
+        KeyActivated,
+        Void,
+        keyValue,
+        licenseCorrupted,
+        licenseInstalled,
     }
     #endregion
 
@@ -56,6 +61,13 @@ namespace Interfaces
     public enum FeatureDeactivationType
     {
         Forced,
-        Requested
+        Requested,
+        ActivationChange,
+        CompletelyDeactivate,
+        Deactivate,
+        Default,
+        Disabled,
+        NoCache,
+        UnlicensedDeactivation,
     }
 }

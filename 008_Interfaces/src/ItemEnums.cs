@@ -66,13 +66,35 @@ namespace Interfaces
         Twitter,
         Wetter,
         MenuItem_WebService,
+        FacebookHeader,
+        HardDriveHeaderItem,
+        HardDriveOverview,
+        Info,
+        NMCommandsAnchor,
+        NetworkDeviceAnchorItem,
+        SpecialCommand,
     }
 
     public enum ItemDetectionState
     {
         DetectionInProgress,
         NotDetected,
-        Detected
+        Detected,
+        Connected,
+        Detectable,
+        Disconnected,
+        DriveAvailable,
+        EventError,
+        InVisible,
+        Installed,
+        NotInstalled,
+        Pending,
+        Ready,
+        Removed,
+        Undefined,
+        Uninitialized,
+        UserInterfaceAccessDenied,
+        Visible,
     }
 
     public enum ItemVisibility

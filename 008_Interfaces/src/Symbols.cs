@@ -120,6 +120,75 @@ namespace Interfaces
         i941_PushMessage_ListItem,
         i942_Wetter,
         i943_WebService,
+        ANLogoutList_0,
+        AttentionOverlay,
+        B33,
+        Blank,
+        ButtonError,
+        ButtonHelp,
+        ButtonOk,
+        ButtonWarning,
+        C96,
+        C97,
+        C98,
+        C99,
+        ClosedOverlay,
+        Cross,
+        GPRS,
+        Hidden,
+        IconArrowLeftGray,
+        IconArrowLeftWhite,
+        IconArrowRightGray,
+        IconArrowRightWhite,
+        Invisible,
+        LAN,
+        Missing,
+        NO_IMAGE,
+        NoImage,
+        NoUserInterfaceAccess,
+        Offline,
+        Online,
+        OnlineNetworkTypeUndefined,
+        OnlineNoCommunication,
+        OnlineState_OffLine,
+        Pending,
+        PostMessage,
+        RelayMessage,
+        SIT,
+        SmartStarGrey,
+        SmartStarRed,
+        SmartStarYellow,
+        SocialPossibleChanges,
+        SocialWarning,
+        Spinner,
+        Standard,
+        StatusGood,
+        Transparent,
+        UserGroup,
+        WLAN,
+        Warning,
+        WetterAttention,
+        WetterNeuinformation,
+        fritzboxLCDWLan3270_0,
+        mwndrtr_0,
+        number_2,
+        number_3,
+        number_4,
+        number_5,
+        number_6,
+        number_7,
+        number_8,
+        other_error,
+        other_exclamationmark,
+        other_nmstart,
+        other_switchtomain,
+        other_wlan,
+        overlay_locked,
+        overlay_notification,
+        overlay_nowan,
+        pdf,
+        switch_big,
+        wndrtr_0,
     }
 
     /// <summary>
@@ -207,7 +276,9 @@ namespace Interfaces
     public enum ToolBarPosition
     {
         Left,
-        Right
+        Right,
+        Top,
+        TopLeft,
     }
 
     public enum UpdateCheckProcessing
@@ -217,7 +288,10 @@ namespace Interfaces
         NoUpdateAvailable,
         UpdateCheckInProgress,
         ErrorHostUnreachable,
-        ErrorUnknown
+        ErrorUnknown,
+        GetUpdateInfo,
+        ShowUpdateCheckError,
+        StartUpdateCheck,
     }
 
     public enum UpdateStatus
@@ -225,7 +299,9 @@ namespace Interfaces
         Success,
         ErrorInstallAwareRegistryAccess,
         ErrorInstallAwareNotFound,
-        ErrorUnknown
+        ErrorUnknown,
+        NoPackageOnServer,
+        ProtectedFiles,
     }
 
     // Sync with NMUPdateCheckProcessing
@@ -236,7 +312,11 @@ namespace Interfaces
         NoUpdateAvailable,
         UpdateCheckInProgress,
         ErrorHostUnreachable,
-        ErrorUnknown
+        ErrorUnknown,
+        DownloadRunning,
+        UpdateCheckFailed,
+        UpdateCheckSuccess,
+        UpdateCheckTimeOut,
     }
 
     // Sync with NMUpdateStatus
@@ -245,14 +325,19 @@ namespace Interfaces
         Success,
         ErrorInstallAwareRegistryAccess,
         ErrorInstallAwareNotFound,
-        ErrorUnknown
+        ErrorUnknown,
+        AccessDenied,
+        Error,
+        FileMissing,
     }
 
     public enum SaveLicenseResult
     {
         OK,
         InvalidAction,
-        Error
+        Error,
+        NO_SAVE,
+        NotActivated,
     }
 
     // sample for keeping in sync beneath with NMLicenseValidationResult
@@ -270,7 +355,25 @@ namespace Interfaces
         expiredPeriod,
         wasTampered,
         regKeyWriteAccessDenied,
-        invalidaction
+        invalidaction,
+        ActivationError,
+        DateManipulated,
+        Expired,
+        INVALID_ACTIVATION,
+        InitializationError,
+        LicenseInvalid,
+        MachineNotSynced,
+        NO_LICENSE,
+        Ok,
+        Ok_LicenseValid,
+        StatusInvalid,
+        StatusInvalid_ErrorsInFile,
+        StatusInvalid_LicenseInvalid,
+        StatusInvalid_LicenseNotFound,
+        StatusValid_LicensePartialValidation,
+        Status_NotActivated,
+        TamperError,
+        Upgrade2FullVersion,
     }
 
     // Sync with NMLicensingProcessing
@@ -282,7 +385,17 @@ namespace Interfaces
         ActErrorOther, // invalid license key etc.,
         ActErrorLimitExceeded, // maximum no. of activations reached
         Deactivating,
-        DeaError
+        DeaError,
+        ActivateLicensing,
+        CheckingStatus,
+        DeactivateLicensing,
+        DeactivateLicensingFromMenu,
+        GetLicenseInfo,
+        GoingBackToTrial,
+        LicenseUsedElsewhere,
+        SecureStorageAccess,
+        StartDemo,
+        TrialStarted,
     }
 
     // Sync with NMLicState
@@ -307,14 +420,55 @@ namespace Interfaces
         Deactivated,
         Blacklisted,
         ActivatedNeedsValidation,
-        Tampered
+        Tampered,
+        ActTrial,
+        BlockedLab,
+        Demo,
+        DemoActivated,
+        DemoNotYetActivated,
+        EvaluationExpired,
+        EvaluationNeedsBuyHint,
+        EvaluationValid,
+        LICENSED,
+        LicValid,
+        LicenseDeactivated,
+        LicenseExpired,
+        LicenseInvalid,
+        LicenseValid,
+        LicensedTransfered,
+        NotActivated,
+        NotLicensed,
+        Null,
+        ServerValidationError,
+        TrialPeriodOver,
+        UNLICENSED,
+        Unchecked,
+        Undefined,
+        Unlicensed,
+        UserDataError,
+        UserLocked,
+        ValidLicense,
+        Waiting,
+        evaluation,
+        evaluationExperied,
+        extensionTimeExperied,
+        incompatibleVersion,
+        invaildLicensee,
+        licensed,
+        noLicense4Unknown,
+        noUserData,
+        reqActivation,
     }
 
     // Sync with NMValidationReCheckResult
     public enum ValidationReCheckResult
     {
         serverValidate,
-        localvalidate
+        localvalidate,
+        Error,
+        IsValid,
+        LocalValidationRequired,
+        OnlineValidationRequired,
     }
 
     // corresponding NMLicenseFeatures
@@ -356,7 +510,29 @@ namespace Interfaces
         EditionBasic = 131,
         EditionProfessional = 132,
         EditionUltimate = 133,
-        EditionBusiness = 134
+        EditionBusiness = 134,
+        BenchingDisk = 15,
+        Contact = 16,
+        CyclicRead = 17,
+        Desktop = 18,
+        ExtEditionEnt = 135,
+        ExtEditionProf = 136,
+        ExtEditionStandAlone = 137,
+        ExtEditionStandard = 138,
+        Facebook = 19,
+        InternetAccess = 20,
+        LineChart = 21,
+        LineCharts = 22,
+        MoreBasics = 23,
+        NWDShare = 24,
+        NewCapacity10 = 139,
+        Router = 25,
+        Twitter = 26,
+        WebBrowser = 27,
+        WiFiDirect = 28,
+        XING = 29,
+        galdalor_communicationManager = 30,
+        galdalor_stream2Ram = 31,
     }
 
     // mapping is done manually in combination with NMLicenseServerResponseTristate
@@ -364,7 +540,11 @@ namespace Interfaces
     {
         False = 0,
         True = 1,
-        CommunicationException = 2
+        CommunicationException = 2,
+        ITISREVOKED = 3,
+        NOTAPPLICABLE = 4,
+        Unknown = 5,
+        _NoResponse = 6,
     }
 
     public enum StatisticsConsumerType
@@ -383,7 +563,8 @@ namespace Interfaces
         TR69_CONFIGURATION_ERROR_OR_REDIRECT_ACTIVE,
         FEATURE_NOT_BOOKED,
         MANUALLY_CONFIGURED,
-        AUTOMATICALLY_CONFIGURED
+        AUTOMATICALLY_CONFIGURED,
+        ACCESS_CODE_ONLY_ALLOWED_FOR_PROVIDER_IN_PREVOUT_OR_FOOL_DEVICE,
     }
 
     public delegate void NotificationAction(NotificationCtrlData notification);
@@ -427,7 +608,14 @@ namespace Interfaces
         undefined,
         None,
         Message,
-        Unauthenticated
+        Unauthenticated,
+        Attention,
+        ClickMe,
+        GetASiNotified,
+        Hidden,
+        Info,
+        Information,
+        NewsInformation,
     }
 
     public delegate void ServiceStateSignal(ServiceConnectionState state);
@@ -436,7 +624,8 @@ namespace Interfaces
         Connecting,
         NotConnected,
         Connected,
-        ServiceCommunicationError
+        ServiceCommunicationError,
+        Initialized,
     }
 
     public delegate void LicenseStateSignal(LicState state, LicensingProcessing processing);

@@ -40,7 +40,7 @@ namespace Item
         #region public methods
 
         public AdvertisementItem(IPinning manager, IInteraction interaction, IUtilities utils, ITraceFactory tFactory, ISettings settings)
-            : base(manager, interaction, utils, tFactory, settings, ItemType.AdvertisementItem)
+            : base(manager, interaction, utils, tFactory, settings, ItemType.Advertisement)
         {
             _tracer = _tFactory.GetDebugTracer("ERROR: AdvertisementItem: ");
         }

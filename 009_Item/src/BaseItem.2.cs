@@ -39,7 +39,7 @@ namespace Item {
 
     private DriveItemData _data;
     
-    public DriveItem(IPinning manager, IInteraction interaction, IViewContext listViewContext, IViewContext contentViewContext, ICommandFactory commandFactory, Guid ID, IUtilities utils, ITraceFactory tFactory, ISettings settings, HardDiskInformationSource.IHardDiskInformationSource hardDiskSource, IItemProvider driveItemProvider, DriveItemData data) : base(manager, interaction, utils, tFactory, settings, Interfaces.ItemType.DriveItem) {
+    public DriveItem(IPinning manager, IInteraction interaction, IViewContext listViewContext, IViewContext contentViewContext, ICommandFactory commandFactory, Guid ID, IUtilities utils, ITraceFactory tFactory, ISettings settings, HardDiskInformationSource.IHardDiskInformationSource hardDiskSource, IItemProvider driveItemProvider, DriveItemData data) : base(manager, interaction, utils, tFactory, settings, Interfaces.ItemType.Drive) {
       _driveItemProvider = driveItemProvider;
       _contentViewContext = contentViewContext;
       _commandFactory = commandFactory;

@@ -44,7 +44,7 @@ namespace Item
             IItemProvider cpuItemProvider,
             IControlStateDependendActionsFactory stateDependendFactory,
             ILicenseInformation licenseStateMachine)
-            : base(manager, interaction, utils, tFactory, settings, ItemType.CPUItem)
+            : base(manager, interaction, utils, tFactory, settings, ItemType.ComputerItem_Prozessor)
         {
 
             _commandFactory = commandFactory;
@@ -63,7 +63,7 @@ namespace Item
             _licenseStateMachine = licenseStateMachine;
             // The initial state starts as detected with a valid licence. InitLineChartBindings
             // then replaces LicenseState with the real value from the licence state machine.
-            _stateDepend = stateDependendFactory.Create(new FeatureStateNLicFeat(){ ItemDetected = true, LicenseState = LicState.ValidLicense, LicenseFeatures = LicenseFeatures.CPUInfos});
+            _stateDepend = stateDependendFactory.Create(new FeatureStateNLicFeat(){ ItemDetected = true, LicenseState = LicState.ValidLicense, LicenseFeatures = LicenseFeatures.Prozessor});
             Data = new CPUItemData();
             // Data must exist before these calls, because both of them write into it.
             InitCpuName();

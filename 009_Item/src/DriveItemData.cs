@@ -142,7 +142,7 @@ namespace Item
 			Capacity = new MViewType<string>(string.Empty);
 			Used = new MViewType<string>(string.Empty);
 			Free = new MViewType<string>(string.Empty);
-			StatusImage = new MViewType<ImagesEnum>(ImagesEnum.Empty);
+			StatusImage = new MViewType<ImagesEnum>(ImagesEnum.iNone);
 			// Defaults to access denied, so data built with the private constructor shows no
 			// details.
 			DetectionState = new MViewType<ItemDetectionState>(ItemDetectionState.UserInterfaceAccessDenied);
@@ -188,7 +188,7 @@ namespace Item
 		{
 			DetailsAvailable.Value = Visibility.Visible;
 			// A detected drive shows no status image, only the details.
-			StatusImage.Value = ImagesEnum.Empty;
+			StatusImage.Value = ImagesEnum.iNone;
 		}
 
 		/// <summary>
@@ -199,7 +199,7 @@ namespace Item
 			DetailsAvailable.Value = Visibility.Collapsed;
 			InDetection.Value = Visibility.Collapsed;
 			NotDetected.Value = Visibility.Collapsed;
-			StatusImage.Value = ImagesEnum.Empty;
+			StatusImage.Value = ImagesEnum.iNone;
 		}
 
 		/// <summary>

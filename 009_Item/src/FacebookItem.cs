@@ -31,7 +31,7 @@ namespace Item
             ISettings settings, IConnectionInformationStateMachine connInformationStateMachine,
             IControlStateDependendActionsFactory stateDependendFactory, ILicenseInformation licenseStateMachine,
             IItemProvider facebookItemProvider, ISocialBrowserAdaptor facebookAdaptor, ICefSharpAdapter cefsharpAdaptor, Guid id)
-            : base(manager, interaction, utilities, tFactory, settings, ItemType.FacebookItem)
+            : base(manager, interaction, utilities, tFactory, settings, ItemType.Facebook)
         {
             _commandFactory = commandFactory;
             _contentViewContext = contentViewContext;
@@ -163,7 +163,7 @@ namespace Item
 
         public override string ToString()
         {
-            return "ItemType.FacebookItem";
+            return "ItemType.Facebook";
         }
 
         public override bool ShowAdvertisingOnNoLicFeature()

@@ -735,7 +735,7 @@ namespace Item
         {
             // While a drive is being detected or was not found, SMART data is treated as
             // unavailable. Ready leaves IsSmartAvailable unchanged.
-            if (state == ItemDetectionState.InDetection
+            if (state == ItemDetectionState.DetectionInProgress
                 || state == ItemDetectionState.NotDetected)
             {
                 this.IsSmartAvailable.Value = false;
@@ -752,7 +752,7 @@ namespace Item
         {
             switch (state)
             {
-                case ItemDetectionState.InDetection:
+                case ItemDetectionState.DetectionInProgress:
                     this.SetOverlay_InDetection();
                     break;
                 case ItemDetectionState.NotDetected:
@@ -816,7 +816,7 @@ namespace Item
             // the error overlay.
             this.SetOverlayAllHidden();
             this.NotDetected.Value = System.Windows.Visibility.Visible;
-            this.StatusImage.Value = ImagesEnum.Error;
+            this.StatusImage.Value = ImagesEnum.i92_Fehler;
             base.SetHiddenOverlayError();
         }
 
@@ -864,7 +864,7 @@ namespace Item
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
                 this.TemperatureBelow15Warning.Value = System.Windows.Visibility.Visible;
-                this.StatusImage.Value = ImagesEnum.Info;
+                this.StatusImage.Value = ImagesEnum.i07_Infos;
                 base.SetHiddenOverlayInfo();
             }
             if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureTooLow))
@@ -872,7 +872,7 @@ namespace Item
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
                 this.TemperatureTooLowWarning.Value = System.Windows.Visibility.Visible;
-                this.StatusImage.Value = ImagesEnum.Info;
+                this.StatusImage.Value = ImagesEnum.i07_Infos;
                 base.SetHiddenOverlayInfo();
             }
             if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureBetween45And54))
@@ -880,7 +880,7 @@ namespace Item
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
                 this.TemperatureWarning.Value = System.Windows.Visibility.Visible;
-                this.StatusImage.Value = ImagesEnum.Info;
+                this.StatusImage.Value = ImagesEnum.i07_Infos;
                 base.SetHiddenOverlayInfo();
             }
 
@@ -892,7 +892,7 @@ namespace Item
                 this.HealthInfo.Value = false;
                 this.TemperatureAbove54Degree.Value = System.Windows.Visibility.Visible;
                 this.TemperatureWarningRedText.Value = true;
-                this.StatusImage.Value = ImagesEnum.Attention;
+                this.StatusImage.Value = ImagesEnum.i91_Achtung;
                 base.SetHiddenOverlayAttention();
             }
 
@@ -903,7 +903,7 @@ namespace Item
                 this.HealthProblem.Value = true;
                 this.HealthInfo.Value = false;
                 this.SectorWarning.Value = System.Windows.Visibility.Visible;
-                this.StatusImage.Value = ImagesEnum.Attention;
+                this.StatusImage.Value = ImagesEnum.i91_Achtung;
                 base.SetHiddenOverlayAttention();
             }
         }

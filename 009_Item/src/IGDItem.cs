@@ -53,7 +53,7 @@ namespace Item
             IGDNWDData dataContainer, IUtilities utils, ITraceFactory tFactory, IIPMacAdaptor ipmacAdaptor, ISettings settings,
 			IItemProvider networkDeviceShareItemProvider, IControlStateDependendActionsFactory stateDependendFactory, ILicenseInformation licenseStateMachine)
 			: base(manager, interaction, listViewContext, contentViewContext, contentItemProvider, commandFactory,
-            dataContainer, utils, tFactory, settings, networkDeviceShareItemProvider,  ItemType.NetworkDevice)
+            dataContainer, utils, tFactory, settings, networkDeviceShareItemProvider,  ItemType.NetworkDeviceItem)
         {
 			this.ipmacAdaptor = ipmacAdaptor;
 			this.licenseStateMachine = licenseStateMachine;

@@ -36,7 +36,7 @@ namespace Item
             _LicenceKey.PropertyChanged +=new PropertyChangedEventHandler(LicenceStateViewType_PropertyChanged);
 
             _LicencseOverlayText = new MViewType<string>(null);
-            _LicencseOverlayImage = new MViewType<ImagesEnum>(ImagesEnum.None);
+            _LicencseOverlayImage = new MViewType<ImagesEnum>(ImagesEnum.iNone);
             _LicenceState = new MViewType<string>(null);
             _LicencseKeyActivationVisibility = new MViewType<Visibility>(Visibility.Collapsed);
             _LicencseKeyActivationOfflineVisibility = new MViewType<Visibility>(Visibility.Collapsed);
@@ -362,7 +362,7 @@ namespace Item
 
         private LicenseFeatures GetUpperEditionFromValidEdition()
         {
-            LicenseFeatures result = LicenseFeatures.Undefined;
+            LicenseFeatures result = LicenseFeatures.nothing;
             ILicenseInformation licInfo = _licenseInformationStateMachine.GetILicenseInformation();
 
             // Walks all edition features in their listed order and keeps the last one the licence
@@ -845,7 +845,7 @@ namespace Item
                     ChangeAppearanceForProcessing();
                     ChangeAppearanceForStateError(GetConnectInformation(), _updateManager.GetUpdateCheckState().LastUpdateCheck);
                     break;
-                case UpdateCheckProcessing.NoProcess:
+                case UpdateCheckProcessing.NoProcessing:
                     ChangeAppearanceForProcessing();
                     break;
             }

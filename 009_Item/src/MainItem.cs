@@ -71,7 +71,7 @@ namespace Item
                         IControlStateDependendActionsFactory stateDependendFactory,
                         ILicenseInformation licenseStateMachine,
                         INMUpdateManager nmUpdateManager)
-            : base(manager, interaction, utilities, tFactory, settings, ItemType.MainItem)
+            : base(manager, interaction, utilities, tFactory, settings, ItemType.Main)
         {
             // Overlays
             _combinedOverlay = combinedOverlay;

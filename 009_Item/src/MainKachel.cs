@@ -66,7 +66,7 @@ namespace Item
             // state until real values arrive.
             OnlineImage = new MViewType<ImagesEnum>(ImagesEnum.OnlineNoCommunication);
             OnlineNetworkTypeImage = new MViewType<ImagesEnum>(ImagesEnum.OnlineNetworkTypeUndefined);
-            StateImage = new MViewType<ImagesEnum>(ImagesEnum.Undefined);
+            StateImage = new MViewType<ImagesEnum>(ImagesEnum.iUndefined);
             LineChartBinding = new LineChartCtrlBinding();
         }
 

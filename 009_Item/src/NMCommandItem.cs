@@ -53,7 +53,7 @@ namespace Item
                     Data.SetHiddenOverlayError();
                     break;
                 case ItemDetectionState.NotInstalled:
-                    Data.DetectionStateImage.Value = ImagesEnum.Empty;
+                    Data.DetectionStateImage.Value = ImagesEnum.iNone;
                     Data.SetHiddenOverlayHidden();
                     break;
                 default:

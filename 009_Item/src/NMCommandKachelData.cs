@@ -11,7 +11,7 @@ namespace Item
         {
             // Starts with an empty image so bindings have a holder before the first detection
             // state is set.
-            DetectionStateImage = new MViewType<ImagesEnum>(ImagesEnum.Empty);
+            DetectionStateImage = new MViewType<ImagesEnum>(ImagesEnum.iNone);
         }
 
         MViewType<ImagesEnum> _detectionStateImage;

@@ -245,7 +245,7 @@ namespace Item
                     return ImagesEnum.ClosedOverlay;
                 case NMProcessAvailability.NotRunning:
                 default:
-                    return ImagesEnum.Undefined;
+                    return ImagesEnum.iUndefined;
             }
         }
 

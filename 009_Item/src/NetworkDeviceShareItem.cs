@@ -30,7 +30,7 @@ namespace Item
                ShareData shareData,
                ICommandFactory commandFactory,
                IItemProvider nwdShareItemProvider)
-            : base(manager, interaction, utils, tFactory, settings, ItemType.NetworkDevice)
+            : base(manager, interaction, utils, tFactory, settings, ItemType.NetworkDeviceItem)
         {
             _commandFactory = commandFactory;
             _contentViewContext = contentViewContext;

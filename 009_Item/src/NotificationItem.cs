@@ -71,7 +71,7 @@ namespace Item
 		/// Initializes a new instance of the <see cref="NotificationItem" /> class.
 		/// </summary>
 		public NotificationItem(IPinning manager, IInteraction interaction, ICommandFactory commandFactory, Guid ID, ISettings settings, IUtilities utils, ITraceFactory tFactory, IItemProvider notificationItemProvider, IViewContext listViewContext, ILicenseInformationStateMachine licenseInformationStateMachine, IConnectionInformation connInformation, INotificationSystem nsPush)
-		: base(manager, interaction, utils, tFactory, settings, ItemType.NotificationInfo)
+		: base(manager, interaction, utils, tFactory, settings, ItemType.MenuItem_Notification)
 		{
 			// The store is kept so the close action built in FillNotification can report which
 			// notification was dismissed.

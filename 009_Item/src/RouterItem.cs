@@ -39,7 +39,7 @@ namespace Item
                       IControlStateDependendActionsFactory stateDependendFactory,
                       ILicenseInformation             licenseStateMachine)
                    : base(manager, interaction, listViewContext, contentViewContext, contentItemProvider, commandFactory,
-                     dataContainer, utils, tFactory, settings, networkDeviceShareItemProvider, ItemType.Router)
+                     dataContainer, utils, tFactory, settings, networkDeviceShareItemProvider, ItemType.RouterItem)
     {
       _ipmacAdaptor = ipmacAdaptor;
       _tracer = _tFactory.GetDebugTracer("RouterItem");

@@ -9,7 +9,7 @@ namespace Item
         public TwitterItemData(ISocialBrowserAdaptor twitterAdaptor, ICefSharpAdapter cefSharpAdapter) : base()
         {
             // StateImage starts empty so bindings have a holder before the first state change.
-            StateImage = new MViewType<ImagesEnum>(ImagesEnum.Empty);
+            StateImage = new MViewType<ImagesEnum>(ImagesEnum.iNone);
 
             TwitterAdaptor = new MViewType<ISocialBrowserAdaptor>(twitterAdaptor);
             // Every state change of the adaptor re-reads its notification and updates the overlay
@@ -53,7 +53,7 @@ namespace Item
                 case SocialBrowserNotificationType.Hidden:
                     {
                         SetHiddenOverlayHidden();
-                        StateImage.Value = ImagesEnum.Empty;
+                        StateImage.Value = ImagesEnum.iNone;
                         break;
                     }
                 case SocialBrowserNotificationType.Info:
@@ -71,7 +71,7 @@ namespace Item
                 default:
                     {
                         SetHiddenOverlayHidden();
-                        StateImage.Value = ImagesEnum.Empty;
+                        StateImage.Value = ImagesEnum.iNone;
                         break;
                     }
             }

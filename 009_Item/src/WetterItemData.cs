@@ -17,7 +17,7 @@ namespace Item
 		public WetterItemData(ISocialBrowserAdaptor wetterAdaptor, ICefSharpAdapter cefSharpAdapter)
 		{
 			// The icon starts as the plain weather image until the first state change arrives.
-			StateImage = new MViewType<ImagesEnum>(ImagesEnum.Wetter);
+			StateImage = new MViewType<ImagesEnum>(ImagesEnum.i942_Wetter);
 			WetterAdaptor = new MViewType<ISocialBrowserAdaptor> (wetterAdaptor);
             // The handler is subscribed here and is never unsubscribed in this class, so the
             // adaptor holds a reference to this instance.
@@ -52,7 +52,7 @@ namespace Item
 			{
 				case SocialBrowserNotificationType.Information:
 					this.SetHiddenOverlayHidden();
-					StateImage.Value = ImagesEnum.Wetter;
+					StateImage.Value = ImagesEnum.i942_Wetter;
 					break;
 				case SocialBrowserNotificationType.NewsInformation:
 					this.SetHiddenOverlayInfo();
@@ -64,7 +64,7 @@ namespace Item
 					break;
 				default:
 					this.SetHiddenOverlayHidden();
-					StateImage.Value = ImagesEnum.Wetter;
+					StateImage.Value = ImagesEnum.i942_Wetter;
 					break;
 			}
 		}

@@ -156,7 +156,7 @@ namespace Item
 
         public override string ToString()
         {
-            return "ItemType.XingItem";
+            return "ItemType.Xing";
         }
 
         public override bool ShowAdvertisingOnNoLicFeature()

@@ -102,34 +102,34 @@ namespace ItemProvider
 
             // Each identifier may be added only once, because Dictionary.Add throws on a duplicate
             // GUID generated from the same ItemIdentifier.
-            AddDetectableItemToList(StartBrowserWithDialing, ItemIdentifier.NMCommand_StartBrowserDefault, "NMCommand_StartBrowserDefault", ImagesEnum.other_globe, ItemType.others_nmcommand_startbrowser);
-            AddDetectableItemToList(SwitchToCompactView, ItemIdentifier.NMCommand_SwitchToKompaktAnsicht, "NMCommand_SwitchtoCompactView", ImagesEnum.other_nmstart, ItemType.others_nmcommand_switchtocompact);
-            AddDetectableItemToList(SwitchToMainView, ItemIdentifier.NMCommand_SwitchToMainView, "NMCommand_SwitchToMainView", ImagesEnum.other_switchtomain, ItemType.others_nmcommand_switchtomain);
+            AddDetectableItemToList(StartBrowserWithDialing, ItemIdentifier.NMCommand_StartBrowserDefault, "NMCommand_StartBrowserDefault", ImagesEnum.i912_DefBrowser_Start, ItemType.NMCommand_StartBrowserDefault);
+            AddDetectableItemToList(SwitchToCompactView, ItemIdentifier.NMCommand_SwitchToKompaktAnsicht, "NMCommand_SwitchtoCompactView", ImagesEnum.other_nmstart, ItemType.NMCommand_SwitchToKompaktAnsicht);
+            AddDetectableItemToList(SwitchToMainView, ItemIdentifier.NMCommand_SwitchToMainView, "NMCommand_SwitchToMainView", ImagesEnum.other_switchtomain, ItemType.NMCommand_SwitchToMainView);
             
-            AddDetectableItemToList(ShowConnectionDetails, ItemIdentifier.NMCommand_ConnView, "NMCommand_Connection_Details", ImagesEnum.switch_big, ItemType.others_nmcommand_connview);
-            AddDetectableItemToList(ShowEquipment, ItemIdentifier.NMCommand_ConnCnfNetw2, "NMCommand_Equipment", ImagesEnum.number_2, ItemType.others_nmcommand_conncnfnetw2);
-            AddDetectableItemToList(ConnectionNew, ItemIdentifier.NMCommand_ConnectionNew, "NMCommand_CreateNewConnection", ImagesEnum.number_3, ItemType.others_nmcommand_connectionnew);
-            AddDetectableItemToList(AccessError, ItemIdentifier.NMCommand_AccessError, "NMCommand_AccessError", ImagesEnum.other_error, ItemType.others_nmcommand_accesserror);
+            AddDetectableItemToList(ShowConnectionDetails, ItemIdentifier.NMCommand_ConnView, "NMCommand_Connection_Details", ImagesEnum.switch_big, ItemType.NMCommand_ConnView);
+            AddDetectableItemToList(ShowEquipment, ItemIdentifier.NMCommand_ConnCnfNetw2, "NMCommand_Equipment", ImagesEnum.number_2, ItemType.NMCommand_ConnCnfNetw2);
+            AddDetectableItemToList(ConnectionNew, ItemIdentifier.NMCommand_ConnectionNew, "NMCommand_CreateNewConnection", ImagesEnum.number_3, ItemType.NMCommand_ConnectionNew);
+            AddDetectableItemToList(AccessError, ItemIdentifier.NMCommand_AccessError, "NMCommand_AccessError", ImagesEnum.other_error, ItemType.NMCommand_AccessError);
             
-            AddDetectableItemToList(ShowNetworkOverview, ItemIdentifier.NMCommand_NetworkOverview, "NMCommand_NetworkOverview", ImagesEnum.number_4, ItemType.others_nmcommand_networkoverview);
-            AddDetectableItemToList(ShowNetworkShares, ItemIdentifier.NMCommand_Shares, "NMCommand_NetworkShares", ImagesEnum.number_5, ItemType.others_nmcommand_networkshares);
+            AddDetectableItemToList(ShowNetworkOverview, ItemIdentifier.NMCommand_NetworkOverview, "NMCommand_NetworkOverview", ImagesEnum.number_4, ItemType.NMCommand_NetworkOverview);
+            AddDetectableItemToList(ShowNetworkShares, ItemIdentifier.NMCommand_Shares, "NMCommand_NetworkShares", ImagesEnum.number_5, ItemType.NMCommand_Shares);
             
-            AddDetectableItemToList(ShowRouterConfigurationOverview, ItemIdentifier.NMCommand_RouterCnfOverview, "NMCommand_RouterCnfOverview", ImagesEnum.number_6, ItemType.others_nmcommand_routercfnoverview);
+            AddDetectableItemToList(ShowRouterConfigurationOverview, ItemIdentifier.NMCommand_RouterCnfOverview, "NMCommand_RouterCnfOverview", ImagesEnum.number_6, ItemType.NMCommand_RouterCnfOverview);
             
-            AddDetectableItemToList(ShowHotspotSearch, ItemIdentifier.NMCommand_HotspotSearchConn, "NMCommand_HotspotSearch", ImagesEnum.other_wlan, ItemType.others_nmcommand_hotspotsearch);
+            AddDetectableItemToList(ShowHotspotSearch, ItemIdentifier.NMCommand_HotspotSearchConn, "NMCommand_HotspotSearch", ImagesEnum.other_wlan, ItemType.NMCommand_HotspotSearchConn);
             
-            AddDetectableItemToList(ShowStatusNotification, ItemIdentifier.NMCommand_StatusCheck, "NMCommand_StatusCheck", ImagesEnum.number_7, ItemType.others_nmcommand_statuscheck);
+            AddDetectableItemToList(ShowStatusNotification, ItemIdentifier.NMCommand_StatusCheck, "NMCommand_StatusCheck", ImagesEnum.number_7, ItemType.NMCommand_StatusCheck);
             
-            AddDetectableItemToList(ShowErrorDiagnosis, ItemIdentifier.NMCommand_HelpErrorDiag, "NMCommand_HelpAndErrDiag", ImagesEnum.number_8, ItemType.others_nmcommand_helpanderr);
+            AddDetectableItemToList(ShowErrorDiagnosis, ItemIdentifier.NMCommand_HelpErrorDiag, "NMCommand_HelpAndErrDiag", ImagesEnum.number_8, ItemType.NMCommand_HelpErrorDiag);
             
-            AddDetectableItemToList(ShowSettings, ItemIdentifier.NMCommand_Settings, "NMCommand_Settings", ImagesEnum.line_settings, ItemType.others_nmcommand_settings);
+            AddDetectableItemToList(ShowSettings, ItemIdentifier.NMCommand_Settings, "NMCommand_Settings", ImagesEnum.i53_Einstellungen, ItemType.NMCommand_Settings);
             
-            AddDetectableItemToList(ShowBandwidthTest, ItemIdentifier.NMCommand_BandwidthTest, "NMCommand_BandwidthTest", ImagesEnum.other_bandwidth, ItemType.others_nmcommand_bandwidth);
+            AddDetectableItemToList(ShowBandwidthTest, ItemIdentifier.NMCommand_BandwidthTest, "NMCommand_BandwidthTest", ImagesEnum.i127_Bandbreite_analyse, ItemType.NMCommand_BandwidthTest);
             
-            AddDetectableItemToList(ShowHelpAndFAQ, ItemIdentifier.NMCommand_FAQ, "NMCommand_HelpAndFAQ", ImagesEnum.other_faq, ItemType.others_nmcommand_faq);
-            AddDetectableItemToList(ShowInternetLinks, ItemIdentifier.NMCommand_InetLinks, "NMCommand_InternetLinks", ImagesEnum.other_internetlinks, ItemType.others_nmcommand_internetlinks);
-            AddDetectableItemToList(SecureBrowser, ItemIdentifier.NMCommand_Secure, "NMCommand_SecureBrowser", ImagesEnum.other_exclamationmark, ItemType.others_nmcommand_securebrowser);
-            AddDetectableItemToList(ShowSystemDiagnostic, ItemIdentifier.NMCommand_SystemDiag, "NMCommand_SystemDiagnostics", ImagesEnum.other_systemdiag, ItemType.others_nmcommand_systemdiagnostics);
+            AddDetectableItemToList(ShowHelpAndFAQ, ItemIdentifier.NMCommand_FAQ, "NMCommand_HelpAndFAQ", ImagesEnum.i58_FAQ, ItemType.NMCommand_FAQ);
+            AddDetectableItemToList(ShowInternetLinks, ItemIdentifier.NMCommand_InetLinks, "NMCommand_InternetLinks", ImagesEnum.i59_NuetzlicheLinks, ItemType.NMCommand_InetLinks);
+            AddDetectableItemToList(SecureBrowser, ItemIdentifier.NMCommand_Secure, "NMCommand_SecureBrowser", ImagesEnum.other_exclamationmark, ItemType.NMCommand_Secure);
+            AddDetectableItemToList(ShowSystemDiagnostic, ItemIdentifier.NMCommand_SystemDiag, "NMCommand_SystemDiagnostics", ImagesEnum.i55_Systemanalyse, ItemType.NMCommand_SystemDiag);
             
         }
 
@@ -149,9 +149,9 @@ namespace ItemProvider
         private void CreateNMSpecialItems()
         {
             m_specialitemStartNM = new NMSpecialCommandItem(_pinning, _interaction, StartNetzManager, GenerateGuid(ItemIdentifier.NMCommand_StartNM),
-                                                           "NMCommand_StartNetzManager", ImagesEnum.switch_big, _utils, _tFactory, _settings, ItemType.others_nmcommand_startneztmanager);
+                                                           "NMCommand_StartNetzManager", ImagesEnum.switch_big, _utils, _tFactory, _settings, ItemType.NMCommand_StartNM);
             m_specialitemInstallNM = new NMSpecialCommandItem(_pinning, _interaction, InstallNetzManager, GenerateGuid(ItemIdentifier.NMCommand_InstallNM),
-                                                             "NMCommand_InstallNetzManager", ImagesEnum.switch_big, _utils, _tFactory, _settings, ItemType.others_nmcommand_installnetzmanager);
+                                                             "NMCommand_InstallNetzManager", ImagesEnum.switch_big, _utils, _tFactory, _settings, ItemType.NMCommand_InstallNM);
         }
 
 // ReSharper disable InconsistentNaming

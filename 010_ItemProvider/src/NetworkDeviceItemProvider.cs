@@ -180,7 +180,7 @@ namespace ItemProvider
         /// </summary>
         private void PerformInstallNMItemCreation()
         {
-            _cmdItem_pppoeNmSrvz = new NMSpecialCommandItem(_pinning, _interaction, InstallNM, GenerateGuid(ItemIdentifier.NMCommand_InstallNM), KL.A(713), ImagesEnum.ComputerImage, _utils, _tFactory, _settings, ItemType.SpecialCommand);
+            _cmdItem_pppoeNmSrvz = new NMSpecialCommandItem(_pinning, _interaction, InstallNM, GenerateGuid(ItemIdentifier.NMCommand_InstallNM), KL.A(713), ImagesEnum.i12_Computer, _utils, _tFactory, _settings, ItemType.SpecialCommand);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace ItemProvider
             {
                 var i = new NetworkDeviceItem(_pinning, _interaction, this._listViewContext,
                     this._contentViewContext, this, _commandfactory, networkAccessDevicePackage,
-                    _utils, _tFactory, _settings, _netDevShareItemProv, ItemType.NWD);
+                    _utils, _tFactory, _settings, _netDevShareItemProv, ItemType.NetworkDeviceItem);
 
                 networkDevs.Add(networkAccessDevicePackage.ID.Value, i);
             }
@@ -510,7 +510,7 @@ namespace ItemProvider
         /// <returns>The item of the container.</returns>
         private NetworkDeviceItem CreateNww(NWDData data)
         {
-            return new NetworkDeviceItem(_pinning, _interaction, this._listViewContext, this._contentViewContext, this, _commandfactory, data, _utils, _tFactory, _settings, _netDevShareItemProv, ItemType.NWD);
+            return new NetworkDeviceItem(_pinning, _interaction, this._listViewContext, this._contentViewContext, this, _commandfactory, data, _utils, _tFactory, _settings, _netDevShareItemProv, ItemType.NetworkDeviceItem);
         }
 
         /// <summary>

@@ -118,7 +118,7 @@ namespace View
                 // Advertising goes into the header only when all three hold: the licence is not
                 // valid, the WAN state is not disconnected, and the header item or some list item
                 // asks for advertising.
-                if (connInfo.GetWANState() != WANState.disconnected)
+                if (connInfo.GetWANState() != WANState.DOWN)
                 {
                     if (this.ShouldShowAdvertising() == true)
                     {

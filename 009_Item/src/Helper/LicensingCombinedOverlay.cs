@@ -84,12 +84,12 @@ namespace Item.Helper
             {
                 overlay = GetHigherOverlay(overlay, Overlay.iconLocked);
             }
-            else if (LicState == LicState.noUserData && (WANState == ReducedWanState.notAvailable || WANState == ReducedWanState.notChecked))
+            else if (LicState == LicState.noUserData && (WANState == ReducedWanState.Offline || WANState == ReducedWanState.Unknown))
             {
                 overlay = GetHigherOverlay(overlay, Overlay.None);
                 return overlay;
             }
-            else if (LicState == LicState.LicValid && (WANState == ReducedWanState.notAvailable || WANState == ReducedWanState.notChecked))
+            else if (LicState == LicState.LicValid && (WANState == ReducedWanState.Offline || WANState == ReducedWanState.Unknown))
             {
                 overlay = GetHigherOverlay(overlay, Overlay.None);
                 return overlay;
@@ -147,7 +147,7 @@ namespace Item.Helper
             switch (overlay)
             {
                 case Overlay.None:
-                    return ImagesEnum.empty;
+                    return ImagesEnum.iNone;
                 case Overlay.iconLocked:
                     return ImagesEnum.overlay_locked;
                 case Overlay.noConnection:
@@ -156,7 +156,7 @@ namespace Item.Helper
                     return ImagesEnum.overlay_notification;
                 // Unknown values map to no image, the same as none.
                 default:
-                    return ImagesEnum.empty;
+                    return ImagesEnum.iNone;
             }
         }
     }

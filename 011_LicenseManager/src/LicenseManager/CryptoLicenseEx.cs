@@ -412,7 +412,7 @@ namespace LicenseManager
 		/// </summary>
 		public new LicenseServerResponseTristate IsLicenseDisabledInService()
 		{
-			LicenseServerResponseTristate result = base.IsLicenseDisabledInService() ? LicenseServerResponseTristate.Yes : LicenseServerResponseTristate.No;
+			LicenseServerResponseTristate result = base.IsLicenseDisabledInService() ? LicenseServerResponseTristate.True : LicenseServerResponseTristate.False;
 			Exception error = base.GetStatusException(LicenseStatus.NotValidated);
 			if (error != null)
 			{
@@ -424,7 +424,7 @@ namespace LicenseManager
 
 		public new LicenseServerResponseTristate IsCurrentMachineActivated()
 		{
-			LicenseServerResponseTristate result = base.IsCurrentMachineActivated() ? LicenseServerResponseTristate.Yes : LicenseServerResponseTristate.No;
+			LicenseServerResponseTristate result = base.IsCurrentMachineActivated() ? LicenseServerResponseTristate.True : LicenseServerResponseTristate.False;
 			Exception error = base.GetStatusException(LicenseStatus.NotValidated);
 			if (error != null)
 			{

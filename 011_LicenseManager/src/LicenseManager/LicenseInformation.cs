@@ -48,7 +48,7 @@ namespace LicenseManager
 
 		EnterLicenseKeyResult ILicenseInformation.ActivateKey(string licenseKey)
 		{
-			EnterLicenseKeyResult enterLicenseKeyResult = EnterLicenseKeyResult.Success;
+			EnterLicenseKeyResult enterLicenseKeyResult = EnterLicenseKeyResult.Ok;
 			// A null or empty key never reaches the engine and is reported as Success. No progress
 			// is raised for it.
 			if (!string.IsNullOrEmpty(licenseKey))
@@ -61,7 +61,7 @@ namespace LicenseManager
 
 		EnterLicenseKeyResult ILicenseInformation.DeactivateLicense()
 		{
-			EnterLicenseKeyResult enterLicenseKeyResult = EnterLicenseKeyResult.Success;
+			EnterLicenseKeyResult enterLicenseKeyResult = EnterLicenseKeyResult.Ok;
 			// Deactivating progress is published before the engine call, so the UI can show it
 			// while the call is running.
 			this.SetProcessing(LicensingProcessing.Deactivating);
@@ -107,7 +107,7 @@ namespace LicenseManager
 				default:
 					// The field is written directly so that no Null progress event is raised
 					// before the state change.
-					this.licensingProcessing = LicensingProcessing.Null;
+					this.licensingProcessing = LicensingProcessing.nothing;
 					this.evaluationData.EvaluationPeriodMax = this.licenseManager.EvaluationPeriodMax;
 					this.evaluationData.EvaluationPeriodGone = this.licenseManager.EvaluationPeriodGone;
 					this.SetState(state);
@@ -115,11 +115,11 @@ namespace LicenseManager
 				}
 				break;
 			case LicState.TrialPeriodOver:
-				this.licensingProcessing = LicensingProcessing.Null;
+				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
 			case LicState.LicenseExpired:
-				this.licensingProcessing = LicensingProcessing.Null;
+				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
 			case LicState.Null:
@@ -146,7 +146,7 @@ namespace LicenseManager
 					this.SetProcessing(LicensingProcessing.CheckingStatus);
 					break;
 				default:
-					this.licensingProcessing = LicensingProcessing.Null;
+					this.licensingProcessing = LicensingProcessing.nothing;
 					this.evaluationData.EvaluationPeriodMax = this.licenseManager.EvaluationPeriodMax;
 					this.evaluationData.EvaluationPeriodGone = this.licenseManager.EvaluationPeriodGone;
 					this.SetState(state);
@@ -154,7 +154,7 @@ namespace LicenseManager
 				}
 				break;
 			case LicState.DemoActivated:
-				this.licensingProcessing = LicensingProcessing.Null;
+				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
 			// Unlike the other terminal states, LicenseInvalid leaves the current processing step

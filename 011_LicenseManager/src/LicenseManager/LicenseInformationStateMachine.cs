@@ -161,15 +161,15 @@ namespace LicenseManager
                     this.FireTrigger(Trigger.ProcessActivating);
                     break;
 
-                case LicensingProcessing.ActivationErrorLicenseSaving:
+                case LicensingProcessing.ActErrorLicenseSaving:
                     this.FireTrigger(Trigger.ProcessActErrorLicenseSaving);
                     break;
 
-                case LicensingProcessing.ActivationErrorOther:
+                case LicensingProcessing.ActErrorOther:
                     this.FireTrigger(Trigger.ProcessActErrorOther);
                     break;
 
-                case LicensingProcessing.ActivationErrorLimitExceeded:
+                case LicensingProcessing.ActErrorLimitExceeded:
                     this.FireTrigger(Trigger.ProcessActErrorLimitExceeded);
                     break;
 
@@ -177,7 +177,7 @@ namespace LicenseManager
                     this.FireTrigger(Trigger.ProcessDeactivating);
                     break;
 
-                case LicensingProcessing.DeactivationError:
+                case LicensingProcessing.DeaError:
                     this.FireTrigger(Trigger.ProcessDeaError);
                     break;
             }
@@ -340,10 +340,10 @@ namespace LicenseManager
             {
                 case State.ActivationProcessing: proV = LicensingProcessing.Activating; break;
                 case State.DeactivationProcessing: proV = LicensingProcessing.Deactivating; break;
-                case State.ActErrorLimitExceeded: proV = LicensingProcessing.ActivationErrorLimitExceeded; break;
-                case State.DeaError: proV = LicensingProcessing.DeactivationError; break;
-                case State.ErrLicSave: proV = LicensingProcessing.ActivationErrorLicenseSaving; break;
-                case State.EvalActivErr: proV = LicensingProcessing.ActivationErrorOther; break;
+                case State.ActErrorLimitExceeded: proV = LicensingProcessing.ActErrorLimitExceeded; break;
+                case State.DeaError: proV = LicensingProcessing.DeaError; break;
+                case State.ErrLicSave: proV = LicensingProcessing.ActErrorLicenseSaving; break;
+                case State.EvalActivErr: proV = LicensingProcessing.ActErrorOther; break;
                 default: this.WriteHere("?????????????? {0}", state); return;
             }
 

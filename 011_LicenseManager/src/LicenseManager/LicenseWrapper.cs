@@ -144,7 +144,7 @@ namespace LicenseManager
                 if (this.IsLicenseActivated())
                 {
                     if (_licenseEngine.Save())
-                        retval = SaveLicenseResult.Success;
+                        retval = SaveLicenseResult.OK;
                     else
                         retval = SaveLicenseResult.Error;
                 }

@@ -21,7 +21,7 @@ namespace LicenseManager
 		public SaveLicenseResult _SaveActivatedLicenseResult = SaveLicenseResult.Error;
 		public LicenseValidationResult _DoDeActivateLicenseResult = LicenseValidationResult.Ok;
 		public LicenseValidationResult _LocalValidateInActivatedStateResult = LicenseValidationResult.TamperError;
-		public ValidationReCheckResult _ReCheckLicenseValidation = ValidationReCheckResult.LocalValidate;
+		public ValidationReCheckResult _ReCheckLicenseValidation = ValidationReCheckResult.localvalidate;
 		public bool _IsServerReachable = false;
 		public bool _ServerActivationCheckResult = false;
 		public bool _ServerBlacklistCheckResult = false;
@@ -121,13 +121,13 @@ namespace LicenseManager
 
 		void LVE_invalidaction_Checked(object sender, RoutedEventArgs e)
 		{
-			this._LocalValidateInEvaluatingStateResult = LicenseValidationResult.InvalidAction;
+			this._LocalValidateInEvaluatingStateResult = LicenseValidationResult.invalidaction;
 			this._isExpiringThresholdExceeded = false;
 		}
 
 		void LVE_processingerror_Checked(object sender, RoutedEventArgs e)
 		{
-			this._LocalValidateInEvaluatingStateResult = LicenseValidationResult.ProcessingError;
+			this._LocalValidateInEvaluatingStateResult = LicenseValidationResult.processingerror;
 			this._isExpiringThresholdExceeded = false;
 		}
 		#endregion LocalValidateInEvaluatingStateResult
@@ -135,7 +135,7 @@ namespace LicenseManager
 		#region DoActivateLicenseResult
 		void DAL_deactivated_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoActivateLicenseResult = LicenseValidationResult.Deactivated;
+			this._DoActivateLicenseResult = LicenseValidationResult.deactivated;
 		}
 
 		void DAL_ActivationLimitReached_Checked(object sender, RoutedEventArgs e)
@@ -150,17 +150,17 @@ namespace LicenseManager
 
 		void DAL_blacklisted_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoActivateLicenseResult = LicenseValidationResult.BlackListed;
+			this._DoActivateLicenseResult = LicenseValidationResult.blacklisted;
 		}
 
 		void DAL_processingerror_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoActivateLicenseResult = LicenseValidationResult.ProcessingError;
+			this._DoActivateLicenseResult = LicenseValidationResult.processingerror;
 		}
 
 		void DAL_invalidaction_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoActivateLicenseResult = LicenseValidationResult.InvalidAction;
+			this._DoActivateLicenseResult = LicenseValidationResult.invalidaction;
 		}
 
 		void DAL_expiredPeriod_Checked(object sender, RoutedEventArgs e)
@@ -180,7 +180,7 @@ namespace LicenseManager
 
 		void DDAL_deactivated_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoDeActivateLicenseResult = LicenseValidationResult.Deactivated;
+			this._DoDeActivateLicenseResult = LicenseValidationResult.deactivated;
 		}
 		void DDAL_ActivationLimitReached_Checked(object sender, RoutedEventArgs e)
 		{
@@ -194,17 +194,17 @@ namespace LicenseManager
 
 		void DDAL_blacklisted_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoDeActivateLicenseResult = LicenseValidationResult.BlackListed;
+			this._DoDeActivateLicenseResult = LicenseValidationResult.blacklisted;
 		}
 
 		void DDAL_processingerror_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoDeActivateLicenseResult = LicenseValidationResult.ProcessingError;
+			this._DoDeActivateLicenseResult = LicenseValidationResult.processingerror;
 		}
 
 		void DDAL_invalidaction_Checked(object sender, RoutedEventArgs e)
 		{
-			this._DoDeActivateLicenseResult = LicenseValidationResult.InvalidAction;
+			this._DoDeActivateLicenseResult = LicenseValidationResult.invalidaction;
 		}
 
 		void DDAL_expiredPeriod_Checked(object sender, RoutedEventArgs e)
@@ -261,12 +261,12 @@ namespace LicenseManager
 
 		void LVA_invalidaction_Checked(object sender, RoutedEventArgs e)
 		{
-			this._LocalValidateInActivatedStateResult = LicenseValidationResult.InvalidAction;
+			this._LocalValidateInActivatedStateResult = LicenseValidationResult.invalidaction;
 		}
 
 		void LVA_processingerror_Checked(object sender, RoutedEventArgs e)
 		{
-			this._LocalValidateInActivatedStateResult = LicenseValidationResult.ProcessingError;
+			this._LocalValidateInActivatedStateResult = LicenseValidationResult.processingerror;
 		}
 		#endregion LocalValidateInActivatedStateResult
 
@@ -290,7 +290,7 @@ namespace LicenseManager
 		#region ReCheckLicenseValidation
 		void localvalidate_Checked(object sender, RoutedEventArgs e)
 		{
-			this._ReCheckLicenseValidation = ValidationReCheckResult.LocalValidate;
+			this._ReCheckLicenseValidation = ValidationReCheckResult.localvalidate;
 		}
 
 		void serverValidate_Checked(object sender, RoutedEventArgs e)

@@ -183,7 +183,7 @@ namespace UpdateManager
 
         UpdateStatus IUpdateManager.StartUpdate()
         {
-            UpdateStatus result = UpdateStatus.Unknown;
+            UpdateStatus result = UpdateStatus.ErrorUnknown;
 
             lock (this.syncRoot)
             {
@@ -444,7 +444,7 @@ namespace UpdateManager
                     if (!this.backgroundCheckStarted)
                     {
                         UpdateCheckProcessing processing
-                            = UpdateCheckProcessing.Error;
+                            = UpdateCheckProcessing.ErrorUnknown;
                         this.updateCheckProcessing = processing;
                         this.RaiseUpdateCheckProgressChanged(processing);
                     }
@@ -586,9 +586,9 @@ namespace UpdateManager
                     result == SystemErrorCodes.ERROR_INVALID_STATE)
                 {
                     // Check started or already in progress.
-                    this.updateCheckProcessing = UpdateCheckProcessing.Checking;
+                    this.updateCheckProcessing = UpdateCheckProcessing.UpdateCheckInProgress;
 
-                    this.RaiseUpdateCheckProgressChanged(UpdateCheckProcessing.Checking);
+                    this.RaiseUpdateCheckProgressChanged(UpdateCheckProcessing.UpdateCheckInProgress);
                 }
                 else
                 {
@@ -714,7 +714,7 @@ namespace UpdateManager
 
         private static UpdateStatus ToUpdateStatus(SystemErrorCodes   downloadResult)
         {
-            UpdateStatus result = UpdateStatus.Unknown;
+            UpdateStatus result = UpdateStatus.ErrorUnknown;
 
             switch (downloadResult)
             {
@@ -734,7 +734,7 @@ namespace UpdateManager
                     break;
 
                 default:
-                    result = UpdateStatus.Unknown;
+                    result = UpdateStatus.ErrorUnknown;
                     break;
             }
 
@@ -809,7 +809,7 @@ namespace UpdateManager
                                           UpdatesIni loadedInfo)
         {
             UpdateCheckProcessing result
-                                          = UpdateCheckProcessing.Error;
+                                          = UpdateCheckProcessing.ErrorUnknown;
 
             switch (downloadResult)
             {
@@ -817,29 +817,29 @@ namespace UpdateManager
                     if (loadedInfo != null)
                     {
                         result = loadedInfo.UpdateAvailable
-                                     ? UpdateCheckProcessing.IdleNewUpdate
-                                     : UpdateCheckProcessing.IdleNoNewUpdate;
+                                     ? UpdateCheckProcessing.UpdateAvailable
+                                     : UpdateCheckProcessing.NoUpdateAvailable;
                     }
                     else
                     {
                         this.DebugOut(BG.A(220));
-                        result = UpdateCheckProcessing.Error;
+                        result = UpdateCheckProcessing.ErrorUnknown;
                     }
                     break;
 
                 case SystemErrorCodes.ERROR_HOST_UNREACHABLE:
                     result
-                        = UpdateCheckProcessing.IdleUpdateServerNotReachable;
+                        = UpdateCheckProcessing.ErrorHostUnreachable;
                     break;
 
                 // A load already in progress is shown as still checking.
                 case SystemErrorCodes.ERROR_INVALID_STATE:
                     result
-                        = UpdateCheckProcessing.Checking;
+                        = UpdateCheckProcessing.UpdateCheckInProgress;
                     break;
 
                 default: // Not handled, revert to generic error
-                    result = UpdateCheckProcessing.Error;
+                    result = UpdateCheckProcessing.ErrorUnknown;
                     break;
             }
 

@@ -20,7 +20,7 @@ namespace View.Helper {
             if (wideType == WideAreaNetworkType.GPRS_EGPRS || wideType == WideAreaNetworkType.W_CDMA 
                 || wideType == WideAreaNetworkType.HSxPA) {
                 return ImagesEnum.GPRS;
-            } else if (localType == LocalAreaNetworkType.ETHERNET) {
+            } else if (localType == LocalAreaNetworkType.LAN) {
                 return ImagesEnum.LAN;
             }
             return ImagesEnum.NO_IMAGE;

@@ -19,7 +19,12 @@ namespace Fendavel.Transferrate
         HOTSPOT,
         DSL,
         ISDN_Analog,
-        Mobile
+        Mobile,
+        Ethernet,
+        GPRS_EGPRS,
+        HSxPA,
+        WLAN,
+        W_CDMA,
     };
 
     public enum LocalAreaNetworkType
@@ -27,7 +32,8 @@ namespace Fendavel.Transferrate
         Undefined,
         LAN,
         WLAN,
-        HOMEPLUG
+        HOMEPLUG,
+        SIT,
     }
 
     /// <summary>

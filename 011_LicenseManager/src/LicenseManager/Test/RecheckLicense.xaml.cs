@@ -22,16 +22,16 @@ namespace LicenseManager.Test
         /// </summary>
         public bool _LicenseLoadResult = false;
         public System.Threading.AutoResetEvent Event = new System.Threading.AutoResetEvent(false);
-        public LicenseValidationResult _LocalValidateInEvaluatingStateResult = LicenseValidationResult.WasTampered;
+        public LicenseValidationResult _LocalValidateInEvaluatingStateResult = LicenseValidationResult.wasTampered;
         public Interfaces.LicenseValidationResult
-            _DoActivateLicenseResult = LicenseValidationResult.Valid;
+            _DoActivateLicenseResult = LicenseValidationResult.valid;
         /// <summary>
         /// The value is in milliseconds. The default of 2000 matches the checked "2 s" button.
         /// </summary>
         public int _DoActivateLicenseResultDuration = 2000;
         public SaveLicenseResult _SaveActivatedLicenseResult = SaveLicenseResult.Error;
-        public Interfaces.LicenseValidationResult _DoDeActivateLicenseResult = LicenseValidationResult.Valid;
-        public Interfaces.LicenseValidationResult _LocalValidateInActivatedStateResult = LicenseValidationResult.WasTampered;
+        public Interfaces.LicenseValidationResult _DoDeActivateLicenseResult = LicenseValidationResult.valid;
+        public Interfaces.LicenseValidationResult _LocalValidateInActivatedStateResult = LicenseValidationResult.wasTampered;
         public ValidationReCheckResult _ReCheckLicenseValidation = ValidationReCheckResult.LocalValidationRequired;
         public bool _IsServerReachable = false;
         /// <summary>
@@ -155,7 +155,7 @@ namespace LicenseManager.Test
 
         private void LVE_valid_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.Valid;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.valid;
             _isExpiringThresholdExceeded = false;
         }
 
@@ -165,36 +165,36 @@ namespace LicenseManager.Test
         /// </summary>
         private void LVE_expiringThresholdExceeded_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.Valid;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.valid;
             _isExpiringThresholdExceeded = true;
         }
 
         private void LVE_expiredPeriod_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.ExpiredPeriod;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.expiredPeriod;
             _isExpiringThresholdExceeded = false;
         }
 
         private void LVE_wasTampered_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.WasTampered;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.wasTampered;
             _isExpiringThresholdExceeded = false;
         }
         private void LVE_invalid_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.Invalid;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.invalid;
             _isExpiringThresholdExceeded = false;
         }
 
         private void LVE_invalidaction_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.InvalidAction;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.invalidaction;
             _isExpiringThresholdExceeded = false;
         }
 
         private void LVE_processingerror_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.ProcessingError;
+            _LocalValidateInEvaluatingStateResult = LicenseValidationResult.processingerror;
             _isExpiringThresholdExceeded = false;
         }
 
@@ -205,7 +205,7 @@ namespace LicenseManager.Test
         /// </summary>
         private void DAL_deactivated_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult =  LicenseValidationResult.Deactivated;
+            _DoActivateLicenseResult =  LicenseValidationResult.deactivated;
         }
 
         private void DAL_ActivationLimitReached_Checked(object sender, RoutedEventArgs e)
@@ -215,37 +215,37 @@ namespace LicenseManager.Test
 
         private void DAL_valid_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.Valid;
+            _DoActivateLicenseResult = LicenseValidationResult.valid;
         }
 
         private void DAL_blacklisted_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.Blacklisted;
+            _DoActivateLicenseResult = LicenseValidationResult.blacklisted;
         }
 
         private void DAL_processingerror_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.ProcessingError;
+            _DoActivateLicenseResult = LicenseValidationResult.processingerror;
         }
 
         private void DAL_invalidaction_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.InvalidAction;
+            _DoActivateLicenseResult = LicenseValidationResult.invalidaction;
         }
 
         private void DAL_expiredPeriod_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.ExpiredPeriod;
+            _DoActivateLicenseResult = LicenseValidationResult.expiredPeriod;
         }
 
         private void DAL_wastampered_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.WasTampered;
+            _DoActivateLicenseResult = LicenseValidationResult.wasTampered;
         }
 
         private void DAL_invalid_Checked(object sender, RoutedEventArgs e)
         {
-            _DoActivateLicenseResult = LicenseValidationResult.Invalid;
+            _DoActivateLicenseResult = LicenseValidationResult.invalid;
         }
 
 
@@ -255,7 +255,7 @@ namespace LicenseManager.Test
         /// </summary>
         private void DDAL_deactivated_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.Deactivated;
+            _DoDeActivateLicenseResult = LicenseValidationResult.deactivated;
         }
 
         private void DDAL_ActivationLimitReached_Checked(object sender, RoutedEventArgs e)
@@ -265,37 +265,37 @@ namespace LicenseManager.Test
 
         private void DDAL_valid_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.Valid;
+            _DoDeActivateLicenseResult = LicenseValidationResult.valid;
         }
 
         private void DDAL_blacklisted_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.Blacklisted;
+            _DoDeActivateLicenseResult = LicenseValidationResult.blacklisted;
         }
 
         private void DDAL_processingerror_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.ProcessingError;
+            _DoDeActivateLicenseResult = LicenseValidationResult.processingerror;
         }
 
         private void DDAL_invalidaction_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.InvalidAction;
+            _DoDeActivateLicenseResult = LicenseValidationResult.invalidaction;
         }
 
         private void DDAL_expiredPeriod_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.ExpiredPeriod;
+            _DoDeActivateLicenseResult = LicenseValidationResult.expiredPeriod;
         }
 
         private void DDAL_wastampered_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.WasTampered;
+            _DoDeActivateLicenseResult = LicenseValidationResult.wasTampered;
         }
 
         private void DDAL_invalid_Checked(object sender, RoutedEventArgs e)
         {
-            _DoDeActivateLicenseResult = LicenseValidationResult.Invalid;
+            _DoDeActivateLicenseResult = LicenseValidationResult.invalid;
         }
 
 
@@ -325,31 +325,31 @@ namespace LicenseManager.Test
         /// </summary>
         private void LVA_valid_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.Valid;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.valid;
         }
 
         private void LVA_expiredPeriod_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.ExpiredPeriod;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.expiredPeriod;
         }
 
         private void LVA_wasTampered_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.WasTampered;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.wasTampered;
         }
         private void LVA_invalid_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.Invalid;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.invalid;
         }
 
         private void LVA_invalidaction_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.InvalidAction;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.invalidaction;
         }
 
         private void LVA_processingerror_Checked(object sender, RoutedEventArgs e)
         {
-            _LocalValidateInActivatedStateResult = LicenseValidationResult.ProcessingError;
+            _LocalValidateInActivatedStateResult = LicenseValidationResult.processingerror;
         }
 
         /// <summary>
