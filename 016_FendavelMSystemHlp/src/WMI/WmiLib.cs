@@ -10,6 +10,7 @@ namespace Fendavel.MSystemHlp.WMI
     /// Members take implicit values from 0 in listed order, so Boot is 0 and Unknown 5; reordering
     /// changes these numbers.
     /// </summary>
+#if WMILIB_SERVICE_ENUMS // WmiServiceInfos.cs holds the built copy of these two enums
     public enum WMIWIN32_Service_StartMode : int
     { Boot, System, Auto, Manual, Disabled, Unknown };
     public enum WMIWIN32_Service_State : int
@@ -17,6 +18,7 @@ namespace Fendavel.MSystemHlp.WMI
         Stopped, Start_Pending, Stop_Pending, Running, Continue_Pending, Pause_Pending,
         Paused, Unknown
     };
+#endif
     [Flags]
     public enum LogicalDiskInfo_DiskType : int
     { Unknown = 0, No_Root_Directory, Removable_Disk, Local_Disk, Network_Drive, Compact_Disc, RAM_Disk };
