@@ -753,9 +753,9 @@ namespace CMIOBHelper
 			RasEntryTypes dwType = entry.dwType;
 			switch (dwType)
 			{
-			case RasEntryTypes.Phone:
+			case RasEntryTypes.RASET_Phone:
 				return WideAreaNetworkType.ISDN_Analog;
-			case RasEntryTypes.Broadband:
+			case RasEntryTypes.RASET_Broadband:
 				return WideAreaNetworkType.DSL;
 			default:
 				return WideAreaNetworkType.Undefined;

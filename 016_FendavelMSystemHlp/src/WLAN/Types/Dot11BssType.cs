@@ -1,0 +1,10 @@
+namespace Fendavel.MSystemHlp.WLAN
+{
+    /// <summary>
+    /// 802.11 network type (DOT11_BSS_TYPE values).
+    /// </summary>
+    public enum Dot11BssType : uint
+    {
+        Any = 3
+    }
+}
