@@ -1,7 +1,6 @@
 using Fendavel.CommonUtils;
 using Fendavel.MInfraIS2;
 using Fendavel.MInfraIS2.Info;
-using Fendavel.MInfraIS3;
 using Fendavel.Transferrate;
 using MInfraIS3IF.Info;
 using System;

@@ -1,5 +1,4 @@
 using Common;
-using Persistence;
 using System;
 
 namespace Interfaces

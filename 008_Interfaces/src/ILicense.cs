@@ -52,12 +52,10 @@ namespace Interfaces
         bool IsServerReachable();
 
         /// <summary>
-        /// Evaluation counts in days; Gone and Remaining should add up to the whole period.
+        /// Evaluation counts in days; Max is the whole period, Gone the days used of it.
         /// </summary>
-        int EvaluationPeriodRemaining { get; }
+        int EvaluationPeriodMax { get; }
         int EvaluationPeriodGone { get; }
-
-        bool HasFeature(LicenseFeatures feature);
 
         String UserData { get; }
 
@@ -65,7 +63,6 @@ namespace Interfaces
         /// Passes the engine object to the callback instead of returning it.
         /// </summary>
         void GetLicenseEngine(Action<object> hiddenObjectAccess);
-        int DaysSinceFirstInstall { get; }
 
     }
 }

@@ -21,7 +21,7 @@ namespace Interfaces
 
         int EvaluationPeriodGone { get; }
 
-        int EvaluationPeriodRemaining { get; }
+        int EvaluationPeriodMax { get; }
 
         String GetLicenseeName();
 

@@ -1,5 +1,3 @@
-using Common.ToolTipTexts;
-using MMarVwIS3IF.AppData;
 using System;
 
 namespace Interfaces

@@ -1,4 +1,3 @@
-using Common.ToolTipTexts;
 using System.Windows;
 
 namespace Interfaces

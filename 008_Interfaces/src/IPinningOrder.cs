@@ -1,11 +1,11 @@
 namespace Interfaces
 {
     /// <summary>
-    /// Order of pinned items; an item is moved to sit after afterItem.
+    /// Order of pinned items; an item is moved to the index it was dropped at.
     /// </summary>
     public interface IPinningOrder
     {
-        void ReorderPinnedItem(IItem item, IItem afterItem);
+        void ReorderPinnedItem(IItem item, int targetIndex);
         bool IsLastItem(IItem item);
         bool IsFirstItem(IItem item);
     }

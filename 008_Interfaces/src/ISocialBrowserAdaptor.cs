@@ -1,5 +1,4 @@
 using Fendavel.CommonUtils;
-using MMarVwIS3IF.AppData;
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -36,13 +36,9 @@ namespace Interfaces
         bool HasFeature(LicenseFeatures feature);
 
         /// <summary>
-        /// Feature escalation delay in seconds; the overload without a scale uses a default scale.
+        /// Feature escalation delay in seconds.
         /// </summary>
-        int EscalationSecondsFromFeature(LicenseFeatures feature, LicenseEscalationScale scale);
-
         int EscalationSecondsFromFeature(LicenseFeatures feature);
-
-        int EscalationSecondsForInvalidLicense(LicenseEscalationScale scale);
 
         int EscalationSecondsForInvalidLicense();
     }

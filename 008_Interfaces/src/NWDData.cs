@@ -1,6 +1,5 @@
 using Common;
 using Fendavel.MInfraIS2.Info;
-using Fendavel.MInfraIS3.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 using ViewHelper;
@@ -384,36 +383,36 @@ namespace Interfaces
         /// <returns>True if any property has been changed.</returns>
         public virtual bool FillFrom(NWDData data, IUtilities utils, Action<String> RaisePropertyChanged)
         {
-            // Each merge overwrites hasChanged, so the result returned is the one from the base
-            // FillFrom call alone.
+            // Each merge can only set hasChanged, never clear it, so the result tells if any
+            // property has changed.
             bool hasChanged = false;
 
-            DetectionState.Merge(data.DetectionState.Value, out hasChanged);
-            bool hasIDChanged = ID.Merge(data.ID.Value, out hasChanged);
-            bool hasIPChanged = IP.Merge(data.IP.Value, out hasChanged);
-            bool hasNameChanged = Name.Merge(data.Name.Value, out hasChanged);
-            Mac.Merge(data.Mac.Value, out hasChanged);
-            OverlayImage.Merge(data.OverlayImage.Value, out hasChanged);
-            OverlayText.Merge(data.OverlayText.Value, out hasChanged);
-            bool hasOverlayVisibilityChanged = OverlayVisibility.Merge(data.OverlayVisibility.Value, out hasChanged);
-            bool hasIsMediaServer = IsMediaServer.Merge(data.IsMediaServer.Value, out hasChanged);
-            bool hasIsWebServer = IsWebServer.Merge(data.IsWebServer.Value, out hasChanged);
-            bool hasShareCount = ShareCount.Merge(data.ShareCount.Value, out hasChanged);
-            VisiblityShares.Merge(data.VisiblityShares.Value, out hasChanged);
-            bool hasVisiblityMedia = VisiblityMedia.Merge(data.VisiblityMedia.Value, out hasChanged);
-            bool hasVisiblityWeb = VisibilityWebServer.Merge(data.VisibilityWebServer.Value, out hasChanged);
-            this.DescriptionViewable.Merge(data.DescriptionViewable.Value, out hasChanged);
-            bool bUserInfoChanged = this.UserInfoDescription.Merge(data.UserInfoDescription.Value, out hasChanged);
+            DetectionState.Merge(data.DetectionState.Value, ref hasChanged);
+            bool hasIDChanged = ID.Merge(data.ID.Value, ref hasChanged);
+            bool hasIPChanged = IP.Merge(data.IP.Value, ref hasChanged);
+            bool hasNameChanged = Name.Merge(data.Name.Value, ref hasChanged);
+            Mac.Merge(data.Mac.Value, ref hasChanged);
+            OverlayImage.Merge(data.OverlayImage.Value, ref hasChanged);
+            OverlayText.Merge(data.OverlayText.Value, ref hasChanged);
+            bool hasOverlayVisibilityChanged = OverlayVisibility.Merge(data.OverlayVisibility.Value, ref hasChanged);
+            bool hasIsMediaServer = IsMediaServer.Merge(data.IsMediaServer.Value, ref hasChanged);
+            bool hasIsWebServer = IsWebServer.Merge(data.IsWebServer.Value, ref hasChanged);
+            bool hasShareCount = ShareCount.Merge(data.ShareCount.Value, ref hasChanged);
+            VisiblityShares.Merge(data.VisiblityShares.Value, ref hasChanged);
+            bool hasVisiblityMedia = VisiblityMedia.Merge(data.VisiblityMedia.Value, ref hasChanged);
+            bool hasVisiblityWeb = VisibilityWebServer.Merge(data.VisibilityWebServer.Value, ref hasChanged);
+            this.DescriptionViewable.Merge(data.DescriptionViewable.Value, ref hasChanged);
+            bool bUserInfoChanged = this.UserInfoDescription.Merge(data.UserInfoDescription.Value, ref hasChanged);
             // Once a device has been marked as the gateway, its gateway flag, image and
             // description are frozen and later data cannot clear them.
             if (this.IsNetworkGateway.Value != true)
             {
-                this.IsNetworkGateway.Merge(data.IsNetworkGateway.Value, out hasChanged);
-                Image.Merge(data.Image.Value, out hasChanged);
-                bool hasDescriptionChanged = this.Description.Merge(data.Description.Value, out hasChanged);
+                this.IsNetworkGateway.Merge(data.IsNetworkGateway.Value, ref hasChanged);
+                Image.Merge(data.Image.Value, ref hasChanged);
+                bool hasDescriptionChanged = this.Description.Merge(data.Description.Value, ref hasChanged);
             }
             
-            FillFrom(data, out hasChanged);
+            FillFrom(data, ref hasChanged);
 
             return hasChanged;
         }

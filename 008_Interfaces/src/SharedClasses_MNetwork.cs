@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Security.Cryptography;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using Fendavel.MInfraIS3.Diagnostics;
 using System.Windows.Media;
 using ViewHelper;
 using System.Windows;
@@ -268,35 +267,34 @@ namespace Interfaces
             ShareData shareData, 
             IUtilities _utils)
         {
-            // Every merge writes hasChanged through out, so each call replaces the previous result
-            // and the value returned is the one left by base.FillFrom alone; the per-property
-            // booleans below are never combined into it.
+            // Every merge can only set hasChanged, never clear it, so the value returned tells if
+            // any property, or the base data, has changed.
             bool hasChanged = false;
 
-            Name = _utils.PropMerge<String>          (Name, shareData.Name, out hasChanged);
-            NetbiosName = _utils.PropMerge<String>   (NetbiosName, shareData.NetbiosName, out hasChanged);
+            Name = _utils.PropMerge<String>          (Name, shareData.Name, ref hasChanged);
+            NetbiosName = _utils.PropMerge<String>   (NetbiosName, shareData.NetbiosName, ref hasChanged);
             // ID is merged like any other property even though it was derived from NetworkDeviceID
             // and Name when the object was created.
-            ID = _utils.PropMerge<Guid>              (ID, shareData.ID, out hasChanged);
-            NetworkDeviceID = _utils.PropMerge<Guid> (NetworkDeviceID, shareData.NetworkDeviceID, out hasChanged);
-            IP = _utils.PropMerge<String>            (IP, shareData.IP, out hasChanged);
+            ID = _utils.PropMerge<Guid>              (ID, shareData.ID, ref hasChanged);
+            NetworkDeviceID = _utils.PropMerge<Guid> (NetworkDeviceID, shareData.NetworkDeviceID, ref hasChanged);
+            IP = _utils.PropMerge<String>            (IP, shareData.IP, ref hasChanged);
 
-            bool hasCommentChanged =        Comment.Merge(shareData.Comment.Value, out hasChanged);
-            bool hasCommentViChanged =      CommentVisibility.Merge(shareData.CommentVisibility.Value, out hasChanged);
-            bool hasSizeChanged =           Size.Merge(shareData.Size.Value, out hasChanged);
-            bool hasSizeViHanged =          SizeVisibility.Merge(shareData.SizeVisibility.Value, out hasChanged);
-            bool hasVisibilitDecChanged =  VisibilityDetection.Merge(shareData.VisibilityDetection.Value, out hasChanged);
+            bool hasCommentChanged =        Comment.Merge(shareData.Comment.Value, ref hasChanged);
+            bool hasCommentViChanged =      CommentVisibility.Merge(shareData.CommentVisibility.Value, ref hasChanged);
+            bool hasSizeChanged =           Size.Merge(shareData.Size.Value, ref hasChanged);
+            bool hasSizeViHanged =          SizeVisibility.Merge(shareData.SizeVisibility.Value, ref hasChanged);
+            bool hasVisibilitDecChanged =  VisibilityDetection.Merge(shareData.VisibilityDetection.Value, ref hasChanged);
 
-            bool hasOverlayImageChanged =   OverlayImage.Merge(shareData.OverlayImage.Value, out hasChanged);
+            bool hasOverlayImageChanged =   OverlayImage.Merge(shareData.OverlayImage.Value, ref hasChanged);
 
-            bool hasIsComputerExtended =            IsComputerExtended.Merge(shareData.IsComputerExtended.Value, out hasChanged);
-            bool hasCompExtConnectedUser =          CompExtConnectedUser.Merge(shareData.CompExtConnectedUser.Value, out hasChanged);
-            bool hasCompExtConnectedUserVisibility =    CompExtConnectedUserVisibility.Merge(shareData.CompExtConnectedUserVisibility.Value, out hasChanged);
+            bool hasIsComputerExtended =            IsComputerExtended.Merge(shareData.IsComputerExtended.Value, ref hasChanged);
+            bool hasCompExtConnectedUser =          CompExtConnectedUser.Merge(shareData.CompExtConnectedUser.Value, ref hasChanged);
+            bool hasCompExtConnectedUserVisibility =    CompExtConnectedUserVisibility.Merge(shareData.CompExtConnectedUserVisibility.Value, ref hasChanged);
             // CompExtPathVisibility is a plain Visibility rather than an MViewType, so it is
             // merged through PropMerge like the plain string and Guid fields above.
-            CompExtPathVisibility =                 _utils.PropMerge<System.Windows.Visibility>(CompExtPathVisibility, shareData.CompExtPathVisibility, out hasChanged);
+            CompExtPathVisibility =                 _utils.PropMerge<System.Windows.Visibility>(CompExtPathVisibility, shareData.CompExtPathVisibility, ref hasChanged);
 
-            base.FillFrom(shareData, out hasChanged);
+            base.FillFrom(shareData, ref hasChanged);
 
             return hasChanged;
         }

@@ -366,7 +366,7 @@ namespace Item
             ILicenseInformation licInfo = _licenseInformationStateMachine.GetILicenseInformation();
 
             // Walks all edition features in their listed order and keeps the last one the licence
-            // has, so a later entry in EditionsStates wins over an earlier one; returns Undefined
+            // has, so a later entry in EditionsStates wins over an earlier one; returns nothing
             // if none match.
             foreach (LicenseFeatures lic in FeatureStateNLicFeat.EditionsStates)
             {
@@ -386,7 +386,7 @@ namespace Item
                 LicenseFeatures lf = this.GetUpperEditionFromValidEdition();
 
                 string result = null;
-                // Only a feature from EditionsStates is looked up in the settings; Undefined skips
+                // Only a feature from EditionsStates is looked up in the settings; nothing skips
                 // straight to the switch and ends as an empty string.
                 if (FeatureStateNLicFeat.EditionsStates.Contains(lf))
                 {

@@ -1,0 +1,9 @@
+namespace Interfaces
+{
+    /// <summary>
+    /// A gateway in the list of IGatewayInformationSource.GetGateways.
+    /// </summary>
+    public sealed class GatewayInformation
+    {
+    }
+}
