@@ -15,7 +15,7 @@ namespace MInfraIS3IF
 
     // Should not contain WellKnownNames of UPnP (upnp.org)
     // or NT Logon (MICROSOFT_AUTHORIZATION_AM)
-    public static readonly String TCPBaseAddress = "net.tcp://MI5_INFRA_SERVICE:53237/MInfraIS3IF";
+    public static readonly String TCPBaseAddress = "net.tcp://MI5_INFRA_SERVICE:{0}/MInfraIS3IF";
 
     /// <summary>
     /// Template address; the IPAddress host part is meant to be replaced before use, the port
