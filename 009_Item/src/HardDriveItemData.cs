@@ -516,7 +516,7 @@ namespace Item
                 // Without SMART the health reason is ignored, and None is passed only to reset the
                 // warnings and overlays.
                 this.SmartStateVisibility.Value = System.Windows.Visibility.Collapsed;
-                this.SetHealthStates(MInfraIS3IF.Info.HealthReason.None);
+                this.SetHealthStates(MInfraIS3IF.Info.HealthReason.unknown);
             }
 
             // This must run after SetHealthStates, because that method resets SmartState through
@@ -634,13 +634,13 @@ namespace Item
             // Unknown and any other state fall through to the grey star.
             switch (health.State)
             {
-                case MInfraIS3IF.Info.HealthState.Bad:
+                case MInfraIS3IF.Info.HealthState.critical:
                     return ImagesEnum.SmartStarRed;
-                case MInfraIS3IF.Info.HealthState.Good:
+                case MInfraIS3IF.Info.HealthState.good:
                     return ImagesEnum.StatusGood;
-                case MInfraIS3IF.Info.HealthState.Warning:
+                case MInfraIS3IF.Info.HealthState.alert:
                     return ImagesEnum.SmartStarYellow;
-                case MInfraIS3IF.Info.HealthState.Unknown:
+                case MInfraIS3IF.Info.HealthState.unknown:
                 default:
                     return ImagesEnum.SmartStarGrey;
             }
@@ -859,7 +859,7 @@ namespace Item
             // overlay, but the warning grids set by earlier blocks stay visible. For example,
             // TemperatureTooLow | SectorsCount gives StatusImage Attention and HealthInfo false,
             // while TemperatureTooLowWarning stays Visible.
-            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureBelow15))
+            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureBelove15Degree))
             {
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
@@ -867,7 +867,7 @@ namespace Item
                 this.StatusImage.Value = ImagesEnum.i07_Infos;
                 base.SetHiddenOverlayInfo();
             }
-            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureTooLow))
+            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureBelove25Degree))
             {
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
@@ -875,7 +875,7 @@ namespace Item
                 this.StatusImage.Value = ImagesEnum.i07_Infos;
                 base.SetHiddenOverlayInfo();
             }
-            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureBetween45And54))
+            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureAbove49Degree))
             {
                 this.HealthInfo.Value = true;
                 this.HealthProblem.Value = false;
@@ -886,7 +886,7 @@ namespace Item
 
             // From here on the problem state wins over the info state set above: HealthInfo is
             // turned off and HealthProblem on, and the temperature text turns red.
-            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureAbove54))
+            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.TemperatureAbove54Degree))
             {
                 this.HealthProblem.Value = true;
                 this.HealthInfo.Value = false;
@@ -898,7 +898,7 @@ namespace Item
 
             // Sector problems are checked last, so they set the final Attention image and overlay
             // whenever they are present.
-            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.SectorsCount))
+            if (this.IsOneOf(healthReason, MInfraIS3IF.Info.HealthReason.SurfaceWithReallocations))
             {
                 this.HealthProblem.Value = true;
                 this.HealthInfo.Value = false;
