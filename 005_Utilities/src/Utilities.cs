@@ -108,6 +108,17 @@ namespace Utilities
         }
 
         /// <summary>
+        /// Like DoSynchronouslyOnGuiDispatcher(Action), and hands back what act returned; default(T)
+        /// if act was skipped or threw.
+        /// </summary>
+        public T DoSynchronouslyOnGuiDispatcher<T>(Func<T> act)
+        {
+            T result = default(T);
+            DoSynchronouslyOnGuiDispatcher(new Action(() => result = act()));
+            return result;
+        }
+
+        /// <summary>
         /// Runs act on a new background thread; the thread does not keep the process alive at exit.
         /// </summary>
         public void DoOnBackgroundWorker(Action act, Action<Exception> OnException)
@@ -191,6 +202,31 @@ namespace Utilities
                 }
             }
             return changed;
+        }
+
+        /// <summary>
+        /// Makes mergeTo match mergeFrom and keeps the items in mergeTo, so their pinning stays:
+        /// an item already there is filled from the new one, a new one is added, and one that is
+        /// gone is removed unless it is pinned; a pinned one stays as not detected.
+        /// </summary>
+        public void Merge<TData>(IDictionary<Guid, TData> mergeFrom, IDictionary<Guid, TData> mergeTo, IPinning pinning) where TData : IItem
+        {
+            Merge(mergeFrom, mergeTo,
+                  (from, to) =>
+                  {
+                      to.FillFrom(from);
+                      return true;
+                  },
+                  item =>
+                  {
+                      if (pinning.IsPinned(item))
+                      {
+                          item.SetDetectionState(ItemDetectionState.NotDetected);
+                          return false;
+                      }
+                      return true;
+                  },
+                  item => { });
         }
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace Interfaces
         public override string ToString()
         {
             // The high word is printed first, then the low word, separated by "|".
-            return string.Format("{0}|{1}", valhigh.ToString("ulong_Stringformat"), val.ToString("ulong_Stringformat"));
+            return string.Format("{0}|{1}", valhigh.ToString("X16"), val.ToString("X16"));
         }
         /// <summary>
         /// Bits 0 to 63 go to val and 64 to 127 go to valhigh; for example, 70 sets bit 6 of

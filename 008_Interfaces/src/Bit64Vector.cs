@@ -47,7 +47,7 @@ namespace Interfaces
         }
         public override string ToString()
         {
-            return string.Format("{0}", val.ToString("ulong_Stringformat"));
+            return string.Format("{0}", val.ToString("X16"));
         }
         #endregion
     }

@@ -88,7 +88,7 @@ namespace Interfaces
                 for (int n = 0; n < slice; n++)
                     digit += (InnerArray[offset + n]) ? ((ulong)1 << n) : ((ulong)0);
 
-                sb.AppendFormat("{0}", digit.ToString("ulong_Stringformat"));
+                sb.AppendFormat("{0}", digit.ToString("X16"));
                 offset -= 64;
             }
             return sb.ToString();

@@ -78,7 +78,7 @@ namespace Interfaces
         }
         public override string ToString()
         {
-            return string.Format("{0};{1}", Year, _cw.ToString("ulong_Stringformat"));
+            return string.Format("{0};{1}", Year, _cw.ToString("X16"));
         }
         #endregion
     }

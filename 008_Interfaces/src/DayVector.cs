@@ -99,7 +99,7 @@ namespace Interfaces
             sb.AppendFormat("b{0};", _baseTime.Date.ToString("ddMMyy"));
             // The highest word is printed first, after a "bddMMyy;" base-date prefix.
             for (int i = _days.Length - 1; i >= 0; i--)
-                sb.AppendFormat("{0}", _days[i].ToString("ulong_Stringformat"));
+                sb.AppendFormat("{0}", _days[i].ToString("X16"));
             return sb.ToString();
         }
 

@@ -6,13 +6,6 @@ namespace Interfaces
     public interface IUtilities
     {
         /// <summary>
-        /// The list is fetched through the getter at call time, so the filter sees the current
-        /// array.
-        /// </summary>
-        IEnumerable<TData> FilterList<TData>(Func<TData[]> ListGetter,
-                                             Predicate<TData> predicate);
-
-        /// <summary>
         /// Portiert Elemente aus einer Queue in einer andere. Achtung, die zu portierenden Elemente
         /// in der alten Queue müssen die Bedingung [heißt bei meistens CanMerge(IItem nextItem)] erfüllen,
         /// die der mergeFrom.Last erfüllt.
