@@ -139,9 +139,8 @@ namespace Fendavel.MSystemHlp {
 
                 if (string.IsNullOrEmpty(AppID)) { // If AppID is not filled in ...
                     // Derives a three-letter lower-case tag from the AppDomain name, e.g.
-                    // "Editor.exe" gives "edi". Substring throws if the name is shorter than three
-                    // characters.
-                    AppID = AppDomain.CurrentDomain.FriendlyName.Substring(0, 3).ToLower();
+                    // "Editor.exe" gives "edi"; a shorter name is taken whole.
+                    AppID = AppDomain.CurrentDomain.FriendlyName.Substring(0, Math.Min(3, AppDomain.CurrentDomain.FriendlyName.Length)).ToLower();
                 }
 
                 sb.Append(AppID);
