@@ -9,6 +9,7 @@ namespace Fendavel.MSystemHlp.Container
     /// A hardware (MAC) address. Two addresses with the same bytes are equal, so it can serve as a
     /// dictionary key; the all-zero address is the null address.
     /// </summary>
+    [Serializable]
     [DataContract]
     public class MACAddress
     {
