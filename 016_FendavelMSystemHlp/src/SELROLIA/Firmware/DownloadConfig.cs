@@ -1,3 +1,4 @@
+using Fendavel.CommonUtils;
 using Fendavel.MSystemHlp.Web;
 
 namespace Fendavel.MSystemHlp.SELROLIA.Firmware
@@ -11,7 +12,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
         public DownloadConfig(string destinationDirectory, string destinationFilename, bool overwriteExisting, InternetProxySettings proxy, bool dontUseProxy)
         {
             // Directory and file name must be neither null nor empty; proxy may be null.
-            ProgrammerErrorHelper.TestStringArgumentsOnNullOrEmpty(destinationDirectory, destinationFilename);
+            ParameterTester.TestStringArgumentsOnNullOrEmpty(destinationDirectory, destinationFilename);
             _destinationDirectory = destinationDirectory;
             _destinationFilename = destinationFilename;
             _overwriteExistingFile = overwriteExisting;

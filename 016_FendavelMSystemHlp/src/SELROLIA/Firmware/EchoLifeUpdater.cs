@@ -1,3 +1,4 @@
+using Fendavel.CommonUtils;
 using Fendavel.MSystemHlp.Web;
 using OutputHelper;
 using System;
@@ -55,7 +56,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
             try
             {
-                ProgrammerErrorHelper.TestObjectArgumentsOnNull(onProgress);
+                ParameterTester.TestObjectArgumentsOnNull(onProgress);
 
                 // start downloading
                 onProgress(Progress.FILEDOWNLOAD_STARTED);
@@ -197,7 +198,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
         public RepeaterFlashConfig(StartRepeaterSpeedportFWUpgrade startUpgrade, string ipAddress, string serialNumber, CheckFinishRepeaterSpeedportFWUpgrade checkFinish)
         {
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(startUpgrade, ipAddress);
+            ParameterTester.TestObjectArgumentsOnNull(startUpgrade, ipAddress);
 
             StartUpgradeDelegate = startUpgrade;
             IPAddress = ipAddress;

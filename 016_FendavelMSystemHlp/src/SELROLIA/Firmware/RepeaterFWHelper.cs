@@ -1,3 +1,4 @@
+using Fendavel.CommonUtils;
 using System;
 using System.Windows.Threading;
 using Fendavel.MSystemHlp.Container;
@@ -13,7 +14,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
         public override IDownloadResult DownloadFirmware(IDownloadConfig config, Firmware firmware, DownloadProgressDelegate onProgress)
         {
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(config, firmware, onProgress);
+            ParameterTester.TestObjectArgumentsOnNull(config, firmware, onProgress);
 
             onProgress(DownloadProgress.STARTED);
 
@@ -70,7 +71,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
         public override IDownloadResult PostDownloadActions(IDownloadConfig config, Firmware firmware, PostDownloadProgressDelegate onPost)
         {
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(config, firmware, onPost,
+            ParameterTester.TestObjectArgumentsOnNull(config, firmware, onPost,
                 config.DestinationDirectory, config.DestinationFilename);
 
             onPost(PostDownloadProgress.STARTED);
@@ -91,7 +92,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
         public override IFlashResult FlashFirmware(IFlashConfig config, IDownloadResult result, FlashProgressDelegate onProgress)
         {
             RepeaterSpeedportFWUpgradeEventArgs lastArg = null;
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(config, result, onProgress);
+            ParameterTester.TestObjectArgumentsOnNull(config, result, onProgress);
 
             try
             {
@@ -226,7 +227,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
         public override IFlashResult PostFlashActions(IFlashConfig config, IDownloadResult result, PostFlashProgressDelegate onPost)
         {
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(config, 
+            ParameterTester.TestObjectArgumentsOnNull(config, 
                 result, onPost, result.DownloadedFirmware);
             
             onPost(PostFlashProgress.STARTED);

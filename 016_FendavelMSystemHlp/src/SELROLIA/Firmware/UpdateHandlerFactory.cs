@@ -1,3 +1,4 @@
+using Fendavel.CommonUtils;
 using System;
 using System.Collections.Generic;
 
@@ -35,7 +36,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
             // Logs before the null check, so a null key throws here before the argument test runs.
             OutputHelper.WriteLine("Trying to create handler for firmware producClass: {0}, modelName: {1}, version: {2}", key.ProductClass, key.ModelName, key.FirmwareVersion);
 
-            ProgrammerErrorHelper.TestObjectArgumentsOnNull(key, firmwareList, key.ModelName, key.ProductClass, key.FirmwareVersion);
+            ParameterTester.TestObjectArgumentsOnNull(key, firmwareList, key.ModelName, key.ProductClass, key.FirmwareVersion);
 
             // Throws NotSupportedException when the firmware list holds no entry for the model.
             string handlerClass = FindHandlerClass(key, firmwareList);

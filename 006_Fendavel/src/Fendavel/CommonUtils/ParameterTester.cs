@@ -1,8 +1,8 @@
 using System;
 
-namespace Fendavel.MSystemHlp
+namespace Fendavel.CommonUtils
 {
-  public static class ProgrammerErrorHelper
+  public static class ParameterTester
   {
     /// <summary>
     /// checks weatherthe string arguments are not null or empty.
@@ -10,11 +10,11 @@ namespace Fendavel.MSystemHlp
     public static void TestStringArgumentsOnNullOrEmpty(params string[] args)
     {
       TestStringArgumentsOnNullOrEmpty(
-        new OutputHelper.DebugOut(OutputHelper.WriteLine), args);
+        new DebugOutHandler(WriteLine), args);
     }
 
     public static void TestStringArgumentsOnNullOrEmpty(
-                              OutputHelper.DebugOut debugOut,
+                              DebugOutHandler debugOut,
                               params string[] args)
     {
       foreach (string arg in args)
@@ -25,7 +25,7 @@ namespace Fendavel.MSystemHlp
 
     public static void TestStringArgumentsOnNullOrEmpty(string arg)
     {
-      TestStringArgumentsOnNullOrEmpty(new OutputHelper.DebugOut(OutputHelper.WriteLine), arg);
+      TestStringArgumentsOnNullOrEmpty(new DebugOutHandler(WriteLine), arg);
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ namespace Fendavel.MSystemHlp
     /// ArgumentNullException, with no parameter name.
     /// </summary>
     public static void TestStringArgumentsOnNullOrEmpty(
-                              OutputHelper.DebugOut debugOut, 
+                              DebugOutHandler debugOut, 
                               string arg)
     {
       if (string.IsNullOrEmpty(arg))
@@ -47,13 +47,11 @@ namespace Fendavel.MSystemHlp
     /// </summary>
     public static void TestObjectArgumentsOnNull(params object[] args)
     {
-      // The arguments go in (object, delegate) order, so the whole array is tested as one object
-      // and individual null elements are not caught.
-      TestObjectArgumentsOnNull(args, new OutputHelper.DebugOut(OutputHelper.WriteLine));
+      TestObjectArgumentsOnNull(new DebugOutHandler(WriteLine), args);
     }
 
     public static void TestObjectArgumentsOnNull(
-                              OutputHelper.DebugOut debugOut, 
+                              DebugOutHandler debugOut, 
                               params object[] args)
     {
       // Null elements throw. A null args array itself throws NullReferenceException in the
@@ -66,12 +64,12 @@ namespace Fendavel.MSystemHlp
 
     public static void TestObjectArgumentsOnNull(object arg)
     {
-      TestObjectArgumentsOnNull(arg, new OutputHelper.DebugOut(OutputHelper.WriteLine));
+      TestObjectArgumentsOnNull(arg, new DebugOutHandler(WriteLine));
     }
 
     public static void TestObjectArgumentsOnNull(
                               object arg, 
-                              OutputHelper.DebugOut debugOut)
+                              DebugOutHandler debugOut)
     {
       if (null == arg)
       {
@@ -85,20 +83,25 @@ namespace Fendavel.MSystemHlp
     {
       if (assert)
       {
-        OutputHelper.AssertAndWriteLine( 
+        WriteLine( 
                                         "Catched exception of type: {0}, message: {1}", 
                                         e.GetType(), 
                                         e.Message);
       }
       else
       {
-        OutputHelper.WriteLine( 
+        WriteLine( 
                                 "Catched exception of type: {0}, message: {1}", 
                                 e.GetType(), 
                                 e.Message);
       }
       // This always throws, even after the assert path, so callers never continue past this call.
       throw new ApplicationException(message, e);
+    }
+
+    static void WriteLine(string message, params object[] args)
+    {
+      System.Diagnostics.Debug.WriteLine(message, args);
     }
   }
 }
