@@ -37,6 +37,7 @@ namespace Fendavel.MSystemHlp {
         using System.Xml;
         using System.Text;
         using System.Collections.Generic;
+        using Fendavel.CommonUtils;
 
         internal class StorageReader {
 
