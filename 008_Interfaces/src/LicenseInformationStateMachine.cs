@@ -1,4 +1,5 @@
 using System;
+using Fendavel.CommonUtils;
 using System.Collections.Generic;
 
 namespace Interfaces

@@ -1,4 +1,5 @@
 using System;
+using Fendavel.CommonUtils;
 
 namespace Interfaces
 {

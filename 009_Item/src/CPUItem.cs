@@ -1,5 +1,6 @@
 using System;
 using Interfaces;
+using Fendavel.CommonUtils;
 using ViewHelper;
 using MInfraIS3IF.Info;
 using ValmeRen;

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Interfaces;
+using Fendavel.CommonUtils;
 using View;
 using HardDiskInformationSource;
 using MInfraIS3IF;
