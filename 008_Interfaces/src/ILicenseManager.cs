@@ -26,7 +26,5 @@ namespace Interfaces
         String GetLicenseeName();
 
         bool HasFeature(LicenseFeatures feature);
-
-        int DaysSinceFirstInstall { get; }
     }
 }

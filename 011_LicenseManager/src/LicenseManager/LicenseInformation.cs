@@ -74,6 +74,28 @@ namespace LicenseManager
 			return this.licenseManager.AbortDeactivateLicense();
 		}
 
+		bool ILicenseInformation.HasFeature(LicenseFeatures feature)
+		{
+			return this.licenseManager.HasFeature(feature);
+		}
+
+		/// <summary>
+		/// 0 when the licence has the feature, else the wait for an invalid licence.
+		/// </summary>
+		int ILicenseInformation.EscalationSecondsFromFeature(LicenseFeatures feature)
+		{
+			return this.licenseManager.HasFeature(feature) ? 0 : ((ILicenseInformation)this).EscalationSecondsForInvalidLicense();
+		}
+
+		/// <summary>
+		/// 5 seconds, and one more for each day past the end of the evaluation, at most 60.
+		/// </summary>
+		int ILicenseInformation.EscalationSecondsForInvalidLicense()
+		{
+			int daysOver = this.evaluationData.EvaluationPeriodGone - this.evaluationData.EvaluationPeriodMax;
+			return Math.Min(60, 5 + Math.Max(0, daysOver));
+		}
+
 		string ILicenseInformation.GetLicenseeName()
 		{
 			string text = this.licenseManager.GetLicenseeName();
@@ -95,7 +117,7 @@ namespace LicenseManager
 		{
 			switch (state)
 			{
-			case LicState.LicenseValid:
+			case LicState.Activated:
 				switch (processing)
 				{
 				case LicensingProcessing.Deactivating:
@@ -114,17 +136,18 @@ namespace LicenseManager
 					break;
 				}
 				break;
-			case LicState.TrialPeriodOver:
+			case LicState.Blacklisted:
 				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
-			case LicState.LicenseExpired:
+			case LicState.Deactivated:
 				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
-			case LicState.Null:
-			case LicState.DemoNotYetActivated:
-			case LicState.EvaluationExpired:
+			case LicState.nothing:
+			case LicState.Evaluating:
+			case LicState.EvalBuyHint:
+			case LicState.EvalPeriodExpired:
 				switch (processing)
 				{
 				case LicensingProcessing.Activating:
@@ -153,13 +176,13 @@ namespace LicenseManager
 					break;
 				}
 				break;
-			case LicState.DemoActivated:
+			case LicState.Tampered:
 				this.licensingProcessing = LicensingProcessing.nothing;
 				this.SetState(state);
 				break;
-			// Unlike the other terminal states, LicenseInvalid leaves the current processing step
-			// unchanged.
-			case LicState.LicenseInvalid:
+			// Unlike the other terminal states, ActivatedNeedsValidation leaves the current processing
+			// step unchanged.
+			case LicState.ActivatedNeedsValidation:
 				this.SetState(state);
 				break;
 			// Unknown states only produce a trace. Neither the cached state nor processing
@@ -257,7 +280,7 @@ namespace LicenseManager
 
 		/// <summary>
 		/// A null or empty argument falls back to the default activated states. Example: calling it
-		/// with no arguments while the state is DemoNotYetActivated returns true.
+		/// with no arguments while the state is Evaluating returns true.
 		/// </summary>
 		public bool AreWeInALicenseValidState(params LicState[] states)
 		{
@@ -286,15 +309,15 @@ namespace LicenseManager
 		private LicEvaluationData evaluationData;
 
 		/// <summary>
-		/// Null and DemoNotYetActivated count as activated by default, so a fresh install passes
+		/// nothing and the trial states count as activated by default, so a fresh install passes
 		/// the default check.
 		/// </summary>
 		private List<LicState> defaultActivatedStates = new List<LicState>
 		{
-			LicState.LicenseValid,
-			LicState.DemoActivated,
-			LicState.DemoNotYetActivated,
-			LicState.Null
+			LicState.Activated,
+			LicState.Evaluating,
+			LicState.EvalBuyHint,
+			LicState.nothing
 		};
 	}
 }

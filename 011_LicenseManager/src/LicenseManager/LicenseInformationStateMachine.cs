@@ -118,7 +118,7 @@ namespace LicenseManager
             // LicState values not listed here are ignored.
             switch (e.Value)
             {
-                case LicState.EvaluationValid:
+                case LicState.Evaluating:
                     this.FireTrigger(Trigger.Evaluating);
                     break;
 
@@ -126,23 +126,23 @@ namespace LicenseManager
                     this.FireTrigger(Trigger.LicBlacklisted);
                     break;
 
-                case LicState.LicenseDeactivated:
+                case LicState.Deactivated:
                     this.FireTrigger(Trigger.LicDeactivated);
                     break;
 
-                case LicState.LicenseValid:
+                case LicState.Activated:
                     this.FireTrigger(Trigger.LicActivated);
                     break;
 
-                case LicState.EvaluationExpired:
+                case LicState.EvalPeriodExpired:
                     this.FireTrigger(Trigger.EvalPeriodExpired);
                     break;
 
-                case LicState.EvaluationNeedsBuyHint:
+                case LicState.EvalBuyHint:
                     this.FireTrigger(Trigger.EvalBuyHint);
                     break;
 
-                case LicState.ServerValidationError:
+                case LicState.ActivatedNeedsValidation:
                     this.FireTrigger(Trigger.ServerValidationError);
                     break;
 
@@ -196,7 +196,7 @@ namespace LicenseManager
             }
             else
             {
-                this.WriteHere("   XXX Do NOT fire Trigger: {0} --> {1}!", this.stateMachine.State, t);
+                this.WriteHere("   XXX Do NOT fire Trigger: {0} --> {1}!", t, this.stateMachine.State);
             }
         }
 

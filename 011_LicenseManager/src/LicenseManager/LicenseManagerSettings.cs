@@ -108,7 +108,67 @@ namespace LicenseManager
 
 		public EvaluationBuyHintThresholdMode EvaluationBuyHintThreshold
 		{
+			get { return (EvaluationBuyHintThresholdMode)Get("EvaluationBuyHintThreshold", (uint)defaultEvaluationBuyHintThreshold); }
 			set { Set("EvaluationBuyHintThreshold", (uint)value); }
+		}
+
+		public TimeSpan EvaluationKeepAliveInterval
+		{
+			get { return Get("EvaluationKeepAliveInterval", TimeSpan.FromMinutes(defaultEvaluationKeepAliveIntervalInMinutes)); }
+			set { Set("EvaluationKeepAliveInterval", value); }
+		}
+
+		public TimeSpan ValidationKeepAliveInterval
+		{
+			get { return Get("ValidationKeepAliveInterval", TimeSpan.FromMinutes(defaultValidationKeepAliveIntervalInMinutes)); }
+			set { Set("ValidationKeepAliveInterval", value); }
+		}
+
+		public uint ActivationMinTimeSec
+		{
+			get { return Get("ActivationMinTimeSec", 0u); }
+		}
+
+		public uint DeactivationMinTimeSec
+		{
+			get { return Get("DeactivationMinTimeSec", 0u); }
+		}
+
+		public DateTime RecheckServerDate
+		{
+			get { return Get("RecheckServerDate", DateTime.MinValue); }
+			set { Set("RecheckServerDate", value); }
+		}
+
+		public DateTime RecheckLocalDate
+		{
+			get { return Get("RecheckLocalDate", DateTime.MinValue); }
+			set { Set("RecheckLocalDate", value); }
+		}
+
+		public uint RecheckServerDays
+		{
+			get { return Get("RecheckServerDays", defaultRecheckServerDate); }
+		}
+
+		public uint RecheckLocalDays
+		{
+			get { return Get("RecheckLocalDays", defaultRecheckLocalDate); }
+		}
+
+		public uint LicenseNeedsRecheckDays
+		{
+			get { return Get("LicenseNeedsRecheckDays", 0u); }
+		}
+
+		public uint ServerValidateExcRetryTimeMin
+		{
+			get { return Get("ServerValidateExcRetryTimeMin", 0u); }
+		}
+
+		public uint MaxServerValidateExcRetries
+		{
+			get { return Get("MaxServerValidateExcRetries", 0u); }
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;

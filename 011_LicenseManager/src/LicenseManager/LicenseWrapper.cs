@@ -13,7 +13,7 @@ namespace LicenseManager
     public sealed class LicenseWrapper : ILicense, IDisposable
     {
         readonly object _lock;
-        private LicenseEngine _licenseEngine;
+        private UserBoundLicense _licenseEngine;
         private ITraceFactory _tFactory;
         private ITrace _trace;
         private IUtilities _utils;
@@ -91,7 +91,7 @@ namespace LicenseManager
 
                 string tempPath = _utils.GetPersistentProgrammDataPath("Inspectiz.LicenseTemplate.xml");
 
-                _licenseEngine = new LicenseEngine(_trace, tempPath);
+                _licenseEngine = new UserBoundLicense(_trace, tempPath);
             }
             return true;
         }
