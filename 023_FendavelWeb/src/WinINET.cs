@@ -20,6 +20,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 
 using Fendavel.OS;
+using Fendavel.MSystemHlp.Web;
 
 using WindowsRegistry = Microsoft.Win32.Registry;
 
@@ -502,8 +503,9 @@ namespace Fendavel.Web
                 m_downloadFileMutex = new AutoResetEvent(false);
             }
 
-            // The handler is added on every call and never removed. After n calls, each result
-            // runs DownloadFileResult n times, and all of them signal the same event.
+            // The handler is removed before it is added, so each result runs DownloadFileResult
+            // once however often this is called.
+            DownloadResult -= DownloadFileResult;
             DownloadResult += DownloadFileResult;
             output = StartDownloadFile(remoteFilename, localDirectory, localFilename, Label, ProgName, ReadTimeout, proxySettings, bDontUseProxy);
 
@@ -582,6 +584,7 @@ namespace Fendavel.Web
 
     #endregion
 
+#if WEB_WEBDAV // 016 WebDAVRequest.cs (Fendavel.MSystemHlp, with the DataContract) holds the built copy of these classes
     #region Nested type: WebDAVDriveInfo
 
     public class WebDAVDriveInfo
@@ -1053,4 +1056,5 @@ namespace Fendavel.Web
     }
 
     #endregion
+#endif
 }

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Reflection;
 using Fendavel.OS;
+using Fendavel.MSystemHlp.Web;
 
 namespace Fendavel.Web
 {

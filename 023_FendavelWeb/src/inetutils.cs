@@ -10,6 +10,7 @@ using System.Threading;
 using System.IO;
 
 using Fendavel.OS;
+using Fendavel.MSystemHlp.Web;
 
 namespace Fendavel.Web
 {

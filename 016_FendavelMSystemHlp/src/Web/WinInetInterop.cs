@@ -26,7 +26,7 @@ namespace Fendavel.MSystemHlp.Web
         INTERNET_OPEN_TYPE_PRECONFIG_WITH_NO_AUTOPROXY = 4
     }
 
-    internal enum InternetPerConnOptions : uint
+    public enum InternetPerConnOptions : uint
     {
         INTERNET_PER_CONN_FLAGS = 1,
         INTERNET_PER_CONN_PROXY_SERVER = 2,
