@@ -6,7 +6,9 @@ using System.Security.Permissions;
 
 // Common OS functionality
 using Fendavel.OS;
+#if NETWORK_COM_INTEROP
 using Fendavel.OS.NetCfgCOMInterfaces;
+#endif
 
 namespace Fendavel.Shell
 {
@@ -567,6 +569,10 @@ namespace Fendavel.Shell
         }
         #endregion
 
+        // The three methods of this region need the shell and network-configuration COM interop
+        // (ShellCOMInterfaces, NetCfgCOMInterfaces, NetCfgHelper, HRESULT), which is missing; nothing
+        // calls them, so they stay out of the build (README).
+#if NETWORK_COM_INTEROP
         #region device interaction - start dialogs
         // +++++++++++++++++++++++++++++
         // METHOD:  OpenDevicePropertiesDlg
@@ -939,6 +945,7 @@ namespace Fendavel.Shell
             return error;
         }
         #endregion
+#endif
 
         #region test
         /// <summary>
