@@ -1,17 +1,13 @@
 using System;
 using System.ServiceModel;
-using MInfraIS3IF.Tags;
-using MInfraIS3IF.TData;
 using ValmeRen.MInfraIS3IFProxy;
 using ValmeRen.UserModeAgent;
 using MInfraIS3IF;
 using MInfraIS3IF.Info;
-using MInfraIS3IF.Events;
-using MInfraIS3IF.TDtBlckArgs;
 using Fendavel.CommonUtils;
 
 #region ValmeRen namespace
-namespace ValmeRen
+namespace ValmeRen.Proxy
 {
     /// <summary>
     /// Groups the event, list and control interfaces behind one object; all three are fixed at

@@ -8,7 +8,7 @@ namespace ValmeRen.MInfraIS3IFProxy
     /// <summary>
     /// Zentrales Ereignisobjekt, das eingehende Info-Callbacks als Ereignisse weiterreicht.
     /// </summary>
-    public class MIOEventDispatcher : MInfraIS3IF.IClientInfoCallback, IMInfraIS3Events
+    public class MIOEventDispatcher : MInfraIS3IF.IClientInfoCallback, IMInfraIS3Events, ValmeRen.IMInfraIS3Events, IUserModeAgentCallback
     {
         /// <summary>
         /// Erzeugt eine neue Ereignisdispatcherinstanz.
@@ -30,6 +30,10 @@ namespace ValmeRen.MInfraIS3IFProxy
         public event EventHandler<MISCBCustomEventArgs<MIO_Processor[]>> ProcessorListReceived_Changed;
 
         public event EventHandler<MISCBCustomEventArgs<MIO_UPnPRtr>> UPnPRtrReceived_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_Memory>> MemoryReceived_Changed;
+
+        public event EventHandler<MISCBCustomEventArgs<MIO_PhysDiskPerformance[]>> PhysDiskPerformanceListReceived_Changed;
 
         /// <summary>
         /// Erzeugt eine neue Instanz auf die <see cref="MIOEventDispatcher"/>-Klasse.
@@ -85,6 +89,24 @@ namespace ValmeRen.MInfraIS3IFProxy
             if (UPnPRtrReceived_Changed == null)
                 return;
             UPnPRtrReceived_Changed(this, new MISCBCustomEventArgs<MIO_UPnPRtr>(A_upnp_info));
+        }
+
+        #endregion
+
+        #region IUserModeAgentCallback Members
+
+        void IUserModeAgentCallback.MemoryReceived(MIO_Memory memory)
+        {
+            EventHandler<MISCBCustomEventArgs<MIO_Memory>> handler = MemoryReceived_Changed;
+            if (handler != null)
+                handler(this, new MISCBCustomEventArgs<MIO_Memory>(memory));
+        }
+
+        void IUserModeAgentCallback.PhysDiskPerformanceListReceived(MIO_PhysDiskPerformance[] physDiskPerformanceList)
+        {
+            EventHandler<MISCBCustomEventArgs<MIO_PhysDiskPerformance[]>> handler = PhysDiskPerformanceListReceived_Changed;
+            if (handler != null)
+                handler(this, new MISCBCustomEventArgs<MIO_PhysDiskPerformance[]>(physDiskPerformanceList));
         }
 
         #endregion

@@ -119,9 +119,9 @@ namespace ValmeRen.MInfraIS3IFProxy {
 
         void IMInfraIS3Control.Register()
         {
-            // Starts as busy, so if the service call throws, the check below still fails and
-            // raises a registration exception.
-            ClientRegisterReturn regRet = ClientRegisterReturn.busy;
+            // Starts as DuplicateInstance (busy), so if the service call throws, the check below
+            // still fails and raises a registration exception.
+            ClientRegisterReturn regRet = ClientRegisterReturn.DuplicateInstance;
             try
             {
                 regRet = this.uimaster.Register(selfID, clTyp, _iFVersion.ToString(), _userName);
@@ -131,9 +131,9 @@ namespace ValmeRen.MInfraIS3IFProxy {
                 this._guiDebugTracer.TraceException(ex);
             }
 
-            // A wrong revision is accepted as registered, just like okay; every other result,
-            // including busy, throws.
-            if ((regRet != ClientRegisterReturn.wrongRevision) && (regRet != ClientRegisterReturn.okay))
+            // A wrong revision (version not supported) is accepted as registered, just like OK;
+            // every other result, including DuplicateInstance, throws.
+            if ((regRet != ClientRegisterReturn.VersionNotSupported) && (regRet != ClientRegisterReturn.OK))
             {
                 // The exception carries the return code, so callers can tell busy from other
                 // failures.

@@ -1,6 +1,6 @@
 using System;
 
-namespace ValmeRen.SolriNiaIS3IFProxy
+namespace ValmeRen.MInfraIS3IFProxy
 {
     public sealed class MISCBCustomEventArgs<T> : EventArgs
     {

@@ -32,9 +32,7 @@ namespace ValmeRen.UserModeAgent
             bool blExists = PerformanceCounterCategory.Exists(pd.counterCategory);
             if (blExists)
             {
-                // The outcome of AddCollection is dropped, so this branch always returns false
-                // even when instances were added.
-                bool blAdded = AddCollection(pd);
+                blResult = AddCollection(pd);
             }
             else if (pd.nestedCategory != null)
             {
@@ -98,8 +96,9 @@ namespace ValmeRen.UserModeAgent
             }
 
             // Throws on a duplicate key, which is then caught and traced by the caller, so calling
-            // AddPerfData twice for the same instances adds nothing the second time.
-            perfDataDict.Add(pdCopy.instanceName, pdCopy);
+            // AddPerfData twice for the same instances adds nothing the second time. An entry
+            // without instance name is keyed by its category.
+            perfDataDict.Add(pdCopy.instanceName ?? pd.counterCategory, pdCopy);
 
             return true;
         }
@@ -113,9 +112,8 @@ namespace ValmeRen.UserModeAgent
             bool blResult = false;
 
             bool blExists = PerformanceCounterCategory.Exists(pd.counterCategory);
-            // The result of UpdateCollection is dropped, so this path always reports false.
             if (blExists)
-                UpdateCollection(pd);
+                blResult = UpdateCollection(pd);
             else if (pd.nestedCategory != null)
             {
                 blResult = CheckDict(pd.nestedCategory);

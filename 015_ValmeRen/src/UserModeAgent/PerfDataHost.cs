@@ -67,7 +67,7 @@ namespace ValmeRen.UserModeAgent
 
         /// <summary>
         /// Sends one processor array per scan. Null input sends an empty array. Skipped entries
-        /// leave null slots at the end, so the array length always equals the input count.
+        /// are cut off the end, so the array holds no null slots.
         /// </summary>
         internal void PerfDataScannerProcessorListProxy(List<PerfData> A_perfData)
         {
@@ -89,7 +89,7 @@ namespace ValmeRen.UserModeAgent
                         {
                             if (item != null && !String.IsNullOrEmpty(item.instanceName))
                             {
-                                processors[i] = Perfdata_To_Processor("usage", item);
+                                processors[i] = Perfdata_To_Processor(MIOptimalizationConstants.CounterName_ProcessorTime, item);
                                 // The total instance has no matching clock entry, so it is not
                                 // looked up.
                                 if (!processors[i].IsTotal)
@@ -107,6 +107,7 @@ namespace ValmeRen.UserModeAgent
                                 i++;
                             }
                         }
+                        Array.Resize(ref processors, i);
                     }
                     else
                     {
@@ -127,11 +128,6 @@ namespace ValmeRen.UserModeAgent
             {
                 retVal.ProcessorID = A_currData.instanceName;
                 A_currData.TryFindVal(psz_time, (iv) =>
-                {
-                    retVal.UsageTimePercent = (float)iv;
-                });
-                // When both values exist, this one runs second and overwrites UsageTimePercent.
-                A_currData.TryFindVal("privileged", (iv) =>
                 {
                     retVal.UsageTimePercent = (float)iv;
                 });
@@ -183,15 +179,15 @@ namespace ValmeRen.UserModeAgent
                 MIO_PhysDiskPerformance.Create(A_currData.instanceName);
             try
             {
-                A_currData.TryFindVal("Bytes/Sek.", delegate(long iv)
+                A_currData.TryFindVal(MIOptimalizationConstants.CounterName_DiskBytesPerSec, delegate(long iv)
                 {
                     retVal.Bytes_s = iv;
                 });
-                A_currData.TryFindVal("Bytes lesen/Sek.", delegate(long iv)
+                A_currData.TryFindVal(MIOptimalizationConstants.CounterName_DiskReadBytesPerSec, delegate(long iv)
                 {
                     retVal.Bytes_gelesen_s = iv;
                 });
-                A_currData.TryFindVal("Bytes schreiben/Sek.", delegate(long iv)
+                A_currData.TryFindVal(MIOptimalizationConstants.CounterName_DiskWriteBytesPerSec, delegate(long iv)
                 {
                     retVal.Bytes_geschrieben_s = iv;
                 });
@@ -226,7 +222,7 @@ namespace ValmeRen.UserModeAgent
                     {
                         foreach (var item in A_perfData.Counters)
                         {
-                            if (item.instanceName == "NonpagedPool")
+                            if (item.instanceName == MIOptimalizationConstants.CounterName_MemoryLoad)
                                 A_memory.MemoryLoad = Convert.ToUInt32(item.calculatedValue2);
                             if (item.instanceName == "TotalPhys")
                                 A_memory.TotalPhys = Convert.ToUInt64(item.calculatedValue2);
@@ -301,34 +297,34 @@ namespace ValmeRen.UserModeAgent
             // ignored. Unknown commands do nothing.
             switch (cmd)
             {
-                case ServiceCmd.SetPhysDiskMeasuring:
+                case ServiceCmd.PhysDisk_ForceStart:
                     ChangeStartParams((parms) =>
                     {
                         parms.UsePhysDiskCounter = true;
                         parms.PhysDiskIntervalSec = convertInterValToInt(param2);
                     });
                     break;
-                case ServiceCmd.SetProcessorMeasuring:
+                case ServiceCmd.Processor_ForceStart:
                     ChangeStartParams((parms) =>
                     {
                         parms.UseProcessorCounter = true;
                         parms.ProcessorIntervalSec = convertInterValToInt(param2);
                     });
                     break;
-                case ServiceCmd.SetMemoryMeasuring:
+                case ServiceCmd.Memory_ForceStart:
                     ChangeStartParams((parms) =>
                     {
                         parms.UseMemoryCounter = true;
                         parms.MemoryIntervalSec = convertInterValToInt(param2);
                     });
                     break;
-                case ServiceCmd.DisablePhysDiskMeasuring:
+                case ServiceCmd.PhysDisk_ForceStop:
                     ChangeStartParams(XRS_StartParamsObject_StopPhysDiskPerf);
                     break;
-                case ServiceCmd.DisableMemoryMeasuring:
+                case ServiceCmd.Memory_ForceStop:
                     ChangeStartParams(XRS_StartParamsObject_StopMemoryPerf);
                     break;
-                case ServiceCmd.DisableProcessorMeasuring:
+                case ServiceCmd.Processor_ForceStop:
                     ChangeStartParams(XRS_StartParamsObject_StopProcessorPerf);
                     break;
                 default:

@@ -103,6 +103,14 @@ namespace ValmeRen.UserModeAgent
                 entry.calculatedValue = 0;
                 entry.calculatedValue2 = (float)memoryStatus.ullAvailPageFile;
                 memBlock.Counters.Add(entry);
+
+                entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryTotalPhys);
+                entry.calculatedValue2 = (float)memoryStatus.ullTotalPhys;
+                memBlock.Counters.Add(entry);
+
+                entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryLoad);
+                entry.calculatedValue2 = memoryStatus.dwMemoryLoad;
+                memBlock.Counters.Add(entry);
             } else {
                 Memory.NotSupported();
             }
@@ -161,13 +169,13 @@ namespace ValmeRen.UserModeAgent
         }
 
         private void CreateProcessorCounterInfo() {
-            PhysicalDiskPerformanceCounterNames processorNames = PhysicalDiskPerformanceCounterNames.CreateAndInitializeCounterNames("", true);
-            processorNames.AddCounterName("");
+            PhysicalDiskPerformanceCounterNames processorNames = PhysicalDiskPerformanceCounterNames.CreateAndInitializeCounterNames(MIOptimalizationConstants.InstanceName_Processor, true);
+            processorNames.AddCounterName(MIOptimalizationConstants.CounterName_ProcessorTime);
             this.processorCounterNames.Add(processorNames);
 
             PhysicalDiskPerformanceCounterNames first = processorNames;
-            processorNames = PhysicalDiskPerformanceCounterNames.CreateAndInitializeCounterNames("", true);
-            processorNames.AddCounterName("");
+            processorNames = PhysicalDiskPerformanceCounterNames.CreateAndInitializeCounterNames(MIOptimalizationConstants.InstanceName_ProcessorInformation, true);
+            processorNames.AddCounterName(MIOptimalizationConstants.CounterName_ProcessorTime);
             first.Next = processorNames;
 
             try {
@@ -183,19 +191,20 @@ namespace ValmeRen.UserModeAgent
         }
 
         /// <summary>
-        /// Counters are closed before the dictionaries are cleared, which releases their handles.
+        /// Counters are closed before the dictionaries are cleared, which releases their handles;
+        /// disk counters dropped after a read error are already closed (null).
         /// </summary>
         public override void ExOnStopScanning() {
             foreach (KeyValuePair<string, PerfData> kvp in this.processorList) {
                 foreach (PerfDataEntry entry in kvp.Value.Counters) {
-                    entry.myCounter.Close();
+                    entry.myCounter?.Close();
                 }
             }
             this.processorList.Clear();
 
             foreach (KeyValuePair<string, PerfData> kvp in this.physDiskInstances) {
                 foreach (PerfDataEntry entry in kvp.Value.Counters) {
-                    entry.myCounter.Close();
+                    entry.myCounter?.Close();
                 }
             }
             this.physDiskInstances.Clear();

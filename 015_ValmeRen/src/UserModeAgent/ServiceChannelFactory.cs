@@ -40,11 +40,11 @@ namespace ValmeRen.UserModeAgent
             // the type name.
             switch (bt)
             {
-                case ABC.BindingType.NamedPipe:
+                case ABC.BindingType.NetNamedPipe:
                     sb.Append(ABC.NamedPipeBaseAddress.ToString());
                     bind = ABC.NamedPipeBinding;
                     break;
-                case ABC.BindingType.TCP:
+                case ABC.BindingType.NetTcp:
                     sb.AppendFormat(ABC.TCPBaseAddress, ABC.TCPPort1);
                     bind = ABC.TcpBinding;
                     break;
@@ -66,10 +66,10 @@ namespace ValmeRen.UserModeAgent
 
             switch (bt)
             {
-                case ABC.BindingType.NamedPipe:
+                case ABC.BindingType.NetNamedPipe:
                     sb.Append(ABC.NamedPipeBaseAddress.ToString());
                     break;
-                case ABC.BindingType.TCP:
+                case ABC.BindingType.NetTcp:
                     switch (i)
                     {
                         case 2:

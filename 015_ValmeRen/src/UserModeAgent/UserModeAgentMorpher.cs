@@ -13,6 +13,15 @@ namespace ValmeRen.UserModeAgent {
         private ITrace guiDebugTracer;
         private IUserModeAgentCallback _incall;
         private IMInfraIS3GetMIOLists _iincall;
+        private bool _withLocalPerf;
+        private IMInfraIS3 _service;
+        private IAgentAdapter _agent;
+
+        public UserModeAgentMorpher(IUserModeAgentCallback userCallback, ITrace tracer, bool withLocalPerf)
+            : this(userCallback, tracer)
+        {
+            _withLocalPerf = withLocalPerf;
+        }
 
         public UserModeAgentMorpher(IUserModeAgentCallback userCallback, ITrace tracer)
         {
@@ -29,18 +38,29 @@ namespace ValmeRen.UserModeAgent {
         }
 
         /// <summary>
-        /// Connect, StartLocalScan, StopLocalScan and LocalCommand do nothing here.
+        /// With local perf, StartLocalScan starts the user mode agent (created on first use), whose
+        /// data reaches the user callback through the collector; StopLocalScan and LocalCommand
+        /// go to that agent. Without local perf they do nothing.
         /// </summary>
         void IMorpher.Connect(IMInfraIS3 service) {
-
+            _service = service;
         }
 
         void IMorpher.StartLocalScan(int prio, bool usePhysDiskCounter, bool useProcessorCounter, bool useMemoryCounter) {
-
+            if (!_withLocalPerf) {
+                return;
+            }
+            if (_agent == null) {
+                _agent = new UserModeAgentWrapper(_incall, guiDebugTracer);
+                _agent.Init(_service);
+            }
+            _agent.Start(prio, usePhysDiskCounter, useProcessorCounter, useMemoryCounter);
         }
 
         void IMorpher.StopLocalScan() {
-
+            if (_agent != null) {
+                _agent.Abort();
+            }
         }
 
         /// <summary>
@@ -81,7 +101,9 @@ namespace ValmeRen.UserModeAgent {
 
         void IMorpher.LocalCommand(MInfraIS3IF.ServiceCmd cmd, string param1, string param2)
         {
-
+            if (_agent != null) {
+                _agent.Command(cmd, param1, param2);
+            }
         }
     }
 }

@@ -1,6 +1,4 @@
-using MInfraIS3IF.Alert;
 using MInfraIS3IF.Info;
-using MInfraIS3IF.Perf;
 using MInfraIS3IF;
 
 using ValmeRen.MInfraIS3IFProxy;
@@ -57,7 +55,7 @@ namespace ValmeRen.UserModeAgent
 
         void IAgentAdapter.Start(int agentId, bool bLoop, bool bFull, bool bAsync)
         {
-            pdHost.StartScan(agentId, bLoop, bFull, bAsync);
+            pdHost.StartScan(agentId, bFull, bLoop, bAsync);
         }
 
         void IAgentAdapter.Abort()
@@ -77,15 +75,12 @@ namespace ValmeRen.UserModeAgent
             // ignored.
             switch (cmd)
             {
-                case ServiceCmd.Suspend:
-                case ServiceCmd.Continue:
-                case ServiceCmd.SetSamplingInterval:
-                case ServiceCmd.GetSamplingInterval:
-                case ServiceCmd.SetSavingInterval:
-                case ServiceCmd.GetSavingInterval:
-                case ServiceCmd.SaveConfiguration:
-                case ServiceCmd.GetSessionId:
-                case ServiceCmd.SetPerfDataSaving:
+                case ServiceCmd.PhysDisk_ForceStart:
+                case ServiceCmd.PhysDisk_ForceStop:
+                case ServiceCmd.Processor_ForceStart:
+                case ServiceCmd.Processor_ForceStop:
+                case ServiceCmd.Memory_ForceStart:
+                case ServiceCmd.Memory_ForceStop:
                     pdHost.Command(cmd, strSid, strParam);
                     break;
             }

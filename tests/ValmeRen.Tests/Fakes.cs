@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using Fendavel.CommonUtils;
+
+namespace ValmeRen.Tests
+{
+    sealed class Tracer : ITrace, ITraceFactory
+    {
+        public readonly List<string> Lines = new List<string>();
+
+        public void Writeline(string message, params object[] args) { lock (Lines) Lines.Add(message); }
+        public void AssertAndWriteLine(string message, params object[] args) { lock (Lines) Lines.Add(message); }
+        public void TraceException(Exception e) { lock (Lines) Lines.Add(e.Message); }
+
+        public ITrace GetDebugTracer() { return this; }
+        public ITrace GetDebugTracer(string prefix) { return this; }
+        public List<string> GetDeactivatedHandlers() { return new List<string>(); }
+        public event EventHandler DeactivatedHandlersChanged;
+    }
+}
