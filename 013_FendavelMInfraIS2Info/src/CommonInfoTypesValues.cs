@@ -349,6 +349,37 @@ namespace Fendavel.MInfraIS2.Info
         ,TR64_W723_VTA
         ,TR64_W723_VTB
         ,TR64_W921_VTA
+        ,FritzBox5490
+        ,FritzBox5390
+        ,FritzBox5590
+        ,FritzBox5591
+        ,FritzBoxFonEidech5490
+        ,FritzBoxFonEidech5390
+        ,FritzBoxFonEidech5590
+        ,FritzBoxFonEidech5591
+        ,FritzX6D1
+        ,CxPx
+        ,FritzDville
+        ,FritzBoxFonec7570
+        ,FritzBoxFonec7570_7530
+        ,FritzBoxFoneC7530
+        ,FritzBoxFoneC7520
+        ,FritzBoxFoneC7510
+        ,FritzBoxFoneC7410
+        ,FritzBoxFoneC7412
+        ,FritzBoxHomeserverHome7
+        ,FritzAvmRouter
+        ,Fritz2AvmRouter
+        ,FritzSomewhereElse
+        ,FritzCableAvmRouter
+        ,FritzBoxFoneC6160
+        ,FritzBoxFoneC4400
+        ,FritzBoxFoneC4300
+        ,FritzBoxLabWlH22
+        ,FritzBoxLabWlH22Nswc
+        ,FritzBoxLabWlH22Dsl4
+        ,FritzBoxLabWlH22Dsl4Nswc
+        ,RouterUnknown
 
 
         ,SPW502_VTA=100
@@ -377,7 +408,9 @@ namespace Fendavel.MInfraIS2.Info
         [EnumMember]
         HomePlug = 0x6,
         [EnumMember]
-        WLanBridge = 0x7
+        WLanBridge = 0x7,
+        [EnumMember]
+        LocalMachine_LocalHost = 0x8
     }
     #endregion
 
