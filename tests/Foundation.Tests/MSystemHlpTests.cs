@@ -24,6 +24,8 @@ namespace Foundation.Tests
         [Fact]
         public void GetProcessor_ReadsNameAndClockFromRegistry()
         {
+            // Mono's machine registry has no HARDWARE branch of its own; one made here is removed again.
+            bool madeHardware = Registry.LocalMachine.OpenSubKey("HARDWARE") == null;
             RegistryKey key = Registry.LocalMachine.CreateSubKey(CpuKey);
             object oldName = key.GetValue("ProcessorNameString");
             object oldMhz = key.GetValue("~MHz");
@@ -42,6 +44,10 @@ namespace Foundation.Tests
                 Restore(key, "ProcessorNameString", oldName);
                 Restore(key, "~MHz", oldMhz);
                 key.Close();
+                if (madeHardware)
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree("HARDWARE");
+                }
             }
         }
 
