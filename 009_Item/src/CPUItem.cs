@@ -333,7 +333,7 @@ namespace Item
         {
             _stateDepend.RegisterStateDependendFeature(
                              GetFeatureKey(feature),
-                             () => _adapter.StartUpdatesFor(collection),
+                             () => _adapter.StartUpdatesFor(collection, _service.DoOnlyIfMInfraIS3IsInitialized(s => s.MInfraIS3Lists.GetMIO_ProcessorList(), null)),
                              (type) => _adapter.StopUpdatesFor(collection),
                              IsDefaultActivated);
         }
