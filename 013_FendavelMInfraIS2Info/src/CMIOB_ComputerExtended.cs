@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using System.Net.NetworkInformation;
 
 
-using Fendavel.MSystemHlp.Base;
 using Fendavel.MSystemHlp.OS;
 
 namespace Fendavel.MInfraIS2.Info

@@ -571,6 +571,14 @@ namespace Fendavel.MInfraIS2.Info
             return ChangesBitMask;
         }
         /// <summary>
+        /// Same when all four fields are the same.
+        /// </summary>
+        public bool DBEqual(WANConnectionData source)
+        {
+            return source != null && this.BestConnectionRef == source.BestConnectionRef && this.BestProxyConnectionRef == source.BestProxyConnectionRef
+                && this.BestConnectionIsRAS == source.BestConnectionIsRAS && this.BestConnectionRtrRef == source.BestConnectionRtrRef;
+        }
+        /// <summary>
         /// A RAS best connection wins over the proxy route; otherwise the proxy route is used when
         /// set, else the best connection. May return null when neither is set.
         /// </summary>

@@ -6,7 +6,6 @@ using System.ServiceModel;
 
 
 using Fendavel.MSystemHlp.SELROLIA.Firmware;
-using Fendavel.MInfraIS2Data.dbModel;
 
 
 namespace Fendavel.MInfraIS2.Info

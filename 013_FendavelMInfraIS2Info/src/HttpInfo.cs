@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 
-using Fendavel.MInfraIS2Data.dbModel;
 
 namespace Fendavel.MInfraIS2.Info
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.Text; 
 
-using Fendavel.MInfraIS2Data.dbModel;
 
 namespace Fendavel.MInfraIS2.Info
 {

@@ -7,7 +7,6 @@ using System.Runtime.Serialization;
 using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Description;
 
-using Fendavel.Helpers;
 
 namespace Fendavel.MInfraIS2.Info
 {
@@ -1398,7 +1397,7 @@ namespace Fendavel.MInfraIS2.Info
         /// to process all entries without further list operation
         /// </summary>
         /// <returns></returns>
-        internal List<KeyValuePair<string, Network_Ref>>.Enumerator GetEnumerator()
+        public List<KeyValuePair<string, Network_Ref>>.Enumerator GetEnumerator()
         {
             List<KeyValuePair<string, Network_Ref>>.Enumerator ret;
 

@@ -11,7 +11,6 @@ using System.Net.Mail;
 using System.Net.Mime;
 using System.ServiceModel;
 
-using MSystemHlp;
 
 using System.Diagnostics;
 using System.Diagnostics.Eventing.Reader;

@@ -34,7 +34,7 @@ namespace Fendavel.MInfraIS2
         public string OnlineCheckURI { get; set; }
         [DataMember(Order = 10)]
         public int OnlineCheckInterval { get; set; }
-        [DataMember(Order = 10)]
+        [DataMember(Order = 11)]
         public ServiceScanState ScanningState { get; set; }
         
         public ServiceState()
