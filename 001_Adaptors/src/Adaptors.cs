@@ -25,7 +25,7 @@ namespace Adaptors
         private IWebBrowser _browser;
         private ReqHandlerIpml _reqHandler;
 
-        internal String _identifier = String.Empty;
+        internal String strInstanceId = String.Empty;
 
         private Action<CefSharpBrowserWrapper> _doDispose;
 
@@ -54,7 +54,7 @@ namespace Adaptors
             _browser = (iWebBrowser as IWebBrowser);
             // The identifier is whatever the title holds at construction time and is not refreshed
             // when the title later changes.
-            this._identifier = _browser.Title;
+            this.strInstanceId = _browser.Title;
             // A browser that finished initialising before this wrapper existed raises no further
             // IsBrowserInitialized change, so the signal is sent here instead.
             if (_browser.IsBrowserInitialized == true) { _signal.OnBrowserInitialized(); }
@@ -374,19 +374,19 @@ namespace Adaptors
             }
 
             /// <summary>
-            /// Called from the proxy when it finishes, without taking _lockPRList. Once Close has
-            /// nulled the list, this throws.
+            /// Called from the proxy when it finishes; after Close the list is gone and there is
+            /// nothing to remove.
             /// </summary>
             private void RemoveContentFilter(ContentFilterProxy proxy)
             {
-                this._prList.Remove(proxy);
+                lock (_lockPRList) { if (this._prList != null) { this._prList.Remove(proxy); } }
             }
             /// <summary>
-            /// Like RemoveContentFilter, this runs without the lock and fails after Close.
+            /// Like RemoveContentFilter.
             /// </summary>
             private void RemoveVisitor(DomVisitorProxy visitor)
             {
-                bool b = this._orList.Remove(visitor);
+                lock (_lockORList) { if (this._orList != null) { bool b = this._orList.Remove(visitor); } }
             }
         }
 
@@ -421,14 +421,14 @@ namespace Adaptors
                 // The data field is overwritten with original_content, so the filter gets the
                 // unfiltered body and not the data passed to the constructor.
                 responseContentData.data = original_content;
-                // After Release the filter is null, so a late callback throws here.
-                this._contentFilter.NotifyResponseContent(responseContentData);
+                // After Release the filter is null and a late callback reaches nobody.
+                if (this._contentFilter != null) { this._contentFilter.NotifyResponseContent(responseContentData); }
                 this._doDispose(this);
             }
 
             void IContentFilterHandler.OnResponseError(String data, String content_type, String charset)
             {
-                this._contentFilter.NotifyResponseError(new ResponseContentData(content_type, charset, data));
+                if (this._contentFilter != null) { this._contentFilter.NotifyResponseError(new ResponseContentData(content_type, charset, data)); }
                 this._doDispose(this);
             }
         }

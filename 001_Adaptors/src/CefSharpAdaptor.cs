@@ -131,11 +131,10 @@ namespace Adaptors
                         strCefSharpCacheFolderPath = @"%Appdata%";
                     }
                 }
-                // Every value found by the fallback chain above is overwritten here, so an empty
-                // expansion always ends in LocalApplicationData\Facebook, and the result still
-                // gets the CefSharp subfolder appended below.
+                // The folder found by the fallback chain above gets the Facebook subfolder, and the
+                // result still gets the CefSharp subfolder appended below.
                 strCefSharpCacheFolderPath = Path.Combine(
-                    Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                    strCefSharpCacheFolderPath,
                     @"Facebook");
             }
             // Cache and log share this folder, e.g. <expanded path>\CefSharp and <expanded
@@ -163,8 +162,8 @@ namespace Adaptors
             // result values of these calls are not checked.
             if (CEF.Initialize(cefSettings))
             {
-                bool regResultHttps = CEF.RegisterScheme("https", new QRFactory(traceFactory, this));
-                bool regResultHttp = CEF.RegisterScheme("http", new QRFactory(traceFactory, this));
+                bool regResultHttps = CEF.RegisterScheme("https", new SchemeHandlerFactory(traceFactory, this));
+                bool regResultHttp = CEF.RegisterScheme("http", new SchemeHandlerFactory(traceFactory, this));
                 trace.Writeline(string.Format("Registering of default schemes done - chromium version={0}, cefsharp version={1}, csef version={2}.",
                         CEF.ChromiumVersion, CEF.CefVersion, CEF.CefSharpVersion),
                         new object[0]);

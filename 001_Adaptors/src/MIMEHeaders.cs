@@ -1,0 +1,7 @@
+namespace Adaptors
+{
+    internal static class MIMEHeaders
+    {
+        internal const string MIMEhtml = "text/html";
+    }
+}
