@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Fendavel.MInfraIS2.Info;
 using ViewHelper;
 using System.Windows;
+using Visibility = System.Windows.Visibility;
 using MInfraIS3IF.Info;
 
 namespace Interfaces

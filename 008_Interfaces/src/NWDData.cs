@@ -304,7 +304,7 @@ namespace Interfaces
             if (ipmac.isSignaled == false)
                 return;
 
-            if (ipmac.Visibility != Fendavel.MInfraIS2.Info.Visibility.Visible)
+            if (ipmac.Visibility != Fendavel.MInfraIS2.Info.Visibility.Detected)
                 return;
 
             // The local machine gets its share count from the helper; other devices count only

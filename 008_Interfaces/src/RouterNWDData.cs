@@ -58,7 +58,7 @@ namespace Interfaces
 
             // Detailed data is only filled when the router reports itself Visible; otherwise the
             // sections are collapsed and at most a setup hint is shown.
-            if (tr64Router.Visibility == Fendavel.MInfraIS2.Info.Visibility.Visible)
+            if (tr64Router.Visibility == Fendavel.MInfraIS2.Info.Visibility.Detected)
             {
                 FillExistingInformations(ipmac, tr64Router, bestRoute, cmiobHelper);
 
@@ -146,7 +146,7 @@ namespace Interfaces
             // are skipped.
             var adapterRefs = IpMac.Adapter_RefList.adapters;
 
-            var gw_dsl_Ref = adapterRefs.FirstOrDefault(a => a != null && a.IPMacVisibilityOnAdapter == Fendavel.MInfraIS2.Info.Visibility.Visible);
+            var gw_dsl_Ref = adapterRefs.FirstOrDefault(a => a != null && a.IPMacVisibilityOnAdapter == Fendavel.MInfraIS2.Info.Visibility.Detected);
             if (gw_dsl_Ref != null)
                 return gw_dsl_Ref.DeviceIDAdapterLastSeen_Ref;
 

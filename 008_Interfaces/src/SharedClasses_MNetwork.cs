@@ -10,7 +10,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Media;
 using ViewHelper;
 using System.Windows;
-using Fendavel.MInfraIS2.OtherDevices;
 using Visibility = System.Windows.Visibility;
 
 
