@@ -308,56 +308,56 @@ namespace NMUpdateManager
             }
             NextLoad = nextLoad;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationTrigger, null, path, ref pushTrigger);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationTrigger, null, path, out pushTrigger);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to load PushNotificationTrigger");
             }
             PushNotificationTrigger = pushTrigger;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationIconsZIPTrigger, null, path, ref pushIconsTrigger);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationIconsZIPTrigger, null, path, out pushIconsTrigger);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Error occured while scanning updates.ini");
             }
             PushNotificationIconsZIPTrigger = pushIconsTrigger;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone1, null, path, ref phone1);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone1, null, path, out phone1);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Phone1");
             }
             Phone1 = phone1;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone2, null, path, ref phone2);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone2, null, path, out phone2);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Phone2");
             }
             Phone2 = phone2;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1, null, path, ref data1);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1, null, path, out data1);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data1");
             }
             Data1 = data1;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2, null, path, ref data2);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2, null, path, out data2);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data2");
             }
             Data2 = data2;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1_107, null, path, ref data1_107);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1_107, null, path, out data1_107);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data1_107");
             }
             Data1_107 = data1_107;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2_107, null, path, ref data2_107);
+            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2_107, null, path, out data2_107);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data2_107");
@@ -369,14 +369,14 @@ namespace NMUpdateManager
             // that value is shortened below.
             if (!string.IsNullOrEmpty(NetzmanagerUpdateVersion))
             {
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Description, null, path, ref description);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Description, null, path, out description);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Description {0}", NetzmanagerUpdateVersion));
                 }
                 Description = description;
 
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Parameters, null, path, ref parameters);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Parameters, null, path, out parameters);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Parameters {0}", NetzmanagerUpdateVersion));
@@ -384,7 +384,7 @@ namespace NMUpdateManager
                 Parameters = parameters;
 
                 string reboot = null;
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Reboot, null, path, ref reboot);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Reboot, null, path, out reboot);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Reboot {0}", NetzmanagerUpdateVersion));
@@ -397,7 +397,7 @@ namespace NMUpdateManager
                 }
 
                 string silent = null;
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Silent, null, path, ref silent);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Silent, null, path, out silent);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Silent {0}", NetzmanagerUpdateVersion));

@@ -118,48 +118,48 @@ namespace Settings
                 {
                     // All keys are read from the same section. A key that fails to read does not
                     // stop the reads that follow it.
-                    SystemErrorCodes code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(152),null,path,ref CmdLine);
+                    SystemErrorCodes code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(152),null,path,out CmdLine);
                     // Keeps the first non-zero code and ignores later ones, so the result names
                     // the earliest key that failed in this order, not the last.
                     result = result == (SystemErrorCodes)0 ? code : result;
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(167),null,path,ref Company);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(167),null,path,out Company);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(182),null,path,ref Date);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(182),null,path,out Date);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(191),null,path,ref EngineCache);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(191),null,path,out EngineCache);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(214),null,path,ref Language);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(214),null,path,out Language);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(231),null,path,ref ProductCode);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(231),null,path,out ProductCode);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(254),null,path,ref RevisionCode);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(254),null,path,out RevisionCode);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(279),null,path,ref SupportDir);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(279),null,path,out SupportDir);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(300),null,path,ref Time);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(300),null,path,out Time);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(309),null,path,ref Title);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(309),null,path,out Title);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(320),null,path,ref UnInstallLink);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(320),null,path,out UnInstallLink);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(347),null,path,ref Version);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(347),null,path,out Version);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(362),null,path,ref Silent);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(362),null,path,out Silent);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
-                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(375),null,path,ref Upgrade);
+                    code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(375),null,path,out Upgrade);
                     result = (result == (SystemErrorCodes)0 ? code : result);
 
                     // Reached even if some reads failed, which stops EnsureLoaded from trying the
@@ -499,7 +499,7 @@ namespace Settings
                 else
                 {
                     // Reads the single flag key. IsLoaded is set only when the file exists.
-                    SystemErrorCodes code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(469),null,path,ref InitialSignal);
+                    SystemErrorCodes code = IniFileHandler.GetPrivateProfileString(StringTable.Get(127),StringTable.Get(469),null,path,out InitialSignal);
                     result = (result == (SystemErrorCodes)0 ? code : result);
                     IsLoaded = true;
                 }      
