@@ -3,6 +3,9 @@ using System.ServiceModel;
 using Fendavel.MInfraIS2;
 using Fendavel.MInfraIS2.Info;
 using MCommon;
+using Fendavel.MSystemHlp.SELROLIA.Firmware;
+using ValmeRen.MInfraIS3IFProxy;
+using ClientCommandEventArgs = MCommon.ClientCommandEventArgs;
 
 
 namespace CarrierServiceInterface

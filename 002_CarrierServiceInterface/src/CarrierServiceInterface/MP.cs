@@ -208,14 +208,14 @@ namespace CarrierServiceInterface
         {
             // This value only survives if info.Register throws, and in that case the method throws
             // anyway.
-            ClientRegisterReturn ret = ClientRegisterReturn.ClientUnknown;
+            ClientRegisterReturn ret = ClientRegisterReturn.InvalidCall;
             try
             {
                 ret = info.Register(id, clientType, interfaceVersion.ToString(), userName);
             }
             catch (System.ServiceModel.EndpointNotFoundException e)
             {
-                throw new ClientRegisterException(ClientRegisterReturn.ServiceNotFound, Fendavel.ServiceIF._Service_.DataResources.ServiceNotFound);
+                throw new ClientRegisterException(ClientRegisterReturn.InvalidCall, Fendavel.ServiceIF._Service_.DataResources.ServiceNotFound);
             }
             catch (Exception e)
             {
@@ -224,7 +224,7 @@ namespace CarrierServiceInterface
             switch (ret)
             {
                 // AlreadyRegistered counts as success, so calling Register twice does not fail.
-                case ClientRegisterReturn.Success:
+                case ClientRegisterReturn.OK:
                 case ClientRegisterReturn.AlreadyRegistered:
                     return;
                 default:
@@ -239,10 +239,10 @@ namespace CarrierServiceInterface
         /// <exception cref="ServiceCommandException">falls es zu Problemen beim Selektieren der neuen Maske gekommen ist</exception>
         public void SelectMask(CMIOBObjectMask mask)
         {
-            if (interfaceVersion < IFVersion.Version1_1_0_1)
+            if (interfaceVersion < IFVersion.V101)
                 throw new NotSupportedException();
 
-            CommonReturn ret = CommonReturn.UnknownError;
+            CommonReturn ret = CommonReturn.InvalidCall;
             try
             {
                 ret = info.SelectMask(id, mask);
@@ -252,7 +252,7 @@ namespace CarrierServiceInterface
                 throw new ServiceCommandException(Fendavel.ServiceIF._Service_.DataResources.SelectMaskException, e);
             }
             // The service answered but refused. The return code is kept in the exception.
-            if (ret != CommonReturn.Success)
+            if (ret != CommonReturn.OK)
                 throw new GeneralServiceException(ret, Fendavel.ServiceIF._Service_.DataResources.SelectMaskNotSatisfied);
         }
         
@@ -273,7 +273,7 @@ namespace CarrierServiceInterface
             }
             catch (Exception e)
             {
-                throw new ServiceCommandException(Fendavel.ServiceIF._Service_.DataResources.SelectMaskException, e);
+                throw new ServiceCommandException(Fendavel.ServiceIF._Service_.DataResources.StartScanException, e);
             }
         }
 
@@ -351,7 +351,7 @@ namespace CarrierServiceInterface
         public void ForceRtrExtData(String adapterId)
         {
             // This command has no second parameter, so null is sent.
-            Command(ServiceCmd.ForceRtrExtData, adapterId, null);
+            Command(ServiceCmd.ForceRouterAcquireExtData, adapterId, null);
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace CarrierServiceInterface
         /// <param name="adapterId">Adapter MAC</param>
         public void ForceRtrDeviceInfoData(String adapterId)
         {
-            Command(ServiceCmd.ForceRtrDeviceInfo, adapterId, null);
+            Command(ServiceCmd.ForceRouterAcquireDeviceInfoData, adapterId, null);
         }
 
 
@@ -467,7 +467,7 @@ namespace CarrierServiceInterface
                 ServiceState serviceState = info.GetServiceState(id);
                 // The scan mode is sent as its enum name. The second parameter is the text of
                 // true.
-                info.Command(id, ServiceCmd.TriggerScan, serviceState.ScanningState.ScanModeParams.ScanMode.ToString(),
+                info.Command(id, ServiceCmd.ForceScanningMode, serviceState.ScanningState.ScanModeParams.ScanMode.ToString(),
                     Convert.ToString(true));
             }
             catch (Exception e)

@@ -59,7 +59,7 @@ namespace MCommon.MInfraIS2
 
     ITrace _tracer;
     ClientInfoCallback _callback;
-    NP<IClientInfo, IClientInfoCallback, ClientInfoCallback> pipe_CI;
+    global::A.NamedPipeDuplexChannelFactory<IClientInfo, IClientInfoCallback, ClientInfoCallback> pipe_CI;
     IClientInfo _channel;
     #endregion members
 
@@ -77,7 +77,7 @@ namespace MCommon.MInfraIS2
       // The pool holds eight buffers, 8 * 1048576 = 8388608 bytes.
       binding.MaxBufferPoolSize = 8L*binding.MaxBufferSize;
       binding.MaxReceivedMessageSize = binding.MaxBufferSize;
-      this.pipe_CI = new NP<IClientInfo, IClientInfoCallback, ClientInfoCallback>(this._callback, binding);
+      this.pipe_CI = new global::A.NamedPipeDuplexChannelFactory<IClientInfo, IClientInfoCallback, ClientInfoCallback>(this._callback, binding);
       // Lets the service impersonate the calling user; NTLM is accepted as well.
       pipe_CI.Credentials.Windows.AllowedImpersonationLevel = System.Security.Principal.TokenImpersonationLevel.Impersonation;
       pipe_CI.Credentials.Windows.AllowNtlm = true;
@@ -182,7 +182,7 @@ namespace MCommon.MInfraIS2
         if (this._channel == null)
         {
           // The first request after construction or after a fault opens the connection here.
-          this._channel = pipe_CI.CreateChannel();
+          this._channel = pipe_CI.CreateDuplexChannel();
           // restore an already established connection
           if (_connectionRegistered)
           {
@@ -253,7 +253,7 @@ namespace MCommon.MInfraIS2
       string computerName,
       string userName)
     {
-      ClientRegisterReturn retValue = ClientRegisterReturn.ClientRegisterReturnFail;
+      ClientRegisterReturn retValue = ClientRegisterReturn.InvalidCall;
       try
       {	
         _registerClientGUID = hostGUID;
@@ -351,6 +351,25 @@ namespace MCommon.MInfraIS2
         this.Channel.StopScan(guid);
         _scanning = false;
       }
+    }
+
+    /// <summary>
+    /// After unregistering, a new channel no longer replays the registration.
+    /// </summary>
+    void IClientInfo.UnRegister(Guid guid)
+    {
+      try
+      {
+        this.Channel.UnRegister(guid);
+      }
+      catch(System.ServiceModel.CommunicationObjectFaultedException exc)
+      {
+        _tracer.Writeline("ClientInfoClient.UnRegister: " + exc.Message);
+        this.Channel.UnRegister(guid);
+      }
+      _connectionRegistered = false;
+      _scanning = false;
+      _registerClientGUID = Guid.Empty;
     }
 
     void IClientInfo.ChangePrio(Guid guid, int newPrio)
@@ -615,21 +634,12 @@ namespace MCommon.MInfraIS2
 			{
 				return;
 			}
-	      // The service is called twice when the channel is still present after the first call.
 	      this.Channel.IsAlive(clientGUID);
-	      if(this._channel != null)
-	      {
-	        this._channel.IsAlive(clientGUID);
-	      }
 	    }
 	    catch(System.ServiceModel.CommunicationObjectFaultedException cofe)
 	    {
 	      _tracer.Writeline("ClientInfoClient.IsAlive: " + cofe.Message);
 	      this.Channel.IsAlive(clientGUID);
-	      if(this._channel != null)
-	      {
-	        this._channel.IsAlive(clientGUID);
-	      }
 	    }
     }
 
@@ -678,7 +688,7 @@ namespace MCommon.MInfraIS2
 
     CommonReturn IClientInfo.SelectMask(Guid clientGuid, CMIOBObjectMask objectMask)
     {
-      CommonReturn resValue = CommonReturn.CommonReturnFail;
+      CommonReturn resValue = CommonReturn.InvalidCall;
       // Stored before the call so the mask is replayed on reconnect even if this call fails.
       _cmiobObjectMask = objectMask;
       try
