@@ -143,7 +143,7 @@ namespace CMIOBHelper
 			string wanAccessMode;
 			if ((wanAccessMode = router.WANAccessMode) != null)
 			{
-				// Mapping as coded: "ADSL" yields ISDN and "Cable" yields DSL. Matching is
+				// "ADSL" yields DSL; cable has no type of its own and yields Ethernet. Matching is
 				// case-sensitive; any other or null mode gives Unknown.
 				if (wanAccessMode == "Ethernet")
 				{
@@ -151,11 +151,11 @@ namespace CMIOBHelper
 				}
 				if (wanAccessMode == "ADSL")
 				{
-					return WideAreaNetworkType.ISDN_Analog;
+					return WideAreaNetworkType.DSL;
 				}
 				if (wanAccessMode == "Cable")
 				{
-					return WideAreaNetworkType.DSL;
+					return WideAreaNetworkType.Ethernet;
 				}
 			}
 			return WideAreaNetworkType.Undefined;
@@ -170,9 +170,7 @@ namespace CMIOBHelper
 				// Example: 90061 gives 1 day 01:01:01, so "1 Tage 01:01:01 Std.". The product
 				// overflows long for very large inputs.
 				TimeSpan timeSpan = new TimeSpan(lTR64Uptime * 1000 * 1000 * 10);
-				// Whole days are ignored here, so an uptime of exactly N days (e.g. 86400) prints
-				// "0 Std." rather than the day count.
-				if (timeSpan.Hours == 0 && timeSpan.Minutes == 0 && timeSpan.Seconds == 0)
+				if (timeSpan.Days == 0 && timeSpan.Hours == 0 && timeSpan.Minutes == 0 && timeSpan.Seconds == 0)
 				{
 					text = "0";
 				}
@@ -216,23 +214,23 @@ namespace CMIOBHelper
 			RTR_CONNECTION_STATUS connectionStatus = status;
 			switch (connectionStatus)
 			{
-			case RTR_CONNECTION_STATUS.Unconfigured:
+			case RTR_CONNECTION_STATUS.UNCONFIGURED:
 				result = "Keine Internet-Zugangsdaten eingegeben.";
 				break;
-			case RTR_CONNECTION_STATUS.Connecting:
+			case RTR_CONNECTION_STATUS.CONNECTING:
 				result = "Internetverbindung wird hergestellt.";
 				break;
-			case RTR_CONNECTION_STATUS.Authenticating:
+			case RTR_CONNECTION_STATUS.AUTHENTICATING:
 				result = "Internet-Authentifizierung läuft.";
 				break;
-			case RTR_CONNECTION_STATUS.Connected:
+			case RTR_CONNECTION_STATUS.CONNECTED:
 				result = "Internetverbindung ist hergestellt.";
 				break;
-			case RTR_CONNECTION_STATUS.Pending_Disconnect:
-			case RTR_CONNECTION_STATUS.Disconnecting:
+			case RTR_CONNECTION_STATUS.PENDING_DISCONNECTED:
+			case RTR_CONNECTION_STATUS.DISCONNECTING:
 				result = "Internetverbindung wird getrennt.";
 				break;
-			case RTR_CONNECTION_STATUS.Disconnected:
+			case RTR_CONNECTION_STATUS.DISCONNECTED:
 				result = "Nicht mit dem Internet verbunden.";
 				break;
 			default:
@@ -335,12 +333,11 @@ namespace CMIOBHelper
 		public string GetFriendlyNameOfRootDevice(CMIOB_UPnPDevice upnp)
 		{
 			string result = null;
-			if (upnp == null || upnp.EmbeddedDevices == null || upnp.EmbeddedDevices.Devices == null)
+			if (upnp == null || upnp.EmbeddedDevices == null || upnp.EmbeddedDevices.Devices == null || upnp.EmbeddedDevices.Devices.Length == 0)
 			{
 				return result;
 			}
-			// Reads the first embedded device even when the array is empty, which throws
-			// IndexOutOfRangeException; a null or empty friendly name gives null.
+			// A null or empty friendly name of the first embedded device gives null.
 			if (!string.IsNullOrEmpty(upnp.EmbeddedDevices.Devices[0].FriendlyName))
 			{
 				result = upnp.EmbeddedDevices.Devices[0].FriendlyName;
@@ -455,16 +452,15 @@ namespace CMIOBHelper
 			CMIOB_UPnPDevice[] array = upnps;
 			foreach (CMIOB_UPnPDevice device in array)
 			{
-				if (!string.IsNullOrEmpty(device.IPAddress) && device.Visibility == Visibility.Visible && device.isSignaled)
+				if (!string.IsNullOrEmpty(device.IPAddress) && device.Visibility == Visibility.Detected && device.isSignaled)
 				{
 					if (string.Equals(device.IPAddress, ipmac.IPAddress))
 					{
 						list.Add(device);
 					}
 					// A router node also collects every visible, signaled device at this fixed
-					// address, so one device can be added twice when the router's own IP equals
-					// it.
-					if (ipmac.NodeTyp == IPMacType.Router && string.Equals(device.IPAddress, "192.168.178.1"))
+					// address, each once.
+					else if (ipmac.NodeTyp == IPMacType.Router && string.Equals(device.IPAddress, "192.168.178.1"))
 					{
 						list.Add(device);
 					}
@@ -511,7 +507,7 @@ namespace CMIOBHelper
 				// Only WAN/IGD-style UPnP entries qualify; the first qualifying entry is kept
 				// unless a later one is visible, and once a visible one is held it is never
 				// replaced. Dictionary order decides ties.
-				if (value.Device != UPnPDetectType.WANDevice && value.Device != UPnPDetectType.IGDDevice && value.Device != UPnPDetectType.WANDevice2 && value.Device != UPnPDetectType.WANDevice3 && value.Device != UPnPDetectType.WANInternetDevice && value.Device != UPnPDetectType.WANConnectionDevice)
+				if (value.Device != UPnPDetectType.InternetGatewayDevice)
 				{
 					continue;
 				}
@@ -519,11 +515,11 @@ namespace CMIOBHelper
 				{
 					igdRef = value;
 				}
-				if (igdRef.VisibilityOnUPnP == Visibility.Visible)
+				if (igdRef.VisibilityOnUPnP == Visibility.Detected)
 				{
 					continue;
 				}
-				if (value.VisibilityOnUPnP == Visibility.Visible)
+				if (value.VisibilityOnUPnP == Visibility.Detected)
 				{
 					igdRef = value;
 				}
@@ -659,9 +655,8 @@ namespace CMIOBHelper
 		{
 			if (ipmac != null && ipmac.UserInfo != null)
 			{
-				// Returns true only when a description is missing (null or empty), despite the
-				// method name; a null node or user info gives false.
-				return string.IsNullOrEmpty(ipmac.UserInfo.Description);
+				// True when a description is set; a null node or user info gives false.
+				return !string.IsNullOrEmpty(ipmac.UserInfo.Description);
 			}
 			return false;
 		}
@@ -674,7 +669,7 @@ namespace CMIOBHelper
 			{
 				return ItemDetectionState.Removed;
 			}
-			if (ipmac.isSignaled && ipmac.Visibility == Visibility.Visible)
+			if (ipmac.isSignaled && ipmac.Visibility == Visibility.Detected)
 			{
 				return ItemDetectionState.Visible;
 			}
@@ -827,7 +822,7 @@ namespace CMIOBHelper
 			}
 			// A user name is only used for PowerLan models; otherwise the manufacturer name or
 			// "Homeplug" is the fallback.
-			if (ipmac.HomePlugInfo.PlcInfo != null && ipmac.HomePlugInfo.HomePlugModel == HomePlugModel.PowerLan && !string.IsNullOrEmpty(ipmac.HomePlugInfo.PlcInfo.usr))
+			if (ipmac.HomePlugInfo.PlcInfo != null && ipmac.HomePlugInfo.HomePlugModel == HomePlugModel.LEAPowerline && !string.IsNullOrEmpty(ipmac.HomePlugInfo.PlcInfo.usr))
 			{
 				return ipmac.HomePlugInfo.PlcInfo.usr;
 			}
@@ -844,7 +839,7 @@ namespace CMIOBHelper
 			{
 				return false;
 			}
-			if (ipmac.HttpInfo != null && (ipmac.HttpInfo.Device == HTTPDeviceType.SpeedportW100 || ipmac.HttpInfo.Device == HTTPDeviceType.SpeedportW100_WLANAdapter || ipmac.HttpInfo.Device == HTTPDeviceType.SpeedportW100_BasisStation))
+			if (ipmac.HttpInfo != null && (ipmac.HttpInfo.Device == HTTPDeviceType.Speedport_W_100_Bridge || ipmac.HttpInfo.Device == HTTPDeviceType.Speedport_W_100_Bridge_MediaReceiverAdapter || ipmac.HttpInfo.Device == HTTPDeviceType.Speedport_W_100_Bridge_RouterAdapter))
 			{
 				return true;
 			}
@@ -858,7 +853,7 @@ namespace CMIOBHelper
 				return false;
 			}
 			// The earlier check guarantees HttpInfo is not null here.
-			return ipmac.HttpInfo.Device == HTTPDeviceType.SpeedportW100_BasisStation;
+			return ipmac.HttpInfo.Device == HTTPDeviceType.Speedport_W_100_Bridge_RouterAdapter;
 		}
 
 		public bool IsSpeedportW100Bridge_MediaReceiverAdapter(CMIOB_IPMac ipmac)
@@ -867,7 +862,7 @@ namespace CMIOBHelper
 			{
 				return false;
 			}
-			return ipmac.HttpInfo.Device == HTTPDeviceType.SpeedportW100_WLANAdapter;
+			return ipmac.HttpInfo.Device == HTTPDeviceType.Speedport_W_100_Bridge_MediaReceiverAdapter;
 		}
 
 		public bool IsSpeedportW102Bridge(CMIOB_IPMac ipmac)
@@ -878,7 +873,7 @@ namespace CMIOBHelper
 				foreach (KeyValuePair<string, UPnP_Ref> upnpdevice in ipmac.UPnP_RefList.upnpdevices)
 				{
 					UPnP_Ref value = upnpdevice.Value;
-					if (value != null && (value.Device == UPnPDetectType.Speedport_W102_MediaReceiverAdapter || value.Device == UPnPDetectType.Speedport_W102_BasisStation || value.Device == UPnPDetectType.Speedport_W102_WLANAdapter))
+					if (value != null && (value.Device == UPnPDetectType.Speedport_W102_Bridge || value.Device == UPnPDetectType.Speedport_W102_Bridge_Basisstation || value.Device == UPnPDetectType.Speedport_W102_Bridge_WLANAdapter))
 					{
 						result = true;
 						break;
@@ -902,7 +897,7 @@ namespace CMIOBHelper
 				UPnP_Ref value = upnpdevice.Value;
 				if (value != null)
 				{
-					if (value.Device == UPnPDetectType.Speedport_W102_BasisStation)
+					if (value.Device == UPnPDetectType.Speedport_W102_Bridge_Basisstation)
 					{
 						result = true;
 						break;
@@ -924,7 +919,7 @@ namespace CMIOBHelper
 				UPnP_Ref value = upnpdevice.Value;
 				if (value != null)
 				{
-					if (value.Device == UPnPDetectType.Speedport_W102_WLANAdapter)
+					if (value.Device == UPnPDetectType.Speedport_W102_Bridge_WLANAdapter)
 					{
 						result = true;
 						break;
