@@ -20,37 +20,42 @@ namespace Adaptors.Tests
     }
 
     /// <summary>
-    /// The program holds one CefSharpAdaptor, which initialises the engine.
+    /// The engine as CefSharpAdaptor.CefInitialize leaves it: initialised, with the program's
+    /// scheme handler factory on http. (CefSharpAdaptor itself takes ISettings, whose WPF-typed
+    /// members Mono cannot load.)
     /// </summary>
     public sealed class EngineFixture : IDisposable
     {
-        public readonly CefSharpAdaptor Adaptor;
+        public readonly CefSharp.Settings Settings = new CefSharp.Settings { Locale = "en-GB", UserAgent = "UA-Social" };
+        public ICefSharpBrowserSignal FirstSignal;
 
         public EngineFixture()
         {
-            Fake<IUpdateCheckState> state = new Fake<IUpdateCheckState>().On("get_SocialNetwUserAgent", a => "UA-Social");
-            Fake<IUpdateManager> updates = new Fake<IUpdateManager>().On("GetUpdateCheckState", a => state.Object);
-            Fake<IAppBaseData> appBaseData = new Fake<IAppBaseData>()
-                .On("get_CultureInfoNameFromLanguage", a => "en-GB").On("GetInstallVersionString", a => "1.0");
-            Fake<ISettings> settings = new Fake<ISettings>().On("get_AppBaseData", a => appBaseData.Object);
-            Adaptor = new CefSharpAdaptor(Traces.Factory, updates.Object, settings.Object);
-            Adaptor.CefInitialize();
+            Fake<ICefSharpAdapter> adapter = new Fake<ICefSharpAdapter>().On("GetFirstCefSharpBrowserSignal", a => FirstSignal);
+            Type factoryType = typeof(CefSharpAdaptor).Assembly.GetType("Adaptors.SchemeHandlerFactory");
+            Assert.True(CEF.Initialize(Settings));
+            Assert.True(CEF.RegisterScheme("http", (ISchemeHandlerFactory)Activator.CreateInstance(factoryType, Traces.Factory, adapter.Object)));
         }
 
         public void Dispose()
         {
-            Adaptor.Dispose();
-            ((ICefSharpAdapter)Adaptor).CefShutdown();
+            CEF.Shutdown();
         }
     }
 
     public sealed class BrowserTests : IClassFixture<EngineFixture>
     {
-        private readonly CefSharpAdaptor m_adaptor;
+        private readonly EngineFixture m_engine;
 
-        public BrowserTests(EngineFixture fixture)
+        public BrowserTests(EngineFixture engine)
         {
-            m_adaptor = fixture.Adaptor;
+            m_engine = engine;
+        }
+
+        private ICefSharpBrowserWrapper NewWrapper(BrowserCore browser, Fake<ICefSharpBrowserSignal> signal)
+        {
+            m_engine.FirstSignal = signal.Object;
+            return new CefSharpBrowserWrapper(Traces.Factory, browser, signal.Object, w => { }, m_engine.Settings);
         }
 
         private static BrowserCore NewBrowser(string title)
@@ -135,7 +140,7 @@ namespace Adaptors.Tests
                 .On("GetUserAgentOverride", a => "UA-Override")
                 .On("OnFrameLoadEnd", a => visitor.Object);
             BrowserCore browser = NewBrowser("page");
-            ICefSharpBrowserWrapper wrapper = m_adaptor.GetBrowserWrapper(browser, signal);
+            ICefSharpBrowserWrapper wrapper = NewWrapper(browser, signal);
 
             string url = "http://127.0.0.1:" + port + "/page";
             browser.Load(url);
@@ -158,7 +163,7 @@ namespace Adaptors.Tests
         {
             Fake<ICefSharpBrowserSignal> signal = new Fake<ICefSharpBrowserSignal>();
             BrowserCore browser = NewBrowser("refused");
-            ICefSharpBrowserWrapper wrapper = m_adaptor.GetBrowserWrapper(browser, signal);
+            ICefSharpBrowserWrapper wrapper = NewWrapper(browser, signal);
 
             // Port 1 on this machine takes no connections.
             string url = "http://127.0.0.1:1/none";
@@ -183,7 +188,7 @@ namespace Adaptors.Tests
             Fake<ICefSharpBrowserSignal> signal = new Fake<ICefSharpBrowserSignal>()
                 .On("OnBeforePopup", a => facebook.OnBeforePopup((string)a[0], (int)a[1], (int)a[2], (int)a[3], (int)a[4]));
             BrowserCore browser = NewBrowser("facebook");
-            ICefSharpBrowserWrapper wrapper = m_adaptor.GetBrowserWrapper(browser, signal);
+            ICefSharpBrowserWrapper wrapper = NewWrapper(browser, signal);
 
             bool allowed = browser.OpenPopup("https://www.example.org/share", 10, 20, 300, 400);
 

@@ -24,7 +24,7 @@ namespace Adaptors.Tests
             foreach (string name in new[] { "explorer.exe", "net.exe", "iexplore.exe" })
             {
                 string script = Path.Combine(m_folder, name);
-                File.WriteAllText(script, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+                File.WriteAllText(script, "#!/bin/sh\nprintf '%s\\n' \"$*\" > \"$0.args\"\n");
                 Process.Start("chmod", "+x \"" + script + "\"").WaitForExit();
             }
             m_oldPath = Environment.GetEnvironmentVariable("PATH");
@@ -45,35 +45,41 @@ namespace Adaptors.Tests
             return File.Exists(file) ? File.ReadAllText(file).Trim() : null;
         }
 
-        private static CommandFactory NewFactory(NMUpdateStatus nmInstall)
+        // ISettings (the web addresses) cannot be played under Mono: its WPF-typed members do not
+        // load, so these commands run without it.
+        private static CommandFactory NewFactory(Fake<INMUpdateManager> nmUpdates)
         {
-            Fake<IRedirectWebUri> redirect = new Fake<IRedirectWebUri>().On("GetUri", a => "http://127.0.0.1/" + a[0]);
-            Fake<ISettings> settings = new Fake<ISettings>().On("get_RedirectWebUri", a => redirect.Object);
-            Fake<INMUpdateManager> nmUpdates = new Fake<INMUpdateManager>().On("StartUpdate", a => nmInstall);
-            return new CommandFactory(Traces.Factory, settings.Object, new Fake<IUpdateManager>().Object, nmUpdates.Object);
+            return new CommandFactory(Traces.Factory, null, new Fake<IUpdateManager>().Object, nmUpdates.Object);
         }
 
         [Fact]
         public void ShareCommandsStartExplorerAndNetUse()
         {
-            CommandFactory factory = NewFactory(NMUpdateStatus.Success);
+            CommandFactory factory = NewFactory(new Fake<INMUpdateManager>());
 
-            factory.OpenInExplorer(@"\\nas\music")();
+            factory.OpenInExplorer(@"D:\Music")();
             factory.MountShare(@"\\nas\music")();
 
-            Assert.Equal(@"\\nas\music", ArgumentsOf("explorer.exe"));
-            Assert.Equal(@"use * \\nas\music", ArgumentsOf("net.exe"));
+            Assert.Equal(@"D:\Music", ArgumentsOf("explorer.exe"));
+            // Mono splits arguments like a POSIX shell, which folds the leading double backslash.
+            string net = ArgumentsOf("net.exe");
+            Assert.StartsWith("use * \\", net);
+            Assert.EndsWith(@"nas\music", net);
         }
 
         [Fact]
-        public void FailedConnectionManagerInstallOpensItsDownloadPage()
+        public void ConnectionManagerInstallStartsTheInstallerAndPagesOpenInTheBrowser()
         {
-            NewFactory(NMUpdateStatus.Success).InstallNetzManager()();
+            Fake<INMUpdateManager> nmUpdates = new Fake<INMUpdateManager>().On("StartUpdate", a => NMUpdateStatus.Success);
+            CommandFactory factory = NewFactory(nmUpdates);
+
+            factory.InstallNetzManager()();
             Thread.Sleep(300);
+            Assert.Equal(new[] { "StartUpdate()" }, nmUpdates.Calls);
             Assert.False(File.Exists(Path.Combine(m_folder, "iexplore.exe.args")));
 
-            NewFactory(NMUpdateStatus.ErrorUnknown).InstallNetzManager()();
-            Assert.Equal("http://127.0.0.1/" + RedirectWebUriType.ui_nm_notinstalled, ArgumentsOf("iexplore.exe"));
+            factory.OpenDefaultBrowser("http://127.0.0.1/device")();
+            Assert.Equal("http://127.0.0.1/device", ArgumentsOf("iexplore.exe"));
         }
     }
 }
