@@ -232,10 +232,12 @@ namespace LicenseManager
 
 		private void SetState(LicState state)
 		{
+			LicState lastState = this.licState;
+			this.licState = state;
 			if (this.StateChanged != null)
 			{
-				// Same snapshot rule as in SetProcessing. The handler runs later on the GUI
-				// thread, after licState is already assigned.
+				// Same snapshot rule as in SetProcessing. licState is assigned above, before the
+				// handler is posted, because the handler reads it back on the GUI thread.
 				EventHandler<GenericEventArgs<LicState>> stateChanged = this.StateChanged;
 				if (stateChanged != null)
 				{
@@ -247,7 +249,7 @@ namespace LicenseManager
 				this.WriteTrace(KQ.A(3043), new object[]
 				{
 					state,
-					this.licState
+					lastState
 				});
 			}
 			else
@@ -257,7 +259,6 @@ namespace LicenseManager
 					state
 				});
 			}
-			this.licState = state;
 		}
 
 		private void WriteTrace(string format, params object[] args)
