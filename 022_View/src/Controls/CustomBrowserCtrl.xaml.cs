@@ -341,7 +341,7 @@ namespace View.Controls
             // The adaptor decides on the UI thread. Its return value decides the popup.
             Dispatcher.Invoke(delegate
             {
-                retVal = Adaptor.OnBeforePopup(url, ref popupX, ref popupY, ref popupWidth, ref popupHeight);
+                retVal = Adaptor.OnBeforePopup(url, popupX, popupY, popupWidth, popupHeight);
             });
             return retVal;
         }
