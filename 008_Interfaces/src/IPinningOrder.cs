@@ -1,11 +1,11 @@
 namespace Interfaces
 {
     /// <summary>
-    /// Order of pinned items; an item is moved to the index it was dropped at.
+    /// Order of pinned items; an item is moved to the place of the item it was dropped on.
     /// </summary>
     public interface IPinningOrder
     {
-        void ReorderPinnedItem(IItem item, int targetIndex);
+        void ReorderPinnedItem(IItem item, IItem targetItem);
         bool IsLastItem(IItem item);
         bool IsFirstItem(IItem item);
     }
