@@ -173,10 +173,9 @@ namespace Adaptors
             m_trace.Writeline("{0} {1}", fileName, arguments);
             try
             {
-                ProcessStartInfo info = new ProcessStartInfo(fileName, arguments);
-                info.UseShellExecute = false;
-                info.CreateNoWindow = true;
-                Process.Start(info);
+                // Through the shell, which also finds programs registered outside the search path
+                // (the media player).
+                Process.Start(fileName, arguments);
             }
             catch (System.ComponentModel.Win32Exception ex)
             {
