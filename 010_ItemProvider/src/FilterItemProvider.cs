@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Item;
 using Interfaces;
-using ViewHelper;
 using Fendavel.CommonUtils;
 
 namespace ItemProvider
@@ -35,6 +33,11 @@ namespace ItemProvider
         }
         public override List<IItem> GetItems()
         {
+            // After cleanup the filter is gone and the view lists nothing.
+            if (dispose)
+            {
+                return new List<IItem>();
+            }
             var allitems = m_anchorItem_FromOriginalProvider.GetItems();
             // The filter runs on every call against the current source list, so the result is
             // never cached.
@@ -85,8 +88,6 @@ namespace ItemProvider
                 return;
             }
             m_anchorItem_FromOriginalProvider.ItemCollectionChanged -= OnItemCollectionChanged;
-            // After cleanup the filter is null, so GetItems would throw a NullReferenceException
-            // when it invokes the predicate.
             m_filter = null;
             m_anchorItem_FromOriginalProvider.CanDoCleanUp();
             dispose = true;

@@ -57,8 +57,10 @@ namespace ItemProvider
             CreateNMCommandsItems();
 
             // Sets the detection state once from the current availability before subscribing, so
-            // items are correct even if no availability event ever fires.
-            UpdateDisabledState(m_nmInteraction.GetNMProcessAvailability());
+            // items are correct even if no availability event ever fires; the field holds what
+            // the items show.
+            m_NMProcessAvailability = m_nmInteraction.GetNMProcessAvailability();
+            UpdateDisabledState(m_NMProcessAvailability);
             SubscribeProcessAvailability();
         }
 
@@ -86,8 +88,7 @@ namespace ItemProvider
                 return;
             }
             // Events that repeat the last seen availability are dropped, so items are only touched
-            // when the state really changes. The field starts at the enum's default value, so an
-            // event carrying that value is skipped until another value has been seen.
+            // when the state really changes.
             if (e.Availability == m_NMProcessAvailability)
             {
                 return;
@@ -245,8 +246,7 @@ namespace ItemProvider
         }
 
         /// <summary>
-        /// The dispose flag is never set here, so a second call unsubscribes again. Removing a
-        /// handler that is already gone has no effect on a C# event.
+        /// Runs once; the dispose flag stops a second call.
         /// </summary>
         public override void Dispose()
         {
@@ -256,6 +256,7 @@ namespace ItemProvider
             }
             GC.SuppressFinalize(this);
             UnsubscribeProcessAvailability();
+            dispose = true;
         }
 
         #region commands

@@ -45,7 +45,7 @@ namespace ItemProvider
 
         private IItem GetItem(Type type, Guid ID)
         {
-            if (!_providers.ContainsKey(type)) throw new System.ArgumentException("Provider with type '{0}'is not registered", type.Name);
+            if (!_providers.ContainsKey(type)) throw new System.ArgumentException(string.Format("Provider with type '{0}'is not registered", type.Name));
             return _providers[type].GetItem(ID);
         }
 
@@ -93,10 +93,18 @@ namespace ItemProvider
         /// <returns></returns>
         public IEnumerable<IItem> GetPinnedItems()
         {
-            // Deserialization happens outside the try, so a failure here reaches the caller when
-            // enumeration starts. The method is an iterator, so nothing runs until the result is
+            // If reading fails (no file before the first pin), the exception is traced and nothing
+            // is returned. The method is an iterator, so nothing runs until the result is
             // enumerated.
-            Dictionary<Guid, Type> pinnedGuidsWithTypes = _persistence.DeSerialize<Dictionary<Guid, Type>>(_pinningSaveFile);
+            Dictionary<Guid, Type> pinnedGuidsWithTypes = new Dictionary<Guid, Type>();
+            try
+            {
+                pinnedGuidsWithTypes = _persistence.DeSerialize<Dictionary<Guid, Type>>(_pinningSaveFile);
+            }
+            catch (Exception ex)
+            {
+                _tracer.TraceException(ex);
+            }
             foreach (var kvp in pinnedGuidsWithTypes)
             {
                 IItem pinnedItem = null;

@@ -206,10 +206,9 @@ namespace ItemProvider
                     _utils, _tFactory, _settings, _ipmacAdaptor, _netDevShareItemProv,
                     _controlStateDependendFactory, _licenseStateMachine);
 
-                // Routers, plain devices and IGDs share one dictionary, so an ID that appears
-                // twice in any of the lists makes Add throw. The rebuild then stops before the
-                // merge and the change event. A null ID throws when Value is read.
-                networkDevs.Add(r.ID.Value, i);
+                // Routers, plain devices and IGDs share one dictionary; an ID that appears twice
+                // keeps the entry seen last. A null ID throws when Value is read.
+                networkDevs[r.ID.Value] = i;
             }
 
             // wir erzeugen neue eintr.
@@ -219,7 +218,7 @@ namespace ItemProvider
                     this._contentViewContext, this, _commandfactory, networkAccessDevicePackage,
                     _utils, _tFactory, _settings, _netDevShareItemProv, ItemType.NetworkDeviceItem);
 
-                networkDevs.Add(networkAccessDevicePackage.ID.Value, i);
+                networkDevs[networkAccessDevicePackage.ID.Value] = i;
             }
 
             foreach (var igd in lastDataPaketsOfPreviousNWDsIGDTypeForSuccessivePINGs)
@@ -229,7 +228,7 @@ namespace ItemProvider
                     _utils, _tFactory, _ipmacAdaptor, _settings, _netDevShareItemProv,
                     _controlStateDependendFactory, _licenseStateMachine);
 
-                networkDevs.Add(igd.ID.Value, i);
+                networkDevs[igd.ID.Value] = i;
             }
 
             // _merge - wir preservieren gepinnte elemente.
@@ -287,9 +286,8 @@ namespace ItemProvider
                 r.SetDetectionState(ItemDetectionState.Disconnected);
                 var i = factoryMethod(r);
 
-                // A duplicate ID across the saved lists throws here and ends recovery for the
-                // remaining kinds.
-                _networkDevices.Add(r.ID.Value, i);
+                // A duplicate ID across the saved lists keeps the entry recovered last.
+                _networkDevices[r.ID.Value] = i;
             }
         }
 

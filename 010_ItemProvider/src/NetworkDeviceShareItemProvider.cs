@@ -124,9 +124,8 @@ namespace ItemProvider
             // wir generieren die items aus der aktuellen lokalen int liste neu.
             foreach (var item in esp)
             {
-                // A share ID reported twice by the adaptor makes Add throw, and this rebuild is
-                // then abandoned before the merge.
-                tmp.Add(item.ID, new NetworkDeviceShareItem(
+                // A share ID reported twice by the adaptor keeps the entry seen last.
+                tmp[item.ID] = (new NetworkDeviceShareItem(
                                         _pinning, _interaction,
                                         item.ID, _utils,
                                         _tFactory, _settings,
@@ -207,8 +206,11 @@ namespace ItemProvider
         /// </summary>
         private void RecoverFromSerializedData()
         {
-            // There is no existence check here. When nothing was saved, the failure lands in the
-            // catcher and no shares are restored.
+            // When nothing was saved, no shares are restored.
+            if (!_persistence.Exists(_tag))
+            {
+                return;
+            }
             List<ShareData> recoveredSnapshots = _persistence.DeSerialize<List<ShareData>>(_tag);
 
             // first create all data element from scratch.
@@ -219,8 +221,8 @@ namespace ItemProvider
 
                 var i = RebuildItemFromShareData(r);
 
-                // A duplicate saved ID throws and stops recovery of the remaining entries.
-                _items.Add(r.ID, i);
+                // A duplicate saved ID keeps the entry recovered last.
+                _items[r.ID] = i;
             }
         }
 

@@ -1,5 +1,3 @@
-using Item;
-using Item.Header;
 using Fendavel.CommonUtils;
 using System;
 using System.Collections.Generic;
@@ -70,19 +68,20 @@ namespace ItemProvider
                 return;
             }
             _pinnedIDs.Add(item.GetID());
-            // Every pin is recorded as a candidate, and unpinning never removes it, so the list
-            // can hold duplicates.
-            _pinnedcandidates.Add(item.GetID());
+            // Every pin is recorded as a candidate once; unpinning never removes it.
+            if (!_pinnedcandidates.Contains(item.GetID()))
+            {
+                _pinnedcandidates.Add(item.GetID());
+            }
             this.OnPinningChanged(item, pinIntoMiddle ? PinningChangedEventArgs.PinningAction.pin_header : PinningChangedEventArgs.PinningAction.pin);
         }
         private void UnpinOnGuiDispatcher(IItem item)
         {
             _tracer.Writeline("UnpinOnGuiDispatcher(item={0})", item.GetID());
-            // An item that is not pinned is pinned first, so listeners receive a pin event
-            // followed by an unpin event.
+            // An item that is not pinned stays as it is, and no event is raised.
             if (!_pinnedIDs.Contains(item.GetID()))
             {
-                this.PinOnGuiDispatcher(item, false);
+                return;
             }
             _pinnedIDs.Remove(item.GetID());
             this.OnPinningChanged(item, PinningChangedEventArgs.PinningAction.unpin);
