@@ -1,5 +1,6 @@
 using System;
 using Interfaces;
+using Fendavel.CommonUtils;
 
 namespace Item
 {

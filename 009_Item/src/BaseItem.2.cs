@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using ContextMenus;
 using Interfaces;
 using Fendavel.CommonUtils;
 using Ninject;

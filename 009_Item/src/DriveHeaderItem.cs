@@ -1,7 +1,5 @@
 using System;
-using ContextMenus;
 using Interfaces;
-using Item.Details.Header;
 using Fendavel.CommonUtils;
 using Ninject;
 using System.Windows;

@@ -28,7 +28,7 @@ namespace Item
 			// The tile has no availability check of its own; it reads whatever the shared
 			// DriveItemData holds.
 			RegisterHandler(@"ShowOverviewFromKachel",
-							() => driveItem.ShowDetails(this));
+							() => driveItem.ShowList(this));
 
 		    RegisterHandler(@"PrepareContextMenu",
 		                    () => driveItem.PrepareContextMenu());

@@ -26,7 +26,7 @@ namespace Item
             driveItem = DriveItem;
 
             RegisterHandler(@"PinHardDrive", () => driveItem.Pin());
-            RegisterHandler(@"GetDriveDetails", () => driveItem.ShowDetails(this));
+            RegisterHandler(@"GetDriveDetails", () => driveItem.ShowList(this));
             RegisterHandler(@"OpenBackupList", () => driveItem.OpenShares(this));
 
             // Hide details until the availability check on the next line updates the drive state.

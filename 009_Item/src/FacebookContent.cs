@@ -8,16 +8,15 @@ namespace Item
         #region FacebookContent
 
         /// <summary>
-        /// Creating this view also resets the owning item's state through FacebookResetCommand.
+        /// Creating this view also starts the owning item's browser engine through OpenCefBrowser.
         /// </summary>
         public FacebookContent(FacebookItem mainItem, int layer, long ID, ISettings settings)
             : base(layer, mainItem, ID, settings, SubContentType.None)
         {
             _mainItem = mainItem;
             RegisterHandler("Pin", () => Pin());
-            // This runs on every construction, so each newly created content view triggers the
-            // reset.
-            _mainItem.FacebookResetCommand();
+            // This runs on every construction; the adaptor initializes the engine.
+            _mainItem.OpenCefBrowser();
         }
 
         #endregion FacebookContent

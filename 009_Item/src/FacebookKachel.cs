@@ -9,6 +9,14 @@ namespace Item
     /// </summary>
     public sealed class FacebookKachel : ViewItem
     {
+        public FacebookKachel(FacebookItem mainItem, int layer, long ID, ISettings settings)
+            : base(layer, mainItem, ID, settings, SubContentType.Subwindow)
+        {
+            _mainItem = mainItem;
+            RegisterHandler("UnPin", () => UnPinAction());
+            RegisterHandler("Show", () => ShowListAction());
+        }
+
         #region Properties
 
         private FacebookItem _mainItem;
@@ -29,9 +37,6 @@ namespace Item
 
         #region Action
 
-        /// <summary>
-        /// These actions have no RegisterHandler call in this class.
-        /// </summary>
         private void UnPinAction()
         {
             _mainItem.UnPin();
@@ -39,7 +44,7 @@ namespace Item
 
         private void ShowListAction()
         {
-            _mainItem.Pin(this);
+            _mainItem.ShowListHeaderItem(this);
         }
 
 

@@ -43,7 +43,7 @@ namespace Item
 
         private void Show()
         {
-            _mainItem.Pin(this);
+            _mainItem.ShowListHeaderItem(this);
         }
 
         #endregion Action

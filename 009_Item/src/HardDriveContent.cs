@@ -17,7 +17,7 @@ namespace Item
         {
             _myItem = hardDriveItem;
             RegisterHandler(SN.A(253), () => _myItem.Pin());
-            RegisterHandler(SN.A(98), () => _myItem.HandleClick(this));
+            RegisterHandler(SN.A(98), () => _myItem.Show(this));
         }
         #endregion
     }

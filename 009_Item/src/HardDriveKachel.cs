@@ -19,7 +19,7 @@ namespace Item
         : base(layer, hardDriveItem, ID, settings, SubContentType.Subwindow)
 		{
             _myItem = hardDriveItem;
-            RegisterHandler(SN.A(98), () => _myItem.HandleKachelClick(this) );
+            RegisterHandler(SN.A(98), () => _myItem.Show_Subwindow(this) );
             RegisterHandler(SN.A(216), () => _myItem.PrepareContextMenu());
             // Tiles offer unpin, while list and content views offer pin.
             RegisterHandler(SN.A(439), () => _myItem.UnPin());

@@ -18,7 +18,7 @@ namespace Item
         {
             _myItem = hardDriveItem;
             RegisterHandler(SN.A(253), () => _myItem.Pin());
-            RegisterHandler(SN.A(98), () => _myItem.HandleClick(this));
+            RegisterHandler(SN.A(98), () => _myItem.Show(this));
             // Update key paired with StopUpdate in Dispose; both must use the same value.
             _myItem.StartUpdate(SN.A(9209));
         }

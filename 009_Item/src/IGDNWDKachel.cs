@@ -20,7 +20,7 @@ namespace Item
 			get { return di.IGDDataContainer; }
 		}
 
-        public Interfaces.BaseItemData BaseItemData 
+        public ViewHelper.BaseItemData BaseItemData 
         {
 			get { return di.IGDDataContainer; }
 		}

@@ -7,14 +7,12 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Interfaces;
+using A;
 using Fendavel.CommonUtils;
 using View;
 using HardDiskInformationSource;
 using MInfraIS3IF;
 using ValmeRen;
-using MInfraIS2IF;
-using MSystemHlp;
-using StringResources;
 using View.Controls;
 using Utilities;
 using ViewHelper;
@@ -460,7 +458,7 @@ namespace Item
         {
             _item = cpuItem;
             RegisterHandler(SN.CmdPin, () => _item.Pin());
-            RegisterHandler(SN.CmdShowSubwindow, () => _item.Show_Subwindow(this));
+            RegisterHandler(SN.CmdShowSubwindow, () => _item.Pin(this));
         }
 
         public CPUItemData Data { get { return _item.Data; } }
@@ -479,10 +477,10 @@ namespace Item
         {
             _item = cpuItem;
             RegisterHandler(SN.CmdPin, () => _item.Pin());
-            RegisterHandler(SN.CmdShowSubwindow, () => _item.Show_Subwindow(this));
+            RegisterHandler(SN.CmdShowSubwindow, () => _item.Pin(this));
             // Updates start with the view and are stopped in Dispose using the same key. An
             // unpaired call would leave the feature active.
-            _item.StartUpdate(SN.CPULineChart);
+            _item.ActivateStartProcessorUpdateOnDemand(SN.CPULineChart);
         }
 
         public CPUItemData Data { get { return _item.Data; } }
@@ -508,12 +506,12 @@ namespace Item
             : base(layer, cpuItem, ID, settings, SubContentType.Subwindow)
         {
             _item = cpuItem;
-            RegisterHandler(SN.CmdShowSubwindow, () => _item.Show_Subwindow(this));
+            RegisterHandler(SN.CmdShowSubwindow, () => _item.Pin(this));
             RegisterHandler(SN.CmdShowContextMenu, () => _item.PrepareContextMenu());
             RegisterHandler(SN.CmdUnPin, () => _item.UnPin());
             // Paired with StopUpdate in Dispose under the same key, so each tile keeps the feature
             // active only while it exists.
-            _item.StartUpdate(SN.CPUKachelContent);
+            _item.ActivateStartProcessorUpdateOnDemand(SN.CPUKachelContent);
         }
 
         public CPUItemData Data { get { return _item.Data; } }

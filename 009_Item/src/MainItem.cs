@@ -75,9 +75,6 @@ namespace Item
         {
             // Overlays
             _combinedOverlay = combinedOverlay;
-            // Subscribed before Data is assigned, so an OverlayChanged raised during construction
-            // would reach a null Data.
-            _combinedOverlay.OverlayChanged += new EventHandler<OverlayEventArgs>(combinedOverlay_OverlayChanged);
 
             // helper
             urConnectionTypeImageSelector = new ConnectionTypeImageSelector();
@@ -104,8 +101,6 @@ namespace Item
             );
             _licenseStateMachine = licenseStateMachine;
             _updateManager = nmUpdateManager;
-            // Also subscribed before Data exists.
-            _updateManager.UpdateCheckStateChanged += new EventHandler<GenericEventArgs<INMUpdateCheckState>>(_updateManager_UpdateCheckStateChanged);
 
             // Model + decoupling
             Data = new MainItemData();
@@ -118,6 +113,10 @@ namespace Item
             // Defaults are set before the connection events are wired up below, so any event
             // raised during subscription writes over these values and is not overwritten by them.
             Data.SetHiddenOverlayInfo();
+
+            // Subscribed once Data exists, so an event raised now finds it.
+            _combinedOverlay.OverlayChanged += new EventHandler<OverlayEventArgs>(combinedOverlay_OverlayChanged);
+            _updateManager.UpdateCheckStateChanged += new EventHandler<GenericEventArgs<INMUpdateCheckState>>(_updateManager_UpdateCheckStateChanged);
 
             // get connection information after everything else
             IConnectionInformation conInfo = connInformationStateMachine.GetConnectionInformation();
@@ -226,10 +225,7 @@ namespace Item
 
         void setOnlineStateOnlineFullInformation(object sender, EventArgs e)
         {
-            // Registers a transfer rate handler with the source each time the full online
-            // information arrives. createNormalizerForLineChart registers the same kind of
-            // handler.
-            _transferRate.RegisterWithSource(new BwInfoHandler(dataFromTransferRate), _tracer, error, "MainItem");
+            // The transfer rate handler is registered by createNormalizerForLineChart alone.
             _connectionOverlay = Overlay.None;
             updateMainItemOverlay(_combinedOverlay.GetOverlay(), _connectionOverlay);
             Data.OnlineImage.Value = ImagesEnum.C96;

@@ -15,6 +15,16 @@ namespace Item
         #region local fields
         MainItem mMainItem;
         #endregion
+
+        public MainKachel(MainItem mainItem, int layer, long ID, ISettings settings)
+            : base(layer, mainItem, ID, settings, SubContentType.Subwindow)
+        {
+            mMainItem = mainItem;
+            RegisterHandler("ShowCommandList", () => ShowCommandList());
+            RegisterHandler("PrepareContextMenu", () => mMainItem.PrepareContextMenu());
+            // Paired with stopLineGraph in Dispose.
+            mMainItem.StartLineGraph("");
+        }
         /// <summary>
         /// Data and BaseItemData return the same object. They differ only in the declared type that
         /// bindings see.
@@ -26,8 +36,8 @@ namespace Item
         #region First communication visualisation
         public override void Dispose()
         {
-            // The communication-state observer is removed before the base view is disposed.
-            mMainItem.RemoveCoummunicationStateObserver("");
+            // The line graph is stopped before the base view is disposed.
+            mMainItem.stopLineGraph("");
             base.Dispose();
         }
 

@@ -15,8 +15,8 @@ namespace Item
         {
             _NotificationItem = InfoItem;
             RegisterHandler("DoAction", () => { Do(); });
-            // The handler stays subscribed for the item's lifetime, like the tile.
-            _NotificationItem.Hide += Item_Hide;
+            // Unsubscribed in Dispose, like the tile.
+            _NotificationItem.NotificationChangedCallback += Item_Hide;
         }
 
         public ImagesEnum Image
@@ -37,7 +37,7 @@ namespace Item
 
         private void Do()
         {
-            _NotificationItem.DoHeader(this);
+            _NotificationItem.OpenFendavel(this);
         }
 
         /// <summary>
@@ -46,6 +46,12 @@ namespace Item
         void Item_Hide(IInteraction interaction)
         {
             interaction.CloseDownToThis(this);
+        }
+
+        public override void Dispose()
+        {
+            _NotificationItem.NotificationChangedCallback -= Item_Hide;
+            base.Dispose();
         }
 
     }

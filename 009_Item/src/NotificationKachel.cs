@@ -20,9 +20,8 @@ namespace Item
 
             RegisterHandler("PrepareContextMenu", () => { PrepareContextMenu(); });
 
-            // Subscribes to Hide and never unsubscribes, so the item keeps this tile alive for as
-            // long as the item lives.
-            _NotificationItem.Hide += Item_Hide;
+            // Unsubscribed in Dispose, so the item does not keep a disposed tile alive.
+            _NotificationItem.NotificationChangedCallback += Item_Hide;
         }
 
         /// <summary>
@@ -56,7 +55,7 @@ namespace Item
 
         private void Do()
         {
-            _NotificationItem.ShowList(this);
+            _NotificationItem.OpenSharesFolder(this);
         }
 
         private void PrepareContextMenu()
@@ -70,6 +69,12 @@ namespace Item
         void Item_Hide(IInteraction interaction)
         {
             interaction.CloseDownToThis(this);
+        }
+
+        public override void Dispose()
+        {
+            _NotificationItem.NotificationChangedCallback -= Item_Hide;
+            base.Dispose();
         }
     }
 }

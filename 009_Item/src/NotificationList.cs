@@ -19,7 +19,7 @@ namespace Item
             RegisterHandler("RemovePin", () => { Remove(); });
 
             RegisterHandler("DoAction", () => { Do(); });
-            _NotificationItem.Hide += Item_Hide;
+            _NotificationItem.NotificationChangedCallback += Item_Hide;
         }
 
         public NotificationItem Data
@@ -34,11 +34,17 @@ namespace Item
 
         private void Do()
         {
-            _NotificationItem.ShowList(this);
+            _NotificationItem.OpenSharesFolder(this);
         }
         void Item_Hide(IInteraction interaction)
         {
             interaction.CloseDownToThis(this);
+        }
+
+        public override void Dispose()
+        {
+            _NotificationItem.NotificationChangedCallback -= Item_Hide;
+            base.Dispose();
         }
     }
 }

@@ -154,7 +154,7 @@ namespace Item
                                                           // wires the recipients through SetLineChartColors;
                                                           // later activations reuse it.
                                                           _sourceCache.SetupIfNecessary(DataContainer.ID.Value.ToString(),
-                                                                                        resetAllDataAndColors: SetLineChartColors);
+                                                                                        SetLineChartColors);
                                                           _sourceCache.StartUpdateFor(feature);
                                                         },
                                                         deactivationType =>

@@ -1,6 +1,7 @@
 #region DLL_IMPORT
 
 using Interfaces;
+using ViewHelper;
 
 #endregion
 

@@ -12,6 +12,14 @@ namespace Item
 
         TwitterItem _twitterItem;
 
+        public TwitterKachel(TwitterItem twitterItem, int layer, long ID, ISettings settings)
+            : base(layer, twitterItem, ID, settings, SubContentType.Subwindow)
+        {
+            _twitterItem = twitterItem;
+            RegisterHandler("UnpinItem", () => UnPinItem());
+            RegisterHandler("PinItem", () => ShowAssistant());
+        }
+
         public TwitterItemData Data
         {
             get

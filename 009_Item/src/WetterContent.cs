@@ -25,7 +25,7 @@ namespace Item
 			wetterItem = mainItem;
 
 			RegisterHandler (Commands.Pin, delegate { wetterItem.Pin(); });
-			wetterItem.AddToCefSharpList();
+			wetterItem.CefInitialize();
 		}
 
 		public WetterItemData Data

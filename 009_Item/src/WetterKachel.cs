@@ -17,6 +17,14 @@ namespace Item
 		private WetterItem wetter;
 		#endregion
 
+		public WetterKachel(WetterItem wetterItem, int layer, long ID, ISettings settings)
+			: base(layer, wetterItem, ID, settings, SubContentType.Subwindow)
+		{
+			wetter = wetterItem;
+			RegisterHandler("UnPin", () => sink_UnPin());
+			RegisterHandler(Commands.ShowContent, () => outerItemPinned());
+		}
+
 		#region local Constructor & member
 
 		public WetterItemData Data
@@ -45,7 +53,7 @@ namespace Item
 		/// </summary>
 		void outerItemPinned()
 		{
-			wetter.ShowContent(this);
+			wetter.ShowSocialContent(this);
 		}
 	}
 }

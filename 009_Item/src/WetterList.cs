@@ -23,7 +23,7 @@ namespace Item
 			wetterItem = mainItem;
 
 			RegisterHandler(Commands.Pin, delegate { wetterItem.Pin();});
-			RegisterHandler(Commands.ShowContent, delegate { wetterItem.ShowContent(this); });
+			RegisterHandler(Commands.ShowContent, delegate { wetterItem.ShowSocialContent(this); });
 
 		}
 

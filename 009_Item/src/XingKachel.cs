@@ -11,6 +11,14 @@ namespace Item
     {
         XingItem _mainItem;
 
+        public XingKachel(XingItem mainItem, int layer, long ID, ISettings settings)
+            : base(layer, mainItem, ID, settings, SubContentType.Subwindow)
+        {
+            _mainItem = mainItem;
+            RegisterHandler("RemovePin", () => { Remove(); });
+            RegisterHandler("DoAction", () => { DoShowFB(); });
+        }
+
         public XingItemData Data
         {
             get { return _mainItem.Data; }

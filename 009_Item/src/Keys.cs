@@ -1,0 +1,7 @@
+namespace Item
+{
+    internal static class Keys
+    {
+        internal const string ShowWhenViewItemIsValidKey = "ShowWhenViewItemIsValid";
+    }
+}
