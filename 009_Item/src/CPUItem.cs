@@ -143,8 +143,9 @@ namespace Item
                 return;
             }
             
-            // These subscriptions are made with no matching unsubscribe here, so a second
-            // Initialized call would add the handlers again.
+            // Removed first, so a second Initialized call does not add the handlers again.
+            _service.MInfraIS3Events.ProcessorListReceived_Changed -= new EventHandler<MISCBCustomEventArgs<MIO_Processor[]>>(this.ProcessorListReceived);
+            _service.MInfraIS3Events.MemoryReceived_Changed -= new EventHandler<MISCBCustomEventArgs<MIO_Memory>>(this.MemoryReceived);
             _service.MInfraIS3Events.ProcessorListReceived_Changed += new EventHandler<MISCBCustomEventArgs<MIO_Processor[]>>(this.ProcessorListReceived);
             _service.MInfraIS3Events.MemoryReceived_Changed += new EventHandler<MISCBCustomEventArgs<MIO_Memory>>(this.MemoryReceived);
             

@@ -28,7 +28,7 @@ namespace Item
   }
 
   /// <summary>
-  /// This item supplies only a header view. Tile, content and list views, FillFrom and GetID throw,
+  /// This item supplies only a header view. Tile, content and list views and FillFrom throw,
   /// so callers must request only GetHeader.
   /// </summary>
   public sealed class DriveHeaderItem : BaseItem
@@ -69,8 +69,9 @@ namespace Item
     }
 
     public override Guid GetID() {
-      throw new NotImplementedException();
+      return _myID;
     }
+    Guid _myID = Guid.NewGuid();
     
     internal void ShowList(Interfaces.IViewItem viewItem) {
     }

@@ -34,6 +34,7 @@ namespace Item
         public NMInteractionState Data { get { return mItem.Data; } }
         public override void Dispose()
         {
+            base.Dispose();
         }
     }
 

@@ -177,13 +177,14 @@ namespace Item.Header
         }
 
         /// <summary>
-        /// Returns the unique ID of this item.
+        /// Returns the unique ID of this item; fixed for the lifetime of the instance.
         /// </summary>
         /// <returns></returns>
         public override Guid GetID()
         {
-            throw new System.NotImplementedException();
+            return _myID;
         }
+        Guid _myID = Guid.NewGuid();
 
         /// <summary>
         /// Without a callback this falls back to the base class result.

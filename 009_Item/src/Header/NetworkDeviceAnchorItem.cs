@@ -160,8 +160,10 @@ namespace Item.Header
             // Set before the refresh so the refreshed view already shows the animation.
             IsButtonAnimating.Value = true;
             CallRefreshViewAction(hv);
-            // One-shot timer: fires once after the delay, never repeats. Each click replaces the
-            // previous timer reference without disposing it.
+            // One-shot timer: fires once after the delay, never repeats. Each click disposes the
+            // previous timer before replacing it.
+            if (this.buttonAnimationDelayTimer != null)
+                this.buttonAnimationDelayTimer.Dispose();
             this.buttonAnimationDelayTimer = new Timer(ButtonActionStop, null, displayActionIconDelay, Timeout.Infinite);
         }
 
