@@ -113,30 +113,33 @@ namespace Utilities
 		}
 		private void DeactivateInvalidFeatures(STATE newState)
 		{
-			foreach (string current in activeFeatures)
+			foreach (string current in new List<string>(activeFeatures))
 			{
 				ControlLicenseDependedActions<STATE>.FeatureRegistration feature = features[current];
 				if (!feature.IsValidState(newState))
 				{
 					this.InvokeDeactivate(feature, FeatureDeactivationType.ActivationChange);
+					activeFeatures.Remove(current);
 					suspendedFeatures.Add(current);
 				}
 			}
 		}
 		private void ReactivateValidFeatures(STATE newState)
 		{
-			foreach (string current in suspendedFeatures)
+			foreach (string current in new List<string>(suspendedFeatures))
 			{
 				ControlLicenseDependedActions<STATE>.FeatureRegistration feature = features[current];
 				if (feature.IsValidState(newState))
 				{
 					this.InvokeActivate(feature);
+					suspendedFeatures.Remove(current);
+					activeFeatures.Add(current);
 				}
 			}
 		}
 		private void ActivatePendingFeatures(STATE newState)
 		{
-			foreach (string current in pendingFeatures)
+			foreach (string current in new List<string>(pendingFeatures))
 			{
 				this.TryActivateFeature(current, newState);
 			}
@@ -176,6 +179,8 @@ namespace Utilities
 			{
 				this.InvokeActivate(features[id]);
 				activeFeatures.Add(id);
+				pendingFeatures.Remove(id);
+				suspendedFeatures.Remove(id);
 				return;
 			}
 			if (!pendingFeatures.Contains(id))
