@@ -1,7 +1,6 @@
 using Ninject;
 using System;
 using System.Collections.Generic;
-using Interfaces.enums;
 using Interfaces;
 using System.Windows;
 using System.Linq;
@@ -26,6 +25,11 @@ namespace View
         protected ITrace _tracer;
 
         protected Point startPoint;
+
+        /// <summary>
+        /// Data format of a view item dragged from a toolbar or list window.
+        /// </summary>
+        protected const string TOOLBARDRAGFORMAT = "twm_drag";
 
         public TopHeight TopAndHeightOfParentViewItem 
         {
@@ -292,7 +296,7 @@ namespace View
                     }
 
                     //Initialize the drag & drop operation
-                    DataObject dragData = new DataObject("twm_drag", s as IViewItem);
+                    DataObject dragData = new DataObject(TOOLBARDRAGFORMAT, s as IViewItem);
                     // DoDragDrop blocks until the drop completes; only the Move effect is offered.
                     DragDropEffects de = DragDrop.DoDragDrop(listViewItem, dragData, DragDropEffects.Move);
                 }

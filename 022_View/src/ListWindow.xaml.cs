@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using View.Misc;
 using System.Collections.ObjectModel;
 using ViewHelper;
 //Search for '#ListWindowBorderMargin':       This yields to three locations. One for each of the object to be placed on a list window.
@@ -104,7 +103,7 @@ namespace View
 
             //react to changes in scale factor and toolbar docking position
             _settings.PropertyChanged += this._settings_PropertyChanged;
-            // This sets the initial scroller side. Only ToolBarPosition.TopLeft puts the scroller
+            // This sets the initial scroller side. Only ToolBarPosition.Left puts the scroller
             // on the left; every other docking position puts it on the right.
             this.IsScrollerLeft_Init(_settings);
 
@@ -217,9 +216,14 @@ namespace View
 
         private void _settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "DebugBackgroundAlpha")
+            if (e.PropertyName == "ToolbarDockingPosition")
             {
                 this.IsScrollerLeft_Init(_settings);
+                return;
+            }
+            if (e.PropertyName == "DebugBackgroundAlpha")
+            {
+                this.Background_Init(_settings.DebugBackgroundAlpha);
                 return;
             }
             if (e.PropertyName == "ScaleFactor")
@@ -269,7 +273,7 @@ namespace View
 
         private void IsScrollerLeft_Init(ISettings settings)
         {
-            if (settings.ToolbarDockingPosition == ToolBarPosition.TopLeft)
+            if (settings.ToolbarDockingPosition == ToolBarPosition.Left)
             { 
                 IsScrollerLeft.Value = true;
             }
@@ -367,7 +371,7 @@ namespace View
             {
                 int escSeconds = 0;
                 IItem item = viewItem.GetItem();
-                bool isItemLicenseFeatureBlocked = item.IsItemLicenseFeatureBlocked(ref escSeconds);
+                bool isItemLicenseFeatureBlocked = item.IsItemLicenseFeatureBlocked(out escSeconds);
                 // One unblocked entry ends the scan and returns false. Any escalation values
                 // collected before that entry are left in escalationSeconds.
                 if (isItemLicenseFeatureBlocked == false)
@@ -389,7 +393,7 @@ namespace View
                 foreach (IItem item in itemProvider.GetItems())
                 { 
                     int escSeconds = 0;
-                    bool isItemLicenseFeatureBlocked = item.IsItemLicenseFeatureBlocked(ref escSeconds);
+                    bool isItemLicenseFeatureBlocked = item.IsItemLicenseFeatureBlocked(out escSeconds);
                     if (isItemLicenseFeatureBlocked == false)
                     {
                         isAnyItemLicenseFeatureBlocked = false;
@@ -461,7 +465,7 @@ namespace View
                 int escSeconds = 0;
                 bool isVis = false;
                 IItem item = viewItem.GetItem();
-                if (item.HasItemOverride4InvalidLicenseState(ref isVis, ref escSeconds))
+                if (item.HasItemOverride4InvalidLicenseState(out isVis, out escSeconds))
                 {
                     escalationSeconds = escSeconds;
                     isVisible = isVis;
@@ -476,7 +480,7 @@ namespace View
                 {
                     int escSeconds = 0;
                     bool isVis = false;
-                    if (item.HasItemOverride4InvalidLicenseState(ref isVis, ref escSeconds))
+                    if (item.HasItemOverride4InvalidLicenseState(out isVis, out escSeconds))
                     {
                         escalationSeconds = escSeconds;
                         isVisible = isVis;

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using Interfaces;
 using Fendavel.CommonUtils;
 using Ninject;
-using View.ActivationStrategies;
 using View.Controls;
 
 namespace View {
@@ -188,7 +187,7 @@ namespace View {
 
             // Only the toolbar's own drag format is acted on; other data is logged and ignored.
             if (e.Data.GetDataPresent(TOOLBARDRAGFORMAT)) {
-                _tracer.Writeline("OnDrop @ index {0}", targetIndex.ToString());
+                _tracer.Writeline("OnDrop @ index {0}", targetIndex);
                 IViewItem sourceItemViewItem = e.Data.GetData(TOOLBARDRAGFORMAT) as IViewItem;
 
                 // An already pinned tool is only moved; an unpinned one is pinned first and then
@@ -362,9 +361,7 @@ namespace View {
         /// </summary>
         /// <returns>Margin around content in pixel.</returns>
         public override double GetMarginAroundContent() {
-
-            // Only the bottom margin is returned, despite the summary describing top plus bottom.
-            return windowGrid.Margin.Bottom;
+            return windowGrid.Margin.Top + windowGrid.Margin.Bottom;
         }
         #endregion
 
