@@ -402,7 +402,7 @@ namespace Utilities
         {
             ParameterTester.TestObjectArgumentsOnNull(unitString);
             var numberString =string.Format(number_format, 12.123);
-            var number_format_ = number_format + " ";
+            var number_format_ = "{0:" + number_format + "} {1}{2}";
 
             return (value) =>
                     {

@@ -35,5 +35,17 @@ namespace Interfaces.Tests
             Assert.Contains("SetDetectionState(NotDetected)", gonePinned.Calls);
             Assert.DoesNotContain(goneUnpinned.Calls, call => call.StartsWith("SetDetectionState"));
         }
+
+        [Fact]
+        public void TheSizeConverterScalesByThousandsAndNamesPrefixAndUnit()
+        {
+            var utils = new global::Utilities.Utilities(new Fake<ITraceFactory>().Object, null);
+            Func<double, string> convert = utils.GetUnitWithSizeIndicatorConverter("Byte", "0.#");
+
+            Assert.Equal(string.Format("{0:0.#} MegaByte", 1.5), convert(1500000));
+            Assert.Equal(string.Format("{0:0.#} Byte", 0.5), convert(0.5));
+            Assert.Equal("999 KiloByte", convert(999000));
+            Assert.Throws<ArgumentException>(() => convert(-1));
+        }
     }
 }
