@@ -100,6 +100,21 @@ namespace License.Tests
 		}
 
 		/// <summary>
+		/// The start's worker may still hold the manager for a moment after its StateChanged:
+		/// a user's click comes later, so the call is repeated while the manager is busy.
+		/// </summary>
+		private EnterLicenseKeyResult WhenIdle(Func<EnterLicenseKeyResult> call)
+		{
+			EnterLicenseKeyResult result = OnGui(call);
+			for (int i = 0; i < 100 && result == EnterLicenseKeyResult.AlreadyProcessing; i++)
+			{
+				Thread.Sleep(20);
+				result = OnGui(call);
+			}
+			return result;
+		}
+
+		/// <summary>
 		/// Runs the call on the GUI thread, as the info panel's buttons do.
 		/// </summary>
 		private T OnGui<T>(Func<T> call)
@@ -144,7 +159,7 @@ namespace License.Tests
 			ILicenseInformation information = Start(new LicenseWrapper(m_traceFactory, m_utilities));
 			Assert.Equal(LicState.Evaluating, NextState());
 
-			EnterLicenseKeyResult result = OnGui(() => m_machine.ActivateKey("AMAAMACtVzMRLWpEhE7rrjn7t2EyNBR2V78zplzVGY0ZQYHwq3eV"));
+			EnterLicenseKeyResult result = WhenIdle(() => m_machine.ActivateKey("AMAAMACtVzMRLWpEhE7rrjn7t2EyNBR2V78zplzVGY0ZQYHwq3eV"));
 
 			Assert.Equal(EnterLicenseKeyResult.InvalidParam, result);
 			Assert.Equal(LicState.Evaluating, NextState());
@@ -184,7 +199,7 @@ namespace License.Tests
 			Assert.Equal(LicState.Activated, NextState());
 			Assert.True(information.HasFeature(LicenseFeatures.EditionBasic));
 
-			EnterLicenseKeyResult result = OnGui(() => m_machine.DeactivateLicense());
+			EnterLicenseKeyResult result = WhenIdle(() => m_machine.DeactivateLicense());
 
 			Assert.Equal(EnterLicenseKeyResult.KeyActivated, result);
 			Assert.Equal(LicState.Deactivated, NextState());
