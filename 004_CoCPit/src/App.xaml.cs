@@ -120,7 +120,6 @@ namespace CoCPit
             this.PreHandleStartup(e);
 
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
-            DispatcherUnhandledException += Application_DispatcherUnhandledException;
 
             // The second process shuts down here without building a kernel, so the handlers below
             // must tolerate a null m_kernel.
@@ -423,7 +422,9 @@ namespace CoCPit
             AddDataTemplate(tSelector, typeof(HardDriveHeader), "CpuItemHeader");
 
       
+#if CONNECTION_OVERVIEW_AND_COMPUTER_VIEWS
             AddDataTemplate(tSelector, typeof(Item.Header.ConnectionOverviewHeader_List), "DefaultItemList");                    // <- Startmenu Anchor list
+#endif
 
             AddDataTemplate(tSelector, typeof(Item.Header.DefaultHeaderItem_List), "DefaultItemList");                    // <- Startmenu Anchor list
 
@@ -431,8 +432,10 @@ namespace CoCPit
             AddDataTemplate(tSelector, typeof(Item.Header.NetworkDeviceAnchorItem_Anchor), "HeightIntermediate");          // <- Startmenu Anchor NWD        
             AddDataTemplate(tSelector, typeof(Item.Header.NetworkDeviceAnchorItem_Kachel), "HeightDefault");          // <- Folder Kachel      
 
+#if CONNECTION_OVERVIEW_AND_COMPUTER_VIEWS
             AddDataTemplate(tSelector, typeof(ComputerItemList), "HeightDefault");                   // <- Startmenu Computer list
             AddDataTemplate(tSelector, typeof(ComputerItemKachel), "HardDriveItemKachel");     // <- Computer tile
+#endif
 
             AddDataTemplate(tSelector, typeof(Item.Header.HardDriveOverview_Header), "HeightMaximum");                         // <- Startmenu
             AddDataTemplate(tSelector, typeof(Item.Header.HardDriveOverview_Kachel), "HeightMaximum");
@@ -522,7 +525,9 @@ namespace CoCPit
             AddDataTemplate(tSelector, typeof(MenuKachel), heightIntermediate);   // <- Hauptmenu                          // HauptMenu
             AddDataTemplate(tSelector, typeof(NMCommandKachel), heightDefault);    // <- NM 
             AddDataTemplate(tSelector, typeof(CPUKachel), "HeightMaximum");    //<- display Data for free/total space
+#if CONNECTION_OVERVIEW_AND_COMPUTER_VIEWS
             AddDataTemplate(tSelector, typeof(ComputerItemKachel), heightIntermediate);     // <- Computer tile
+#endif
             AddDataTemplate(tSelector, typeof(HardDriveKachel), heightMaximum);      // <- harddrive tile
             
             AddDataTemplate(tSelector, typeof(NetworkDeviceShareItemKachel), heightDefault);    // Shares 
