@@ -110,5 +110,17 @@ namespace Interfaces.Tests
             Assert.Equal(ImagesEnum.i14_ModemRouter, shown.Image.Value);
             Assert.Equal("Network Gateway", shown.Description.Value);
         }
+
+        [Fact]
+        public void ShareFillFromReportsAChangedComment()
+        {
+            var utils = new global::Utilities.Utilities(new Fake<Fendavel.CommonUtils.ITraceFactory>().Object, null);
+            Guid device = Guid.NewGuid();
+            var shown = new ShareData(new Fendavel.MInfraIS2.Info.NBShare { Name = "music", Comment = "old" }, device, utils, "192.0.2.5");
+
+            Assert.True(shown.FillFrom(new ShareData(new Fendavel.MInfraIS2.Info.NBShare { Name = "music", Comment = "new" }, device, utils, "192.0.2.5"), utils));
+            Assert.Equal("new", shown.Comment.Value);
+            Assert.False(shown.FillFrom(new ShareData(new Fendavel.MInfraIS2.Info.NBShare { Name = "music", Comment = "new" }, device, utils, "192.0.2.5"), utils));
+        }
     }
 }
