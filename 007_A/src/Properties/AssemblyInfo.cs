@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// Interaction builds the toolbar's context menu with ToolbarContextMenuPopulator.
+[assembly: InternalsVisibleTo("Interaction")]
