@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using CMIOBHelper;
+using Fendavel.MInfraIS2;
+using Fendavel.MInfraIS2.Info;
+using Fendavel.MSystemHlp.Container;
+using Interfaces;
+using Xunit;
+
+namespace Service.Tests
+{
+    /// <summary>
+    /// J8 data: the service's IP/MAC entries, routers and UPnP devices come out of the IP/MAC
+    /// adaptor as the devices, routers, gateway devices and shares the network items show.
+    /// </summary>
+    public class NetworkDeviceTests
+    {
+        static CMIOB_IPMac Entry(string mac, string ip)
+        {
+            CMIOB_IPMac entry = new CMIOB_IPMac() { MacHash = mac, MacAddress = MACAddress.Parse(mac), IPAddress = ip, NBName = "pc-" + ip, isSignaled = true };
+            entry.Adapter_RefList.adapters = new Adapter_Ref[0];
+            return entry;
+        }
+
+        [Fact]
+        public void EntriesBecomeDevicesRoutersGatewaysAndShares()
+        {
+            Factory factory = new Factory();
+            CMIOB_IPMac pc = Entry("001122334401", "10.0.0.2");
+            pc.NBShareList = new NBShareList() { SharesEx = new[] { new NBShare() { Name = "music", IsSeen = true }, new NBShare() { Name = "old", IsSeen = false } } };
+            CMIOB_IPMac router = Entry("001122334402", "10.0.0.1");
+            CMIOB_IPMac igd = Entry("001122334403", "10.0.0.254");
+            igd.UPnP_RefList = new UPnP_RefList();
+            igd.UPnP_RefList.Add(new UPnP_Ref("uuid:igd") { Device = UPnPDetectType.InternetGatewayDevice, FriendlyName = "gateway" });
+            factory.Side.IPMacs = new[] { pc, router, igd };
+            factory.Side.Routers = new[] { new CMIOB_TR64Router() { MacAddressRtr = MACAddress.Parse("001122334402") } };
+            AsyncService service = Connected.Start(factory);
+            CMIOBHelpers helper = new CMIOBHelpers(new Tracer(), service);
+            ConnectionInformation info = new ConnectionInformation(service, helper, new Tracer());
+            IPMacAdaptor adaptor = new IPMacAdaptor(service, helper, new Utilities.Utilities(new Tracer(), null), info, new Tracer());
+
+            List<NWDData> devices = adaptor.GetNWDData();
+            Assert.Equal(new[] { "pc-10.0.0.2" }, devices.ConvertAll(d => d.Name.Value));
+            Assert.Equal(router.ID, Assert.Single(adaptor.GetRouterNWDData()).ID.Value);
+            Assert.Equal(igd.ID, Assert.Single(adaptor.GetIGDNWDData()).ID.Value);
+            Assert.Equal(new[] { "music" }, adaptor.GetShareData().ConvertAll(s => s.Name));
+
+            int changes = 0;
+            adaptor.Data_Changed += delegate { changes++; };
+            factory.Side.Callback.InfoCMIOB_IPMac(SignalTyp.New, Entry("001122334404", "10.0.0.5"));
+            Assert.Equal(1, changes);
+            Assert.Equal(2, adaptor.GetNWDData().Count);
+            service.Stop();
+        }
+    }
+}
