@@ -106,10 +106,11 @@ namespace Item
             
             StateImage=new MViewType<ImagesEnum>(getImageIdFromNMAvailability(mNmInteraction.GetNMProcessAvailability()));
             StateImageVisibility=new MViewType<Visibility>(Visibility.Visible);
-            setOverlayFromNMAvailablity(mNmInteraction.GetNMProcessAvailability());
 
             StateText = new MViewType<string>(getTextFromNMAvailability(mNmInteraction.GetNMProcessAvailability()));
             NMUpdatAvailableVisibility=new MViewType<Visibility>(Visibility.Visible);
+            // Runs once every value it writes exists.
+            setOverlayFromNMAvailablity(mNmInteraction.GetNMProcessAvailability());
             mNmInteraction.NMProcessAvailabilityChecked += nmProcessAvailabilityChanged;
             setNMUpdateAvailable(isNmUpdateAvailable());
         }

@@ -135,5 +135,30 @@ namespace Items.Tests
             Assert.Equal(string.Format("{0:F}", 0.5), pending.Free.Value);
             Assert.False(pending.FillFrom(available));
         }
+
+        [Fact]
+        public void TheNMCommandsAnchorShowsAnAvailableUpdateOverItsProgramState()
+        {
+            bool updateAvailable = false;
+            EventHandler<GenericEventArgs<INMUpdateCheckState>> updateChanged = null;
+            Fake<INMUpdateCheckState> checkState = new Fake<INMUpdateCheckState>().On("get_UpdateAvailable", a => updateAvailable);
+            Fake<INMUpdateManager> updateManager = new Fake<INMUpdateManager>()
+                .On("GetUpdateCheckState", a => checkState.Object)
+                .On("add_UpdateCheckStateChanged", a => { updateChanged = (EventHandler<GenericEventArgs<INMUpdateCheckState>>)a[0]; return null; });
+
+            using (NMRemoteCommand.NMInteraction nm = new NMRemoteCommand.NMInteraction(new EmptyTraceFactory(), null, TimeSpan.FromMinutes(1)))
+            {
+                NMInteractionState state = new NMInteractionState(nm, updateManager.Object);
+                Assert.Equal(ImagesEnum.iUndefined, state.StateImage.Value);
+                Assert.Equal(Visibility.Visible, state.StateImageVisibility.Value);
+                Assert.Equal(Visibility.Collapsed, state.NMUpdatAvailableVisibility.Value);
+
+                updateAvailable = true;
+                updateChanged(updateManager.Object, new GenericEventArgs<INMUpdateCheckState>(checkState.Object));
+                Assert.Equal(ImagesEnum.AttentionOverlay, state.StateImage.Value);
+                Assert.Equal(Visibility.Collapsed, state.StateImageVisibility.Value);
+                Assert.Equal(Visibility.Visible, state.NMUpdatAvailableVisibility.Value);
+            }
+        }
     }
 }
