@@ -181,10 +181,10 @@ namespace CoCPit
                 .WithConstructorArgument("customStyle", defaultHeight)
                 .WithConstructorArgument("resource", (object)null);
 
-            m_kernel.Bind<IViewContext>().To<ListViewContext>().Named("CoCPit").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
+            m_kernel.Bind<IViewContext>().To<ListViewContext>().Named("listViewContext").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
             
-            m_kernel.Bind<IViewContext>().To<ContentViewContext>().Named("SummaryView").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
-            m_kernel.Bind<IViewContext>().To<HeaderViewContext>().Named("Header").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
+            m_kernel.Bind<IViewContext>().To<ContentViewContext>().Named("contentViewContext").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
+            m_kernel.Bind<IViewContext>().To<HeaderViewContext>().Named("headerViewContext").WithConstructorArgument("customStyle", maximumWidth).WithConstructorArgument("resource", (object)null);
             
             // Both interfaces resolve through UpdateManager.UpdateManager, so they share an
             // instance only if that type is bound with a shared scope.
@@ -451,9 +451,7 @@ namespace CoCPit
             AddDataTemplate(tSelector, typeof(DriveHeaderItem_Header), "CpuItemHeader");         // <- drivel list header
 
             AddDataTemplate(tSelector, typeof(InfoHelpKachel), "SettingsMenuItemKachel");          // <- Infokachel GnuLicense
-            // An empty key fails the argument check in AddDataTemplate, so startup throws at this
-            // entry.
-            AddDataTemplate(tSelector, typeof(InfoHelpList), "");                // <- Infoitemlist               
+            AddDataTemplate(tSelector, typeof(InfoHelpList), "DefaultItemList");                // <- Infoitemlist               
             AddDataTemplate(tSelector, typeof(InfoHelpContent), "SettingsMenuItemContent");          // <- InfoitemContent
             AddDataTemplate(tSelector, typeof(InfoKachel), "InfoItemKachel");     // <-Infokachel information feature
             AddDataTemplate(tSelector, typeof(InfoHeader), "InfoItemHeader");
