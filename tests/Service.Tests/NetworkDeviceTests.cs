@@ -52,5 +52,29 @@ namespace Service.Tests
             Assert.Equal(2, adaptor.GetNWDData().Count);
             service.Stop();
         }
+
+        [Fact]
+        public void GatewayRatesFromMInfraIS3ReachTheRouterChart()
+        {
+            Factory factory = new Factory();
+            CMIOB_IPMac igd = Entry("001122334403", "10.0.0.254");
+            igd.UPnP_RefList.Add(new UPnP_Ref("uuid:igd") { Device = UPnPDetectType.InternetGatewayDevice, FriendlyName = "gateway" });
+            factory.Side.IPMacs = new[] { igd };
+            IS3 is3 = new IS3();
+            is3.IGDs = new[] { new MInfraIS3IF.Info.MIO_UPnPRtr() { UDN = "uuid:igd", Visibility = true, ExternalIPAddress = "203.0.113.7" } };
+            AsyncService service = Connected.Start(factory, is3);
+            CMIOBHelpers helper = new CMIOBHelpers(new Tracer(), service);
+            IPMacAdaptor adaptor = new IPMacAdaptor(service, helper, new Utilities.Utilities(new Tracer(), null), new ConnectionInformation(service, helper, new Tracer()), new Tracer());
+
+            Assert.Equal("203.0.113.7", Assert.Single(adaptor.GetIGDNWDData()).ExternalIPAddress.Value);
+
+            List<string> rates = new List<string>();
+            adaptor.RegisterForRouterTransferrate((up, down) => rates.Add(up + "/" + down), igd.ID);
+            ((MInfraIS3IF.IClientInfoCallback)is3.Dispatcher).UPnPRtrReceived(new MInfraIS3IF.Info.MIO_UPnPRtr() { UDN = "uuid:igd", ByteSendRate = 100, ByteReceiveRate = 900 });
+            ((MInfraIS3IF.IClientInfoCallback)is3.Dispatcher).UPnPRtrReceived(new MInfraIS3IF.Info.MIO_UPnPRtr() { UDN = "uuid:other", ByteSendRate = 1, ByteReceiveRate = 1 });
+            Assert.Equal(new[] { "100/900" }, rates);
+            Assert.Equal(900, Assert.Single(adaptor.GetCachedRouterTransferRateEntries(igd.ID)).Down);
+            service.Stop();
+        }
     }
 }

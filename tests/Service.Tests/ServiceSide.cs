@@ -139,9 +139,17 @@ namespace Service.Tests
         /// </summary>
         public static AsyncService Start(Factory factory)
         {
-            AsyncService service = new AsyncService(factory, new NoIS3(), new Tracer());
+            return Start(factory, new NoIS3());
+        }
+
+        /// <summary>
+        /// Started and waited for until the MInfraIS3 connection has been tried.
+        /// </summary>
+        public static AsyncService Start(Factory factory, IValmeRenFactory is3)
+        {
+            AsyncService service = new AsyncService(factory, is3, new Tracer());
             ManualResetEvent initialized = new ManualResetEvent(false);
-            service.RegisterOrCallInitializationHandler(state => { if (state == ServiceConnectionState.Initialized) initialized.Set(); });
+            service.RegisterOrCallInitializationHandlerForMInfraIS3(state => { if (state == ServiceConnectionState.Initialized || state == ServiceConnectionState.ServiceCommunicationError) initialized.Set(); });
             service.StartAsync();
             if (!initialized.WaitOne(5000))
             {
@@ -149,5 +157,35 @@ namespace Service.Tests
             }
             return service;
         }
+    }
+}
+
+namespace Service.Tests
+{
+    /// <summary>
+    /// Plays the MInfraIS3 service: its events go through the program's MIO event dispatcher.
+    /// </summary>
+    sealed class IS3 : IValmeRenFactory, IValmeRen, IMInfraIS3GetMIOLists, ValmeRen.MInfraIS3IFProxy.IMInfraIS3Control
+    {
+        public ValmeRen.MInfraIS3IFProxy.MIOEventDispatcher Dispatcher = ValmeRen.MInfraIS3IFProxy.MIOEventDispatcher.CreateMIOEventDispatcher(Guid.NewGuid());
+        public MInfraIS3IF.Info.MIO_UPnPRtr[] IGDs = new MInfraIS3IF.Info.MIO_UPnPRtr[0];
+
+        public IValmeRen CreateValmeRen(MInfraIS3IF.ClientType clientType, MInfraIS3IF.IFVersion interfaceVersion) { return this; }
+        public IValmeRen CreateValmeRenWithLocalPerf(MInfraIS3IF.ClientType clientType, MInfraIS3IF.IFVersion interfaceVersion) { return this; }
+        public IMInfraIS3Events MInfraIS3Events { get { return Dispatcher; } }
+        public IMInfraIS3GetMIOLists MInfraIS3Lists { get { return this; } }
+        public ValmeRen.MInfraIS3IFProxy.IMInfraIS3Control MInfraIS3Control { get { return this; } }
+        public MInfraIS3IF.Info.MIO_Memory[] GetMIO_MemoryList() { return new MInfraIS3IF.Info.MIO_Memory[0]; }
+        public MInfraIS3IF.Info.MIO_Processor[] GetMIO_ProcessorList() { return new MInfraIS3IF.Info.MIO_Processor[0]; }
+        public MInfraIS3IF.Info.MIO_PhysDiskPerformance[] GetMIO_PhysDiskPerformanceList() { return new MInfraIS3IF.Info.MIO_PhysDiskPerformance[0]; }
+        public MInfraIS3IF.Info.MIO_PhysDisk[] GetMIO_PhysDiskList() { return new MInfraIS3IF.Info.MIO_PhysDisk[0]; }
+        public MInfraIS3IF.Info.MIO_UPnPRtr[] GetMIO_UPnPRtrList() { return IGDs; }
+        public void Register() { }
+        public void SelectMask(MInfraIS3IF.MIObjectMask mask) { }
+        public void StartScan(int prio, MInfraIS3IF.StartScanParams startParams) { }
+        public void StopScan() { }
+        public void Unregister() { }
+        public void Command(MInfraIS3IF.ServiceCmd cmd, string param1, string param2) { }
+        public void IsAlive() { }
     }
 }
