@@ -124,6 +124,16 @@ namespace Service.Tests
     }
 
     /// <summary>
+    /// The connection service is not there.
+    /// </summary>
+    sealed class NoIS2 : IServiceInterfaceFactory
+    {
+        public IServiceInterface CreateServiceInterfaceWithCache(ClientType clientType, IFVersion interfaceVersion) { throw new System.ServiceModel.EndpointNotFoundException(); }
+        public IServiceInterface CreateServiceInterface(ClientType clientType, IFVersion interfaceVersion) { throw new NotSupportedException(); }
+        public IServiceInterface CreateServiceInterfaceWithCacheAndOwnCallback(IClientInfoCallback eventDeMultiplexer, ClientType clientType, IFVersion interfaceVersion) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>
     /// The MInfraIS3 service is not there.
     /// </summary>
     sealed class NoIS3 : IValmeRenFactory

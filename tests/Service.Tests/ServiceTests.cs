@@ -127,6 +127,26 @@ namespace Service.Tests
         }
 
         [Fact]
+        public void WithoutTheServiceNothingIsDoneAndTheStateSaysSo()
+        {
+            AsyncService service = new AsyncService(new NoIS2(), new NoIS3(), new Tracer());
+            ConnectionInformation info = new ConnectionInformation(service, new CMIOBHelpers(new Tracer(), service), new Tracer());
+            ConnectionInformationStateMachine states = new ConnectionInformationStateMachine(info, service, new NM());
+            System.Threading.ManualResetEvent unavailable = new System.Threading.ManualResetEvent(false);
+            states.StateServiceUnavailable += delegate { unavailable.Set(); };
+            service.StartAsync();
+            Assert.True(unavailable.WaitOne(5000));
+
+            bool called = false;
+            service.DoOnlyIfMInfraIS2IsInitialized(s => { called = true; });
+            Assert.False(called);
+            Assert.Equal(-1, service.DoOnlyIfMInfraIS2IsInitialized(s => 1, -1));
+            Assert.Equal(ReducedWanState.Unknown, info.GetReducedWANState());
+            Assert.Null(info.GetDefaultRoute().ConnectionInfo);
+            service.Stop();
+        }
+
+        [Fact]
         public void TransferRatesReachHandlersNormalizedAndAreCached()
         {
             ConnectionInformation noConnection = new ConnectionInformation(new AsyncService(new Factory(), new NoIS3(), new Tracer()), new CMIOBHelpers(new Tracer(), null), new Tracer());
