@@ -1,8 +1,8 @@
 namespace ItemProvider
 {
     /// <summary>
-    /// The values feed GenerateGuid, so changing a number changes the item's ID and loses its saved
-    /// pinned state.
+    /// The members feed GenerateGuid, which hashes their name, so renaming one changes the item's
+    /// ID and loses its saved pinned state.
     /// </summary>
     public enum ItemIdentifier
     {
