@@ -6,7 +6,6 @@ using Item;
 using View;
 using System.Reflection;
 using Interfaces;
-using SettingsControl;
 using Ninject;
 using Fendavel.CommonUtils;
 using UpdateManager;

@@ -45,6 +45,7 @@ namespace CoCPit
             // App asks for IUtilities first, on the GUI thread, before it binds the Dispatcher.
             Bind<IUtilities>().To<global::Utilities.Utilities>().InScope(scope)
                 .WithConstructorArgument("guiDispatcher", (context) => Dispatcher.CurrentDispatcher);
+            Bind<IScreenHelper>().To<global::Utilities.ScreenPlacementHelper>().InScope(scope);
             Bind<IControlStateDependendActionsFactory>().To<global::Utilities.ControlLicenseDependedActionsFactory>().InScope(scope);
 
             // settings, persistence, updates
