@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Interop;
 using System.Windows.Threading;
 using A;
 using Fendavel.CommonUtils;
@@ -151,7 +152,6 @@ namespace Interaction
                 m_toolbarWindow.DeActivateHide();
             }
             m_toolbarWindow.Show();
-            m_toolbarWindow.Activate();
         }
 
         private void CollapseToolbar()
@@ -179,7 +179,8 @@ namespace Interaction
         /// </summary>
         public void PositionToolbarWindow()
         {
-            if (m_toolbarWindow == null || !m_toolbarWindow.IsLoaded)
+            // The screen's DPI is read through the window handle, which exists from SourceInitialized on.
+            if (m_toolbarWindow == null || new WindowInteropHelper(m_toolbarWindow).Handle == IntPtr.Zero)
             {
                 return;
             }
