@@ -88,7 +88,7 @@ namespace CoCPit
             Bind<ISocialBrowserAdaptor>().To<global::Adaptors.WetterAdaptor>().InScope(scope).Named("wetter");
             Bind<global::Interaction.Interaction>().ToSelf().InSingletonScope();
             Bind<IHelpContent>().To<global::View.HelpContent>().InScope(scope)
-                .WithConstructorArgument("uri", new Uri(HelpContentUri));
+                .WithConstructorArgument("uri", (context) => new Uri(HelpContentUri));
 
             // items: every provider registers its item types once, so one instance each
             Bind<IItemProviderPersistence>().To<ItemProviderPersistence>().InScope(scope);
