@@ -55,6 +55,11 @@ namespace Interaction
         private bool m_isReInitOfHiddenWindowsAllowed;
 
         /// <summary>
+        /// Gives each list window its advert header entry.
+        /// </summary>
+        private global::Item.AdvertisementItem m_advertisementItem;
+
+        /// <summary>
         /// The kernel gives the services the windows need when they are built; they depend on
         /// this instance themselves, so they cannot be constructor arguments.
         /// </summary>
@@ -451,8 +456,12 @@ namespace Interaction
         private ListWindow CreateListWindow(IItemProvider itemProvider, int layer, IViewContext viewContext, IViewContext headerViewContext,
             TopHeight topAndHeightOfParentViewItem, int minVisibleItems, IViewItem parentViewItem, bool shouldHideInsteadOfClose, bool shouldUseScaleFactor)
         {
+            if (m_advertisementItem == null)
+            {
+                m_advertisementItem = m_kernel.Get<global::Item.AdvertisementItem>();
+            }
             return new ListWindow(itemProvider, layer, this, this, viewContext, headerViewContext, m_traceFactory, m_settings,
-                topAndHeightOfParentViewItem, minVisibleItems, parentViewItem, null,
+                topAndHeightOfParentViewItem, minVisibleItems, parentViewItem, m_advertisementItem.GetAdvertisementHeader(layer),
                 m_kernel.Get<ILicenseInformation>(), m_kernel.Get<ICommandFactory>(), m_utilities, m_kernel.TryGet<IAdvertising>(),
                 m_kernel.Get<IConnectionInformation>(), shouldHideInsteadOfClose, shouldUseScaleFactor);
         }
