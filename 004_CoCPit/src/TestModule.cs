@@ -114,7 +114,8 @@ namespace CoCPit
             Bind<IReporting>().To<global::MasterManager.Reporting>().InScope(scope);
             Bind<IUserContextEventsWatcher>().To<global::MasterManager.UserContextEventsWatcher>().InScope(scope);
             Bind<IAutoSuggestionSystem>().To<global::MasterManager.AutoSuggestionSystem>().InScope(scope);
-            Bind<global::MasterManager.MasterManager>().ToSelf().InScope(scope);
+            // one instance, so a second start signals the one that runs; App disposes it after the scope
+            Bind<global::MasterManager.MasterManager>().ToSelf().InSingletonScope();
         }
     }
 }
