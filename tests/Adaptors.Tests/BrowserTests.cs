@@ -9,6 +9,7 @@ using System.Threading;
 using CefSharp;
 using Fendavel.CommonUtils;
 using Interfaces;
+using Shared.Tests;
 using Xunit;
 
 namespace Adaptors.Tests

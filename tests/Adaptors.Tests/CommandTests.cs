@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 
 using Interfaces;
+using Shared.Tests;
 using Xunit;
 
 namespace Adaptors.Tests

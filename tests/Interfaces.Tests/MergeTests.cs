@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using ViewHelper;
+using Shared.Tests;
 using Xunit;
 
 namespace Interfaces.Tests

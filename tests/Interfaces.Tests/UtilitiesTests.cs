@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Fendavel.CommonUtils;
+using Shared.Tests;
 using Xunit;
 
 namespace Interfaces.Tests

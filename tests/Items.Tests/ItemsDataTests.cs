@@ -6,6 +6,7 @@ using HardDiskInformationSource;
 using Interfaces;
 using Item;
 using MInfraIS3IF.Info;
+using Shared.Tests;
 using Xunit;
 
 namespace Items.Tests

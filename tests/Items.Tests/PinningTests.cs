@@ -6,6 +6,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Fendavel.CommonUtils;
 using Interfaces;
 using ItemProvider;
+using Shared.Tests;
 using Xunit;
 
 namespace Items.Tests

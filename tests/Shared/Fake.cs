@@ -4,11 +4,11 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
-namespace Interfaces.Tests
+namespace Shared.Tests
 {
     /// <summary>
     /// Plays any interface: members named in Members answer, the others return defaults; Calls
-    /// records each call as "name(arg, ...)".
+    /// records each call as "name(arg, ...)". One file, linked into each test project that plays interfaces.
     /// </summary>
     internal sealed class Fake<T> : RealProxy where T : class
     {
