@@ -1,4 +1,10 @@
+// One file for both namespaces that callers name: built in 016 as Fendavel.MSystemHlp.OS and,
+// linked, in 018 as Fendavel.OS (018's csproj defines FENDAVEL_OS).
+#if FENDAVEL_OS
+namespace Fendavel.OS
+#else
 namespace Fendavel.MSystemHlp.OS
+#endif
 {
     /// <summary>
     /// Win32 system error codes (winerror.h, lmerr.h, wininet.h), with the values Windows returns.
