@@ -10,6 +10,7 @@ using MInfraIS3IF.Info;
 using ValmeRen;
 using ValmeRen.MInfraIS3IFProxy;
 using ValmeRen.UserModeAgent;
+using Shared.Tests;
 using Xunit;
 
 namespace HardDiskInformationSource.Tests
@@ -20,17 +21,6 @@ namespace HardDiskInformationSource.Tests
     /// </summary>
     public class HardDiskTests
     {
-        sealed class Tracer : ITrace, ITraceFactory
-        {
-            public void Writeline(string message, params object[] args) { }
-            public void AssertAndWriteLine(string message, params object[] args) { }
-            public void TraceException(Exception e) { }
-            public ITrace GetDebugTracer() { return this; }
-            public ITrace GetDebugTracer(string prefix) { return this; }
-            public List<string> GetDeactivatedHandlers() { return new List<string>(); }
-            public event EventHandler DeactivatedHandlersChanged;
-        }
-
         /// <summary>
         /// The program's service object, with MInfraIS3 initialized.
         /// </summary>

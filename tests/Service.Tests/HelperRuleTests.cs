@@ -2,6 +2,7 @@ using System;
 using CMIOBHelper;
 using Fendavel.MInfraIS2.Info;
 using Fendavel.Transferrate;
+using Shared.Tests;
 using Xunit;
 
 namespace Service.Tests

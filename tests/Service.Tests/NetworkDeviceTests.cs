@@ -5,6 +5,7 @@ using Fendavel.MInfraIS2;
 using Fendavel.MInfraIS2.Info;
 using Fendavel.MSystemHlp.Container;
 using Interfaces;
+using Shared.Tests;
 using Xunit;
 
 namespace Service.Tests

@@ -11,20 +11,10 @@ using Fendavel.MSystemHlp.Web;
 using Interfaces;
 using MCommon.MInfraIS2;
 using ValmeRen;
+using Shared.Tests;
 
 namespace Service.Tests
 {
-    sealed class Tracer : ITrace, ITraceFactory
-    {
-        public void Writeline(string message, params object[] args) { }
-        public void AssertAndWriteLine(string message, params object[] args) { }
-        public void TraceException(Exception e) { }
-        public ITrace GetDebugTracer() { return this; }
-        public ITrace GetDebugTracer(string prefix) { return this; }
-        public List<string> GetDeactivatedHandlers() { return new List<string>(); }
-        public event EventHandler DeactivatedHandlersChanged;
-    }
-
     /// <summary>
     /// Plays the connection service: answers the list requests from its lists (counting them) and
     /// calls back through the program's callback endpoint.

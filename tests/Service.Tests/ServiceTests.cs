@@ -7,6 +7,7 @@ using Fendavel.MInfraIS2.Info;
 using Fendavel.Transferrate;
 using Interfaces;
 using NMRemoteCommand;
+using Shared.Tests;
 using Xunit;
 
 namespace Service.Tests

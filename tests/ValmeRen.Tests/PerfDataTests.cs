@@ -5,6 +5,7 @@ using System.Threading;
 using MInfraIS3IF.Info;
 using ValmeRen.MInfraIS3IFProxy;
 using ValmeRen.UserModeAgent;
+using Shared.Tests;
 using Xunit;
 
 namespace ValmeRen.Tests

@@ -3,6 +3,7 @@ using MInfraIS3IF;
 using MInfraIS3IF.Info;
 using ValmeRen.MInfraIS3IFProxy;
 using ValmeRen.UserModeAgent;
+using Shared.Tests;
 using Xunit;
 
 namespace ValmeRen.Tests

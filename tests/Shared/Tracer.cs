@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using Fendavel.CommonUtils;
 
-namespace ValmeRen.Tests
+namespace Shared.Tests
 {
+    /// <summary>
+    /// Tracer and trace factory in one; Lines keeps each message written. Linked into the test projects that need one.
+    /// </summary>
     sealed class Tracer : ITrace, ITraceFactory
     {
         public readonly List<string> Lines = new List<string>();
