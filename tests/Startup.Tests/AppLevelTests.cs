@@ -5,6 +5,7 @@ using System.Threading;
 using Fendavel.CommonUtils;
 using Interfaces;
 using MasterManager;
+using Shared.Tests;
 using Xunit;
 
 namespace Startup.Tests

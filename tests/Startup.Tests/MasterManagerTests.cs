@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Fendavel.CommonUtils;
 using Interfaces;
+using Shared.Tests;
 using Xunit;
 
 namespace Startup.Tests
