@@ -30,7 +30,7 @@ namespace Settings
 		/// The lookup in CultureInfoNameFromLanguage walks this table in order and ignores case, so
 		/// the first matching entry wins.
 		/// </summary>
-		static readonly Dictionary<string, string> languageCultures = new Dictionary<string, string>() ///  [sic] empty string because default is english.US
+		static readonly LanguageCultureTable languageCultures = new LanguageCultureTable() ///  [sic] empty string because default is english.US
 		{
 			{ResourceStrings.Get(640),ResourceStrings.Get(635) } /// default
 			,{ResourceStrings.Get(653),ResourceStrings.Get(668) }

@@ -16,6 +16,7 @@ using Fendavel.CommonUtils;
 using Fendavel.OS;
 namespace Settings
 {
+#if APPBASEDATA_TWIN // twin of AppBaseData.cs and InstallInfo.cs, which are built
     #region appl.bdf
 
     /// <summary>
@@ -449,6 +450,7 @@ namespace Settings
     }
 
     #endregion
+#endif
 }
 
 namespace Settings

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Globalization;
 using System.Text;
 using Fendavel.CommonUtils;
-using OSHlp;
 using Interfaces;
 using LogicNP.CryptoLicensing;
 using A;
@@ -38,7 +37,7 @@ namespace Settings
 		private readonly ITrace m_tDbgTracer;
 		private readonly IPersistence m_Persistence;
 		private readonly IUtilities m_utils;
-		private readonly AppBaseDataMonitor m_appBaseData;
+		private readonly AppBaseData m_appBaseData;
 		private PropertyChangedEventHandler _propertyChanged;
 
 		/// <summary>
@@ -87,6 +86,10 @@ namespace Settings
 		private bool _isDebugModeEnabled;
 		private bool _AllowManipulateLicense;
 		private bool _WasProgrammAutostarted;
+		private bool _PowermodeRestarted;
+		private bool _ExceptRestarted;
+		private const string powermodeRestartArgument = "-doublestart";
+		private readonly RedirectWebUri m_redirectWebUri = new RedirectWebUri();
 		private TimeSpan _TR64ExtendedInfoRefreshInterval = TimeSpan.FromMinutes(5);
 
 		public Settings( ITraceFactory tFactory,
@@ -99,7 +102,7 @@ namespace Settings
 			m_Persistence = persistence;
 			// storage loading
 			LoadToStorage();
-			m_appBaseData = new AppBaseDataMonitor(m_tDbgTracer, m_utils);
+			m_appBaseData = new AppBaseData(m_tDbgTracer, m_utils);
 		}
 
 		/// <summary>
@@ -118,15 +121,15 @@ namespace Settings
 				data = new Dictionary<string, object>();
 			}
 			// here we check some first-start configuration stuff
-			FirstStartConfigurationHandler startupConfigurationHandler = new 
-				FirstStartConfigurationHandler(m_tDbgTracer, m_utils);
+			AppInitStateModel startupConfigurationHandler = new 
+				AppInitStateModel(m_tDbgTracer, m_utils);
 
-			// If the program arguments mark a first start, the handler may overwrite values that
-			// were just loaded. So this check must run after the dictionary is filled.
-			if (startupConfigurationHandler.checkForFirstStartProgramArguments())
+			// If the installer's state file marks a first start, the signal is reset so that only
+			// this start counts as the first. This check runs after the dictionary is filled.
+			if (startupConfigurationHandler.IsInitialSignalSet())
 			{
 				IsFirstStart = true;
-				startupConfigurationHandler.manipulateSettings();
+				startupConfigurationHandler.ResetInitialSignal();
 				return;
 			}
 		}
@@ -667,6 +670,52 @@ namespace Settings
 					value);
 			}
 		}
+
+		public IRedirectWebUri RedirectWebUri
+		{
+			get
+			{
+				return m_redirectWebUri;
+			}
+		}
+
+		/// <summary>
+		/// Per-run flags set from the program arguments; not stored.
+		/// </summary>
+		public Boolean PowermodeRestarted
+		{
+			get
+			{
+				return _PowermodeRestarted;
+			}
+			set
+			{
+				_PowermodeRestarted = value;
+			}
+		}
+
+		public Boolean ExceptRestarted
+		{
+			get
+			{
+				return _ExceptRestarted;
+			}
+			set
+			{
+				_ExceptRestarted = value;
+			}
+		}
+
+		/// <summary>
+		/// The argument that marks the new process as a power-mode restart.
+		/// </summary>
+		public String PowermodeRestartCommandLine
+		{
+			get
+			{
+				return powermodeRestartArgument;
+			}
+		}
     }
 
 	/// <summary>
@@ -768,6 +817,7 @@ namespace Settings
 		}
 	}
 
+#if USAGE_REPORT
 	/// <summary>
 	/// Flattens a UsageReport and a StatisticsDataSet into one serializable record. The 64-bit
 	/// bitmaps are split into 32-bit flag types so they print as flag names.
@@ -956,4 +1006,5 @@ namespace Settings
 			return sb.ToString();
 		}
 	}
+#endif
 }
