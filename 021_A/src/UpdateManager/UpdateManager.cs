@@ -102,7 +102,7 @@ namespace UpdateManager
                 this.updateConfig = updateConfig;
 
                 this.updateLoader = new PF(this.traceFactory, this.utilities, settings);
-                this.updateLoader.A
+                this.updateLoader.B
                     += this.OnUpdatesIniLoaded;
 
                 // The locally stored update info is loaded first so that state and notifications
@@ -137,7 +137,7 @@ namespace UpdateManager
 
                 this.updatesIni = null;
 
-                this.updateLoader.A
+                this.updateLoader.B
                     -= this.OnUpdatesIniLoaded;
                 this.updateLoader = null;
 

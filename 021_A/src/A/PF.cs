@@ -1,0 +1,206 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Fendavel.CommonUtils;
+using Fendavel.OS;
+using Interfaces;
+using UpdateManager;
+
+namespace A
+{
+    /// <summary>
+    /// The update loader: loads the update ini from the address the settings give for
+    /// RedirectWebUriType.upd_update_ini into the program data folder, and the setup package
+    /// from beside it.
+    /// </summary>
+    internal sealed class PF
+    {
+        /// <summary>
+        /// What A(MF) loads: A the update ini, B the setup package (started once loaded).
+        /// </summary>
+        internal enum MF
+        {
+            A,
+            B,
+        }
+
+        /// <summary>
+        /// End of an update ini load: the error code and, on success, the loaded ini.
+        /// </summary>
+        internal sealed class NF : EventArgs
+        {
+            internal NF(SystemErrorCodes result, UpdatesIni updatesIni)
+            {
+                this.A = result;
+                this.au = updatesIni;
+            }
+
+            internal SystemErrorCodes A { get; private set; }
+
+            internal UpdatesIni au { get; private set; }
+        }
+
+        private const string SetupFileName = "CoCPitSetup.exe";
+
+        private ITraceFactory traceFactory;
+        private ITrace trace;
+        private IUtilities utilities;
+        private ISettings settings;
+        private object syncRoot = new object();
+        private bool loadRunning;
+
+        /// <summary>
+        /// Raised on a worker thread when a load started with A(string) has ended.
+        /// </summary>
+        internal event EventHandler<NF> B;
+
+        internal PF(ITraceFactory tFactory, IUtilities utils, ISettings settings)
+        {
+            this.traceFactory = tFactory;
+            this.trace = tFactory.GetDebugTracer("UpdLoader");
+            this.utilities = utils;
+            this.settings = settings;
+        }
+
+        /// <summary>
+        /// Starts loading the update ini; the result comes with event B.
+        /// </summary>
+        /// <returns>Success; ERROR_INVALID_STATE while a load runs; ERROR_INVALID_PARAMETER
+        /// when the settings give no valid address</returns>
+        internal SystemErrorCodes A(string installVersion)
+        {
+            Uri iniUri = this.GetIniUri();
+            if (iniUri == null)
+            {
+                return SystemErrorCodes.ERROR_INVALID_PARAMETER;
+            }
+
+            lock (this.syncRoot)
+            {
+                if (this.loadRunning)
+                {
+                    return SystemErrorCodes.ERROR_INVALID_STATE;
+                }
+                this.loadRunning = true;
+            }
+
+            ThreadPool.QueueUserWorkItem(delegate { this.LoadIni(iniUri, installVersion); });
+            return SystemErrorCodes.Success;
+        }
+
+        /// <summary>
+        /// Loads the file at once; the setup package is then started.
+        /// </summary>
+        internal SystemErrorCodes A(MF file)
+        {
+            Uri iniUri = this.GetIniUri();
+            if (iniUri == null)
+            {
+                return SystemErrorCodes.ERROR_INVALID_PARAMETER;
+            }
+
+            string fileName = file == MF.B ? SetupFileName : UpdatesIni.UPDATE_INI_NAME;
+            string path = this.utilities.GetFullProgrammDataPath(fileName);
+            SystemErrorCodes result = this.Download(new Uri(iniUri, fileName), path);
+            if (result == SystemErrorCodes.Success && file == MF.B)
+            {
+                try
+                {
+                    Process.Start(path);
+                }
+                catch (Win32Exception ex)
+                {
+                    this.DebugOut("Setup start failed: " + ex.Message);
+                    result = SystemErrorCodes.ERROR_ACCESS_DENIED;
+                }
+            }
+            return result;
+        }
+
+        private Uri GetIniUri()
+        {
+            Uri uri;
+            string address = this.settings.RedirectWebUri.GetUri(RedirectWebUriType.upd_update_ini);
+            if (!Uri.TryCreate(address, UriKind.Absolute, out uri))
+            {
+                this.DebugOut("No valid update ini address: " + address);
+                return null;
+            }
+            return uri;
+        }
+
+        private void LoadIni(Uri iniUri, string installVersion)
+        {
+            UpdatesIni ini = new UpdatesIni(this.traceFactory, this.utilities);
+            SystemErrorCodes result = this.Download(iniUri, this.utilities.GetFullProgrammDataPath(UpdatesIni.UPDATE_INI_NAME));
+            if (result == SystemErrorCodes.Success)
+            {
+                result = ini.Load(installVersion);
+            }
+
+            lock (this.syncRoot)
+            {
+                this.loadRunning = false;
+            }
+
+            EventHandler<NF> loaded = this.B;
+            if (loaded != null)
+            {
+                loaded(this, new NF(result, result == SystemErrorCodes.Success ? ini : null));
+            }
+        }
+
+        /// <summary>
+        /// Loads into a temporary file first, so a failed load keeps the stored file.
+        /// </summary>
+        private SystemErrorCodes Download(Uri uri, string targetPath)
+        {
+            string tmpPath = targetPath + ".tmp";
+            try
+            {
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(uri, tmpPath);
+                }
+                File.Copy(tmpPath, targetPath, true);
+                File.Delete(tmpPath);
+                return SystemErrorCodes.Success;
+            }
+            catch (WebException ex)
+            {
+                this.DebugOut(string.Format("Load of {0} failed: {1}", uri, ex.Message));
+                HttpWebResponse response = ex.Response as HttpWebResponse;
+                if (response == null)
+                {
+                    return SystemErrorCodes.ERROR_HOST_UNREACHABLE;
+                }
+                if (response.StatusCode == HttpStatusCode.NotFound)
+                {
+                    return SystemErrorCodes.ERROR_FILE_NOT_FOUND;
+                }
+                return SystemErrorCodes.ERROR_GEN_FAILURE;
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                this.DebugOut(string.Format("Writing {0} failed: {1}", targetPath, ex.Message));
+                return SystemErrorCodes.ERROR_ACCESS_DENIED;
+            }
+            catch (IOException ex)
+            {
+                this.DebugOut(string.Format("Writing {0} failed: {1}", targetPath, ex.Message));
+                return SystemErrorCodes.ERROR_ACCESS_DENIED;
+            }
+        }
+
+        private void DebugOut(string log)
+        {
+            if (this.trace != null)
+            {
+                this.trace.Writeline(log);
+            }
+        }
+    }
+}
