@@ -27,24 +27,6 @@ namespace Startup.Tests
             Directory.Delete(m_folder, true);
         }
 
-        /// <summary>
-        /// Stands for the settings-folder persistence: one binary file per name.
-        /// </summary>
-        private sealed class FolderPersistence : IPersistence
-        {
-            private readonly string m_folder;
-            public FolderPersistence(string folder) { m_folder = folder; }
-            public void Serialize(string filename, object graph)
-            {
-                using (var fs = File.Create(Path.Combine(m_folder, filename))) { new BinaryFormatter().Serialize(fs, graph); }
-            }
-            public TResult DeSerialize<TResult>(string filename)
-            {
-                using (var fs = File.OpenRead(Path.Combine(m_folder, filename))) { return (TResult)new BinaryFormatter().Deserialize(fs); }
-            }
-            public bool Exists(string filename) { return File.Exists(Path.Combine(m_folder, filename)); }
-        }
-
         [Fact]
         public void SecondStartSignalsTheFirstAndIsToldItRuns()
         {
