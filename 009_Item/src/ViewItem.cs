@@ -14,7 +14,7 @@ namespace Item
   /// Base view item for one layer of an item: keeps a command table keyed by string, the hover flag
   /// and the toolbar arrow state, and follows settings changes until disposed.
   /// </summary>
-  public abstract class ViewItem : IViewItem
+  public abstract class ViewItem : IViewItem, System.Windows.Input.ICommand
   {
     #region fields
 
