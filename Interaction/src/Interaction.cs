@@ -268,7 +268,7 @@ namespace Interaction
 
         public void ShowList(IViewItem parentViewItem, IItemProvider listItemProvider, IViewContext viewContext, int minVisibleItems)
         {
-            ShowList(parentViewItem, listItemProvider, viewContext, viewContext, minVisibleItems, true);
+            ShowList(parentViewItem, listItemProvider, viewContext, m_kernel.Get<IViewContext>("headerViewContext"), minVisibleItems, true);
         }
 
         public void ShowList(IViewItem parentViewItem, IItemProvider listItemProvider, IViewContext viewContext, IViewContext headerViewContext, int minVisibleItems)
@@ -278,7 +278,7 @@ namespace Interaction
 
         public void ShowList(IViewItem parentViewItem, IItemProvider listItemProvider, IViewContext viewContext, int minVisibleItems, bool shouldUseScaleFactor)
         {
-            ShowList(parentViewItem, listItemProvider, viewContext, viewContext, minVisibleItems, shouldUseScaleFactor);
+            ShowList(parentViewItem, listItemProvider, viewContext, m_kernel.Get<IViewContext>("headerViewContext"), minVisibleItems, shouldUseScaleFactor);
         }
 
         /// <summary>
