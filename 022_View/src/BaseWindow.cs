@@ -276,9 +276,9 @@ namespace View
                 {
                     // Get the dragged ListViewItem
                     ItemsControl listBox = sender as ItemsControl;
-                    // Walks up from the element under the mouse to its ContentPresenter container.
-                    // The result is null when no such ancestor exists.
-                    ContentPresenter listViewItem = FindAnchestor<ContentPresenter>((DependencyObject)e.OriginalSource);
+                    // The list's item container that holds the element under the mouse (the tile
+                    // templates nest further ContentPresenters). The result is null outside any item.
+                    DependencyObject listViewItem = listBox.ContainerFromElement((DependencyObject)e.OriginalSource);
 
                     var s = listBox.ItemContainerGenerator.ItemFromContainer(listViewItem);
 
