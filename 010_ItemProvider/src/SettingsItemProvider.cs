@@ -29,9 +29,12 @@ namespace ItemProvider
         /// <param name="tFactory">Is used to generate trace components.</param>
         /// <param name="autostart">Holds the autostart flag.</param>
         /// <param name="license">Holds license expiration state.</param>
-        public SettingsItemProvider(IInteraction interaction, IPinning pinning, ICommandFactory commandFactory, IAsyncService service, IUtilities utils, ISettings settings, ITraceFactory tFactory, IAutostart autostart, ILicenseInformation license)
+        /// <param name="itemProviderPersistence">Restores a pinned settings item through this provider.</param>
+        public SettingsItemProvider(IInteraction interaction, IPinning pinning, ICommandFactory commandFactory, IAsyncService service, IUtilities utils, ISettings settings, ITraceFactory tFactory, IAutostart autostart, ILicenseInformation license, IItemProviderPersistence itemProviderPersistence)
             : base(interaction, pinning, commandFactory, service, utils, tFactory, settings)
         {
+            itemProviderPersistence.RegisterForItemType(this, typeof(SettingsItem));
+
             // The provider holds exactly one settings item, with a fixed id derived from its
             // identifier.
             _settingsItem = new SettingsItem(pinning, interaction, commandFactory, GenerateGuid(ItemIdentifier.SettingsItem), KL.A(510), settings, utils, _tFactory, autostart, license);
@@ -61,8 +64,7 @@ namespace ItemProvider
                 return _settingsItem;
             }
 
-            // There is nothing to restore or save for this provider, so SaveItems and Dispose do
-            // nothing.
+            // There is nothing to save for this provider, so SaveItems and Dispose do nothing.
             return null;
         }
 
