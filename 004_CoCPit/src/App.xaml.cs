@@ -172,6 +172,7 @@ namespace CoCPit
             // returns the dispatcher of the resolving thread, not necessarily the GUI one.
             m_kernel.Bind<Dispatcher>().ToMethod((context) => Dispatcher.CurrentDispatcher);
             m_kernel.Bind<IInteraction>().ToMethod((context) => m_kernel.Get<Interaction.Interaction>());
+            m_kernel.Bind<IAdvertising>().To<Advertising.BlankAdvertising>();
             m_kernel.Bind<CarrierServiceInterface.IServiceInterfaceFactory>().ToMethod((context) => CarrierServiceInterface.ServiceInterfaceFactory.CreateServiceInterfaceFactory(traceFactory));
             m_kernel.Bind<ValmeRen.IValmeRenFactory>().ToMethod((context) => ValmeRen.ValmeRenFactory.CreateValmeRenFactory(transferObjectTracer));
             m_kernel.Bind<DoWithLambdaCatch>().ToMethod((context) => LambdaCatchCreator.CreateTraceCatcher(traceFactory.GetDebugTracer()));
