@@ -97,6 +97,8 @@ namespace ItemProvider
             // raised on another thread.
             m_NMProcessAvailability = e.Availability;
             UpdateDisabledState(e.Availability);
+            // An open list takes the entries of the new state; its window refills on the GUI thread.
+            _utils.DoOnGuiDispatcher(RaiseItemsCollectionChanged);
         }
         private void CreateNMCommandsItems()
         {

@@ -25,9 +25,7 @@ namespace NMRemoteCommand
         private readonly string m_programPath;
         private readonly string m_processName;
         private readonly Timer m_checkTimer;
-        private readonly object m_lock = new object();
         private volatile NMProcessAvailability m_availability;
-        private bool m_startRequested;
 
         public event EventHandler<NMProcessAvailabilityChangedArgs> NMProcessAvailabilityChecked;
 
@@ -76,10 +74,6 @@ namespace NMRemoteCommand
                     m_tracer.Writeline("StartNetzManager: not started, {0}", m_availability);
                     return;
                 }
-                lock (m_lock)
-                {
-                    m_startRequested = true;
-                }
                 Process.Start(m_programPath);
                 Check();
             };
@@ -117,8 +111,8 @@ namespace NMRemoteCommand
         }
 
         /// <summary>
-        /// Running while its process lives; Starting after StartNetzManager until the process is
-        /// seen; else NotRunning when its file is there and NotInstalled when not.
+        /// Running while its process lives, else NotRunning when its file is there (also right after
+        /// StartNetzManager until its process is seen) and NotInstalled when not.
         /// </summary>
         private NMProcessAvailability CheckAvailability()
         {
@@ -131,15 +125,7 @@ namespace NMRemoteCommand
             {
                 process.Dispose();
             }
-            lock (m_lock)
-            {
-                if (processes.Length > 0)
-                {
-                    m_startRequested = false;
-                    return NMProcessAvailability.Running;
-                }
-                return m_startRequested ? NMProcessAvailability.Starting : NMProcessAvailability.NotRunning;
-            }
+            return processes.Length > 0 ? NMProcessAvailability.Running : NMProcessAvailability.NotRunning;
         }
 
         private bool SendCommand(int command, int page)

@@ -81,7 +81,6 @@ namespace Service
                 case NMProcessAvailability.NotRunning:
                 case NMProcessAvailability.Starting:
                 case NMProcessAvailability.Running:
-                case NMProcessAvailability.Installed:
                 case NMProcessAvailability.RunningWithProgressMessage:
                 case NMProcessAvailability.RunningWithSessionTimeoutMessage:
                     Raise(StateOfflineNMAvailable);

@@ -150,7 +150,7 @@ namespace Items.Tests
             using (NMRemoteCommand.NMInteraction nm = new NMRemoteCommand.NMInteraction(new EmptyTraceFactory(), null, TimeSpan.FromMinutes(1)))
             {
                 NMInteractionState state = new NMInteractionState(nm, updateManager.Object);
-                Assert.Equal(ImagesEnum.iUndefined, state.StateImage.Value);
+                Assert.Equal(ImagesEnum.ClosedOverlay, state.StateImage.Value);
                 Assert.Equal(Visibility.Visible, state.StateImageVisibility.Value);
                 Assert.Equal(Visibility.Collapsed, state.NMUpdatAvailableVisibility.Value);
 

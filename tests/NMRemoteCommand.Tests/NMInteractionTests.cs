@@ -91,8 +91,8 @@ namespace NMRemoteCommand.Tests
                 nm.StartNetzManager()();
                 NMProcessAvailability state = nm.GetNMProcessAvailability();
                 // Running while it lives; the copy ends at once without arguments, then it is
-                // still Starting until the program's process is seen.
-                Assert.True(state == NMProcessAvailability.Starting || state == NMProcessAvailability.Running, state.ToString());
+                // NotRunning, and a later start may start it again.
+                Assert.True(state == NMProcessAvailability.NotRunning || state == NMProcessAvailability.Running, state.ToString());
             }
         }
 

@@ -27,34 +27,12 @@ namespace Startup.Tests
             Directory.Delete(m_folder, true);
         }
 
-        private sealed class Scope : Ninject.Infrastructure.Disposal.INotifyWhenDisposed
-        {
-            public bool IsDisposed { get; private set; }
-            public event EventHandler Disposed;
-            public void Dispose()
-            {
-                IsDisposed = true;
-                if (Disposed != null)
-                {
-                    Disposed(this, null);
-                }
-            }
-        }
-
         [Fact]
         public void TheStartBindingsBelowTheViewResolve()
         {
-            var scope = new Scope();
-            var trace = new EmptyTraceFactory();
-            using (IKernel kernel = new StandardKernel(new NinjectSettings(), new TestModule(scope, trace)))
+            var scope = new AppKernel.Scope();
+            using (IKernel kernel = AppKernel.Create(scope, new EmptyTraceFactory()))
             {
-                // as App binds them
-                kernel.Bind<IUpdateManager>().ToMethod((context) => kernel.Get<UpdateManager.UpdateManager>());
-                kernel.Bind<INotificationSystem>().ToMethod((context) => kernel.Get<UpdateManager.UpdateManager>());
-                kernel.Bind<CarrierServiceInterface.IServiceInterfaceFactory>().ToMethod((context) => CarrierServiceInterface.ServiceInterfaceFactory.CreateServiceInterfaceFactory(trace));
-                kernel.Bind<ValmeRen.IValmeRenFactory>().ToMethod((context) => ValmeRen.ValmeRenFactory.CreateValmeRenFactory(trace));
-                kernel.Bind<DoWithLambdaCatch>().ToMethod((context) => LambdaCatchCreator.CreateTraceCatcher(trace.GetDebugTracer()));
-
                 Assert.IsType<Utilities.Utilities>(kernel.Get<IUtilities>());
                 // the program's data folder is a Windows path; here the files go to a folder of the test
                 kernel.Rebind<IUtilities>().ToConstant(new Fake<IUtilities>()
