@@ -294,13 +294,16 @@ namespace Interaction
         }
 
         /// <summary>
-        /// Shows the provider's pre-built window for the view item, building it when there is none.
+        /// Shows the pre-built window that lists the provider's items at the view item's next
+        /// layer (the tiles hand a new narrowed provider on every click), building it when there
+        /// is none.
         /// </summary>
         public void ShowListHideableWindow(IViewItem parentViewItem, IItemProvider itemProvider, IViewContext viewContext, IViewContext headerViewContext, int minVisibleItems)
         {
             CloseDownToThis(parentViewItem);
-            ListWindow window;
-            if (!m_hiddenWindows.TryGetValue(itemProvider, out window))
+            ListWindow window = m_hiddenWindows.Values.FirstOrDefault(w => w.GetLayer() == parentViewItem.GetLayer() + 1
+                && w.GetItemProvider().GetItems().SequenceEqual(itemProvider.GetItems()));
+            if (window == null)
             {
                 window = CreateListWindow(itemProvider, parentViewItem.GetLayer() + 1, viewContext, headerViewContext,
                     GetVerticalPosition(parentViewItem), minVisibleItems, parentViewItem, true, true);
