@@ -54,7 +54,7 @@ namespace Item
             _tracer = _tFactory.GetDebugTracer("CPUItem");
             _provider = cpuItemProvider;
             _convValToHumanReadableValueString = utils.GetUnitWithSizeIndicatorConverter(
-                                                                                "0.#",
+                                                                                "Byte",
                                                                                 "0.##");
             _adapter = cpuAdaptor;
             _service = service;

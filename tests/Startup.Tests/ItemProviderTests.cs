@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Threading;
 using Fendavel.CommonUtils;
 using Interfaces;
 using Item;
+using MInfraIS3IF.Info;
 using ItemProvider;
 using Ninject;
 using Shared.Tests;
@@ -11,7 +13,7 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// The item providers as the kernel App builds joins them (J11); the view contexts
+    /// The item providers as the kernel App builds joins them (J9, J11); the view contexts
     /// and Interaction, which are WPF, stand in as fakes, and the program's files go to a folder
     /// of the test.
     /// </summary>
@@ -50,6 +52,30 @@ namespace Startup.Tests
             NMInteractionState state = ((NMCommandsAnchorItem)provider.GetAnchorItem()).Data;
             Assert.Equal("Ist gerade nicht auf die externe Anwendung konzentriert", state.StateText.Value);
             Assert.Equal(ImagesEnum.ClosedOverlay, state.StateImage.Value);
+        }
+
+        [Fact]
+        public void TheCpuTileShowsTheMemoryInBytes()
+        {
+            var lists = new Fake<ValmeRen.IMInfraIS3GetMIOLists>()
+                .On("GetMIO_ProcessorList", a => new MIO_Processor[0])
+                .On("GetMIO_MemoryList", a => new[] { new MIO_Memory() { TotalPhys = 25280000000, AvailPhys = 413280000 } }).Object;
+            var is3 = new Fake<ValmeRen.IValmeRen>()
+                .On("get_MInfraIS3Lists", a => lists)
+                .On("get_MInfraIS3Events", a => new Fake<ValmeRen.IMInfraIS3Events>().Object)
+                .On("get_MInfraIS3Control", a => new Fake<ValmeRen.MInfraIS3IFProxy.IMInfraIS3Control>().Object).Object;
+            m_kernel.Rebind<ValmeRen.IValmeRenFactory>().ToConstant(new Fake<ValmeRen.IValmeRenFactory>().On("CreateValmeRenWithLocalPerf", a => is3).Object);
+            // the item is built before the service starts, as MasterManager is
+            CPUItemData data = ((CPUItem)m_kernel.Get<IItemProvider>("cpu").GetAnchorItem()).Data;
+            IAsyncService service = m_kernel.Get<IAsyncService>();
+            var initialized = new ManualResetEvent(false);
+            service.RegisterOrCallInitializationHandlerForMInfraIS3(s => { if (s == ServiceConnectionState.Initialized) initialized.Set(); });
+            service.StartAsync();
+            Assert.True(initialized.WaitOne(5000));
+
+            Assert.Equal("25.28 GigaByte", data.MemoryTotal.Value.Replace(",", "."));
+            Assert.Equal("413.28 MegaByte", data.MemoryFree.Value.Replace(",", "."));
+            Assert.Equal("24.87 GigaByte", data.MemoryUsed.Value.Replace(",", "."));
         }
     }
 }

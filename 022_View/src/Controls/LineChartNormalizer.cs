@@ -241,7 +241,7 @@ namespace View.Controls {
         }
 
         return new LineChartNormalizer(tFactory, binding, initPred(), CalcMax, 
-            utils.GetUnitWithSizeIndicatorConverter("b/s", "bit/s")); 
+            utils.GetUnitWithSizeIndicatorConverter("bit/s", "0.#")); 
       };
     }
 
