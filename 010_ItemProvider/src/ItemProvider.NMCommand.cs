@@ -25,6 +25,7 @@ namespace ItemProvider
         private readonly INMUpdateManager m_nmUpdateManager;
         private readonly INMInteraction m_nmInteraction;
         private readonly DoWithLambdaCatch m_lambdacatcher;
+        private readonly IStatisticsManager m_statisticsManager;
         private volatile NMProcessAvailability m_NMProcessAvailability;
         private volatile bool dispose = false;
         #endregion
@@ -33,7 +34,8 @@ namespace ItemProvider
 
         public NMCommandItemProvider(IInteraction interaction, IPinning pinning, IItemProviderPersistence itemProviderPersistence,
             ICommandFactory commandFactory, IAsyncService service, IUtilities utils, INMInteraction nmInteraction, ITraceFactory tFactory, 
-            [Ninject.Named("listViewContext")]IViewContext listViewContext, ISettings settings, INMUpdateManager nmUpdateManager)
+            [Ninject.Named("listViewContext")]IViewContext listViewContext, ISettings settings, INMUpdateManager nmUpdateManager,
+            IStatisticsManager statisticsManager)
             : base(interaction, pinning, commandFactory, service, utils, tFactory, settings)
         {
 
@@ -49,6 +51,7 @@ namespace ItemProvider
             m_lambdacatcher = LambdaCatchCreator.CreateTraceCatcher(_tracer);
 
             this.m_nmUpdateManager = nmUpdateManager;
+            this.m_statisticsManager = statisticsManager;
 
             m_anchorItem_NMCommand = new NMCommandsAnchorItem(_pinning, _interaction, _utils, _tFactory, _settings, m_nmInteraction,
                                                               this, m_nmUpdateManager, listViewContext, _utils.GenerateGuid("NMCommandAnchorItemProvider"));
@@ -165,9 +168,11 @@ namespace ItemProvider
             CommandDelegate execute = executeCommand;
             var id = GenerateGuid(itemIdentifier);
             // The command runs inside the trace catcher, so an exception from the remote call is
-            // traced and does not reach the menu.
+            // traced and does not reach the menu. Each click is counted; browser with dialling
+            // counts as a login command as well.
             m_dictOfItems.Add(id, new NMCommandItem(_pinning, _interaction, view => m_lambdacatcher.Invoke(delegate
                 {
+                    m_statisticsManager.AddNMCommandsClicked(itemIdentifier == ItemIdentifier.NMCommand_StartBrowserDefault);
                     _interaction.ExecuteAndClose(execute, view);
                 }),
                 id, itemText, itemImage, _utils, _tFactory, _settings, idOfEvent));

@@ -13,7 +13,7 @@ using Xunit;
 namespace Startup.Tests
 {
     /// <summary>
-    /// The item providers as the kernel App builds joins them (J9, J11); the view contexts
+    /// The item providers as the kernel App builds joins them (J9, J11, J18); the view contexts
     /// and Interaction, which are WPF, stand in as fakes, and the program's files go to a folder
     /// of the test.
     /// </summary>
@@ -52,6 +52,21 @@ namespace Startup.Tests
             NMInteractionState state = ((NMCommandsAnchorItem)provider.GetAnchorItem()).Data;
             Assert.Equal("Ist gerade nicht auf die externe Anwendung konzentriert", state.StateText.Value);
             Assert.Equal(ImagesEnum.ClosedOverlay, state.StateImage.Value);
+        }
+
+        [Fact]
+        public void AConnectionManagerCommandClickIsCountedInTheStoredStatistics()
+        {
+            var provider = (NMCommandItemProvider)m_kernel.Get<IItemProvider>("nmcommands");
+            var dialling = (NMCommandItem)provider.GetItem(provider.GenerateGuid(ItemIdentifier.NMCommand_StartBrowserDefault));
+            // the list entry's click: its template runs "PinItem"
+            ((ViewItem)dialling.GetList(2)).Execute("PinItem");
+            m_scope.Dispose();
+
+            IStatisticsDB stored = m_kernel.Get<IStatisticsDB>();
+            IStatisticsData data = stored.GetCurrentDataSet(stored.RegisterConsumer(StatisticsConsumerType.History, DBSource.local), true);
+            Assert.Equal(1u, data.NMCommandsClicked);
+            Assert.Equal(1u, data.NMSTSLoginCommandsClicked);
         }
 
         [Fact]
