@@ -128,6 +128,22 @@ namespace Service.Tests
         }
 
         [Fact]
+        public void AWiFiConnectionInInfrastructureModeIsReadFromTheServicesList()
+        {
+            // DOT11_BSS_TYPE infrastructure, as the service sends it (by name) in its connection list
+            CMIOB_Connection wlan = Connection("wlan", true, true);
+            wlan.WLANInfrastructureMode = (Fendavel.MSystemHlp.WLAN.Dot11BssType)1;
+            var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(CMIOB_Connection[]));
+            var stream = new System.IO.MemoryStream();
+            serializer.WriteObject(stream, new[] { wlan });
+            Assert.Contains(">Infrastructure<", System.Text.Encoding.UTF8.GetString(stream.ToArray()));
+
+            stream.Position = 0;
+            CMIOB_Connection read = Assert.Single((CMIOB_Connection[])serializer.ReadObject(stream));
+            Assert.Equal(wlan.WLANInfrastructureMode, read.WLANInfrastructureMode);
+        }
+
+        [Fact]
         public void WithoutTheServiceNothingIsDoneAndTheStateSaysSo()
         {
             AsyncService service = new AsyncService(new NoIS2(), new NoIS3(), new Tracer());

@@ -5,6 +5,8 @@ namespace Fendavel.MSystemHlp.WLAN
     /// </summary>
     public enum Dot11BssType : uint
     {
+        Infrastructure = 1,
+        Independent = 2,
         Any = 3
     }
 }

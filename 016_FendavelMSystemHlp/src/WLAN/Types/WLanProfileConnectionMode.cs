@@ -1,10 +1,12 @@
 namespace Fendavel.MSystemHlp.WLAN
 {
     /// <summary>
-    /// Connection mode of a WLAN profile, reported by the connection service. The code names no
-    /// mode, so none is listed here.
+    /// Connection mode of a WLAN profile, reported by the connection service (the profile's
+    /// connectionMode: auto or manual).
     /// </summary>
     public enum WLanProfileConnectionMode
     {
+        Auto = 0,
+        Manual
     }
 }

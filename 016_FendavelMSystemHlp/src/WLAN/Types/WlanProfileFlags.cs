@@ -8,6 +8,11 @@ namespace Fendavel.MSystemHlp.WLAN
     [Flags]
     public enum WlanProfileFlags : uint
     {
-        AllUser = 0
+        AllUser = 0,
+        GroupPolicy = 0x00000001,
+        User = 0x00000002,
+        GetPlaintextKey = 0x00000004,
+        ConnectionModeSetByClient = 0x00010000,
+        ConnectionModeAuto = 0x00020000
     }
 }
