@@ -28,57 +28,14 @@ namespace Startup.Tests
             Directory.Delete(m_folder, true);
         }
 
-        private sealed class Scope : Ninject.Infrastructure.Disposal.INotifyWhenDisposed
-        {
-            public bool IsDisposed { get; private set; }
-            public event EventHandler Disposed;
-            public void Dispose()
-            {
-                IsDisposed = true;
-                if (Disposed != null)
-                {
-                    Disposed(this, null);
-                }
-            }
-        }
-
-        /// <summary>
-        /// TestModule and App's bindings below the view, as App builds its kernel.
-        /// </summary>
-        private static IKernel AppKernel(Scope scope, ITraceFactory trace)
-        {
-            IKernel kernel = new StandardKernel(new NinjectSettings(), new TestModule(scope, trace));
-            // as App binds them
-            kernel.Bind<IUpdateManager>().ToMethod((context) => kernel.Get<UpdateManager.UpdateManager>());
-            kernel.Bind<INotificationSystem>().ToMethod((context) => kernel.Get<UpdateManager.UpdateManager>());
-            kernel.Bind<CarrierServiceInterface.IServiceInterfaceFactory>().ToMethod((context) => CarrierServiceInterface.ServiceInterfaceFactory.CreateServiceInterfaceFactory(trace));
-            kernel.Bind<ValmeRen.IValmeRenFactory>().ToMethod((context) => ValmeRen.ValmeRenFactory.CreateValmeRenFactory(trace));
-            kernel.Bind<DoWithLambdaCatch>().ToMethod((context) => LambdaCatchCreator.CreateTraceCatcher(trace.GetDebugTracer()));
-            return kernel;
-        }
-
-        /// <summary>
-        /// The program's data folder is a Windows path; here the files go to a folder of the test,
-        /// and the GUI dispatcher calls run at once.
-        /// </summary>
-        private void UseTestFolder(IKernel kernel)
-        {
-            kernel.Rebind<IUtilities>().ToConstant(new Fake<IUtilities>()
-                .On("GetFullProgrammDataPath", a => Path.Combine(m_folder, (string)a[0]))
-                .On("GetPersistentProgrammDataPath", a => Path.Combine(m_folder, (string)a[0]))
-                .On("DoOnGuiDispatcher", a => ((Delegate)a[a.Length - 1]).DynamicInvoke())
-                .On("DoSynchronouslyOnGuiDispatcher", a => ((Delegate)a[0]).DynamicInvoke()).Object);
-        }
-
         [Fact]
         public void TheStartBindingsBelowTheViewResolve()
         {
-            var scope = new Scope();
-            var trace = new EmptyTraceFactory();
-            using (IKernel kernel = AppKernel(scope, trace))
+            var scope = new AppKernel.Scope();
+            using (IKernel kernel = AppKernel.Create(scope, new EmptyTraceFactory()))
             {
                 Assert.IsType<Utilities.Utilities>(kernel.Get<IUtilities>());
-                UseTestFolder(kernel);
+                AppKernel.UseFolder(kernel, m_folder);
 
                 foreach (Type type in new[] { typeof(ISettings), typeof(IAutostart), typeof(IPersistence), typeof(IEncryptedPersistence),
                     typeof(IUpdateManager), typeof(INotificationSystem), typeof(INMUpdateManager),
@@ -113,10 +70,10 @@ namespace Startup.Tests
             Guid settingsID = Guid.Empty;
             foreach (bool isFirstStart in new[] { true, false })
             {
-                var scope = new Scope();
-                using (IKernel kernel = AppKernel(scope, trace))
+                var scope = new AppKernel.Scope();
+                using (IKernel kernel = AppKernel.Create(scope, trace))
                 {
-                    UseTestFolder(kernel);
+                    AppKernel.UseFolder(kernel, m_folder);
                     kernel.Bind<IInteraction>().ToConstant(new Fake<IInteraction>().Object);
                     IItem settingsItem = kernel.Get<ItemProvider.SettingsItemProvider>().GetItems()[0];
                     IItemProvider toolbarPinned = kernel.Get<IItemProvider>("GuiDispatcher");
