@@ -7,7 +7,7 @@ namespace Item
 	/// <summary>
 	/// Defines the <see cref="Drive_Kachel" />
 	/// </summary>
-	public sealed class Drive_Kachel : ViewItem, System.Windows.Input.ICommand
+	public sealed class Drive_Kachel : ViewItem
 	{
 		/// <summary>
 		/// Defines the DriveItem

@@ -7,7 +7,7 @@ namespace Item
 	/// <summary>
 	/// Defines the <see cref="Drive_List" />
 	/// </summary>
-	public sealed class Drive_List : ViewItem, System.Windows.Input.ICommand
+	public sealed class Drive_List : ViewItem
 	{
 		/// <summary>
         /// Defines the driveItem

@@ -10,7 +10,7 @@ namespace Item
     /// <summary>
     /// MainKachel -ViewItem.
     /// </summary>
-    public sealed class MainKachel : ViewItem, IViewItemNotDragable, System.Windows.Input.ICommand
+    public sealed class MainKachel : ViewItem, IViewItemNotDragable
     {
         #region local fields
         MainItem mMainItem;

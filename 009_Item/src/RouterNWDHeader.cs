@@ -9,7 +9,7 @@ namespace Item
   /// Header view of a router item; starts the item's updates under its own key on construction and
   /// stops them on disposal.
   /// </summary>
-  public sealed class RouterNWDHeader : ViewItem, System.Windows.Input.ICommand
+  public sealed class RouterNWDHeader : ViewItem 
   {
     #region fields
 

@@ -11,7 +11,7 @@ namespace Item
   /// Tile view of a router item; starts updates under its own key and forwards the item's data
   /// changes as its own property change.
   /// </summary>
-  public sealed class RouterNWDKachel : ViewItem, System.Windows.Input.ICommand
+  public sealed class RouterNWDKachel : ViewItem
   {
     #region fields
 

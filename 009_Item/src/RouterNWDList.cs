@@ -9,7 +9,7 @@ namespace Item
   /// List view of a router item; registers no updates, and adds pinning to the commands of the
   /// header.
   /// </summary>
-  public sealed class RouterNWDList : ViewItem, System.Windows.Input.ICommand
+  public sealed class RouterNWDList : ViewItem
   {
     #region fields
 
