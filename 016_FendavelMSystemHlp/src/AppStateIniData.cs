@@ -3,7 +3,7 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using Fendavel.MSystemHlp.OS;
+using Fendavel.OS;
 
 namespace Fendavel.MSystemHlp
 {
