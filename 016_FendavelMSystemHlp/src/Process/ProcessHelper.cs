@@ -1,6 +1,7 @@
 using System;
 using Fendavel.MSystemHlp.Container;
-using Fendavel.MSystemHlp.OS;
+using Fendavel.OS;
+using FileHelper = Fendavel.OS.FileIOHelper;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
