@@ -88,6 +88,19 @@ namespace LicenseManager
 			LicenseLoaded.Value = true;
 			LicNotFound.Value = false;
 		}
+
+		/// <summary>
+		/// Called by LiveEditLicenseWrapper on the state LicensedTransfered (1) and Demo (2), after
+		/// the event is listed; the first commit gives them no content, and their names say they
+		/// are not to be used.
+		/// </summary>
+		internal void WindowDemoDont1Use()
+		{
+		}
+
+		internal void WindowDemoDont2Use()
+		{
+		}
 		#region LocalValidateInEvaluatingStateResult
 		void LVE_valid_Checked(object sender, RoutedEventArgs e)
 		{
