@@ -133,6 +133,22 @@ namespace LicenseManager.Test
             LicenseLoaded.Value = false;
             LicNotFound.Value = true;
         }
+        /// <summary>
+        /// The test mode is the check of the mode box the wrapper enabled when it opened the window
+        /// (online or evaluation, the other one disabled). The wrapper closes it after an
+        /// activation and activates it again when the licence is not (or no longer) activated.
+        /// </summary>
+        internal void CloseTestMode()
+        {
+            onlineMode.IsChecked = false;
+            evalMode.IsChecked = false;
+        }
+
+        internal void ActivateTestMode()
+        {
+            onlineMode.IsChecked = onlineMode.IsEnabled;
+            evalMode.IsChecked = evalMode.IsEnabled;
+        }
         private void Loaded_Checked(object sender, RoutedEventArgs e)
         {
             _LicenseLoadResult = true;
