@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Threading;
 using Fendavel.CommonUtils;
 using Fendavel.OS;
@@ -70,7 +69,7 @@ namespace NMUpdateManager
                 return eC;
 
             String filePath = Path.Combine(Path.GetDirectoryName(iniPath), fileName);
-            eC = Download(new Uri(m_serverBaseUri, fileName), filePath);
+            eC = FileIOHelper.DownloadFile(new Uri(m_serverBaseUri, fileName), filePath, ErrorOut);
             if(SystemErrorCodes.NoError == eC)
             {
                 try
@@ -92,7 +91,7 @@ namespace NMUpdateManager
             String iniPath;
             SystemErrorCodes eC = ini.GetFullIniPath(out iniPath);
             if(SystemErrorCodes.NoError == eC)
-                eC = Download(new Uri(m_serverBaseUri, NMUpdatesIni.UPDATE_INI_NAME), iniPath);
+                eC = FileIOHelper.DownloadFile(new Uri(m_serverBaseUri, NMUpdatesIni.UPDATE_INI_NAME), iniPath, ErrorOut);
             if(SystemErrorCodes.NoError == eC)
                 eC = ini.Load(verString);
 
@@ -104,45 +103,6 @@ namespace NMUpdateManager
             EventHandler<UpdateDownloadDoneEventArgs> updateDone = UpdateDone;
             if(updateDone != null)
                 updateDone(this, new UpdateDownloadDoneEventArgs(eC, SystemErrorCodes.NoError == eC ? ini : null));
-        }
-
-        /// <summary>
-        /// Loads into a temporary file first, so a failed download keeps the old file.
-        /// </summary>
-        private SystemErrorCodes Download(Uri uri, String targetPath)
-        {
-            String tmpPath = targetPath + ".tmp";
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
-                using(WebClient client = new WebClient())
-                {
-                    client.DownloadFile(uri, tmpPath);
-                }
-                File.Copy(tmpPath, targetPath, true);
-                File.Delete(tmpPath);
-                return SystemErrorCodes.NoError;
-            }
-            catch(WebException ex)
-            {
-                ErrorOut(String.Format("Download of {0} failed: {1}", uri, ex.Message));
-                HttpWebResponse response = ex.Response as HttpWebResponse;
-                if(response == null)
-                    return SystemErrorCodes.ERROR_HOST_UNREACHABLE;
-                if(response.StatusCode == HttpStatusCode.NotFound)
-                    return SystemErrorCodes.ERROR_FILE_NOT_FOUND;
-                return SystemErrorCodes.ERROR_GEN_FAILURE;
-            }
-            catch(UnauthorizedAccessException ex)
-            {
-                ErrorOut(String.Format("Writing {0} failed: {1}", targetPath, ex.Message));
-                return SystemErrorCodes.ERROR_ACCESS_DENIED;
-            }
-            catch(IOException ex)
-            {
-                ErrorOut(String.Format("Writing {0} failed: {1}", targetPath, ex.Message));
-                return SystemErrorCodes.ERROR_ACCESS_DENIED;
-            }
         }
 
         private void ErrorOut(String errorMessage)

@@ -2,6 +2,7 @@
 
 using System;
 using System.IO;
+using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Security.Cryptography;
@@ -263,6 +264,46 @@ namespace Fendavel.OS
 		}
 
 #endregion
+
+		/// <summary>
+		/// Loads uri into targetPath (its folder made when missing) through a temporary file first, so a
+		/// failed load keeps the stored file. errorOut gets the reason of a failure.
+		/// </summary>
+		public static SystemErrorCodes DownloadFile(Uri uri, string targetPath, Action<string> errorOut)
+		{
+			string tmpPath = targetPath + ".tmp";
+			try
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
+				using (WebClient client = new WebClient())
+				{
+					client.DownloadFile(uri, tmpPath);
+				}
+				File.Copy(tmpPath, targetPath, true);
+				File.Delete(tmpPath);
+				return SystemErrorCodes.NoError;
+			}
+			catch (WebException ex)
+			{
+				errorOut(String.Format("Download of {0} failed: {1}", uri, ex.Message));
+				HttpWebResponse response = ex.Response as HttpWebResponse;
+				if (response == null)
+					return SystemErrorCodes.ERROR_HOST_UNREACHABLE;
+				if (response.StatusCode == HttpStatusCode.NotFound)
+					return SystemErrorCodes.ERROR_FILE_NOT_FOUND;
+				return SystemErrorCodes.ERROR_GEN_FAILURE;
+			}
+			catch (UnauthorizedAccessException ex)
+			{
+				errorOut(String.Format("Writing {0} failed: {1}", targetPath, ex.Message));
+				return SystemErrorCodes.ERROR_ACCESS_DENIED;
+			}
+			catch (IOException ex)
+			{
+				errorOut(String.Format("Writing {0} failed: {1}", targetPath, ex.Message));
+				return SystemErrorCodes.ERROR_ACCESS_DENIED;
+			}
+		}
 
 		public static SystemErrorCodes FileToString(
 			string strPath,

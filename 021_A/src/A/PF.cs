@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
 using System.Threading;
 using Fendavel.CommonUtils;
 using Fendavel.OS;
@@ -104,7 +103,7 @@ namespace A
 
             string fileName = file == MF.B ? SetupFileName : UpdatesIni.UPDATE_INI_NAME;
             string path = this.utilities.GetFullProgrammDataPath(fileName);
-            SystemErrorCodes result = this.Download(new Uri(iniUri, fileName), path);
+            SystemErrorCodes result = FileIOHelper.DownloadFile(new Uri(iniUri, fileName), path, this.DebugOut);
             if (result == SystemErrorCodes.Success && file == MF.B)
             {
                 try
@@ -135,7 +134,7 @@ namespace A
         private void LoadIni(Uri iniUri, string installVersion)
         {
             UpdatesIni ini = new UpdatesIni(this.traceFactory, this.utilities);
-            SystemErrorCodes result = this.Download(iniUri, this.utilities.GetFullProgrammDataPath(UpdatesIni.UPDATE_INI_NAME));
+            SystemErrorCodes result = FileIOHelper.DownloadFile(iniUri, this.utilities.GetFullProgrammDataPath(UpdatesIni.UPDATE_INI_NAME), this.DebugOut);
             if (result == SystemErrorCodes.Success)
             {
                 result = ini.Load(installVersion);
@@ -150,48 +149,6 @@ namespace A
             if (loaded != null)
             {
                 loaded(this, new NF(result, result == SystemErrorCodes.Success ? ini : null));
-            }
-        }
-
-        /// <summary>
-        /// Loads into a temporary file first, so a failed load keeps the stored file.
-        /// </summary>
-        private SystemErrorCodes Download(Uri uri, string targetPath)
-        {
-            string tmpPath = targetPath + ".tmp";
-            try
-            {
-                using (WebClient client = new WebClient())
-                {
-                    client.DownloadFile(uri, tmpPath);
-                }
-                File.Copy(tmpPath, targetPath, true);
-                File.Delete(tmpPath);
-                return SystemErrorCodes.Success;
-            }
-            catch (WebException ex)
-            {
-                this.DebugOut(string.Format("Load of {0} failed: {1}", uri, ex.Message));
-                HttpWebResponse response = ex.Response as HttpWebResponse;
-                if (response == null)
-                {
-                    return SystemErrorCodes.ERROR_HOST_UNREACHABLE;
-                }
-                if (response.StatusCode == HttpStatusCode.NotFound)
-                {
-                    return SystemErrorCodes.ERROR_FILE_NOT_FOUND;
-                }
-                return SystemErrorCodes.ERROR_GEN_FAILURE;
-            }
-            catch (UnauthorizedAccessException ex)
-            {
-                this.DebugOut(string.Format("Writing {0} failed: {1}", targetPath, ex.Message));
-                return SystemErrorCodes.ERROR_ACCESS_DENIED;
-            }
-            catch (IOException ex)
-            {
-                this.DebugOut(string.Format("Writing {0} failed: {1}", targetPath, ex.Message));
-                return SystemErrorCodes.ERROR_ACCESS_DENIED;
             }
         }
 
