@@ -76,7 +76,7 @@ namespace A {
             }
             // Reached when neither a callback object nor an instance context was given, which
             // leaves only the Type constructor.
-            return DuplexChannelFactory<TChannel>.CreateChannel(this.callbackType, this.binding, this.endpointAddress);
+            return DuplexChannelFactory<TChannel>.CreateChannel(new InstanceContext(Activator.CreateInstance(this.callbackType)), this.binding, this.endpointAddress);
         }
         
         /// <summary>
