@@ -80,7 +80,12 @@ namespace CMIOBCacheCapsule
 
         public void Clear()
         {
-            lock (this.items)
+            List<C> list = this.items;
+            if (list == null)
+            {
+                return;
+            }
+            lock (list)
             {
                 if (this.items != null)
                 {
