@@ -190,6 +190,7 @@ namespace CarrierServiceInterface
         {
             try
             {
+                if (info == null || tracer == null) return;
                 info.StopScan(id); // Stoppt den Scanvorgang. Falls das nicht vorher schon gemacht wurde.
             }
             catch (Exception e)
