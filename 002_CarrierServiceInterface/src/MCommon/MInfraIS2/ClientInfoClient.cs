@@ -99,6 +99,8 @@ namespace MCommon.MInfraIS2
           comObject.Close();
         }
         catch (CommunicationObjectFaultedException) { }
+        catch (TimeoutException) { comObject.Abort(); }
+        catch (CommunicationException) { comObject.Abort(); }
       }
       this._channel = null;
       if (pipe_CI != null)
@@ -157,6 +159,7 @@ namespace MCommon.MInfraIS2
             {
               case CommunicationState.Faulted:
                 MyWriteline("ClientInfoClient.Channel: channel faulted");
+                comObj.Abort();
                 this._channel = null;
                 // Only a known client id can be replayed, so the flag is set only when Register
                 // already stored a non-empty id.
