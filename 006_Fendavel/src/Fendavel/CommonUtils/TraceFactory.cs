@@ -21,10 +21,11 @@ namespace Fendavel.CommonUtils
         {
             outHandler = handler;
             // Both the watcher and the reader use the working folder at construction; changing the
-            // current directory later makes File.Exists look elsewhere.
+            // current directory later does not change where the file is read.
             watcher = new FileSystemWatcher(Environment.CurrentDirectory, DeactiveFileName);
             watcher.EnableRaisingEvents = true;
             watcher.Changed += OnFileChanged;
+            watcher.Deleted += OnFileChanged;
             RefreshMyDeactivatedHandlers();
         }
 
@@ -40,11 +41,12 @@ namespace Fendavel.CommonUtils
         {
             try
             {
-                if (File.Exists(DeactiveFileName))
+                var path = Path.Combine(watcher.Path, DeactiveFileName);
+                if (File.Exists(path))
                 {
                     // FileShare.ReadWrite lets the file be read while an editor still holds it
                     // open for writing, which is typical when the Changed event fires.
-                    using (var stream = new FileStream(DeactiveFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     using (var reader = new StreamReader(stream))
                     {
                         string line;
@@ -60,9 +62,9 @@ namespace Fendavel.CommonUtils
                     FireDeactiveChanged();
                     return;
                 }
-                // A missing file clears all deactivations, but no change event is raised on this
-                // path.
+                // A missing file clears all deactivations and raises the change event.
                 this.deactivatedHandlers = new List<string>();
+                FireDeactiveChanged();
             } catch (Exception ex)
             {
                 // Read failures are reported through the output handler instead of thrown, so a
@@ -157,9 +159,10 @@ namespace Fendavel.CommonUtils
 
         void FireDeactiveChanged()
         {
-            if (this.DeactivateChanged != null)
+            var handler = this.DeactivateChanged;
+            if (handler != null)
             {
-                this.DeactivateChanged(this, EventArgs.Empty);
+                handler(this, EventArgs.Empty);
             }
         }
     }
@@ -219,9 +222,8 @@ namespace Fendavel.CommonUtils
 
         public void Writeline(string message, params object[] args)
         {
-            // The prefix is passed through string.Format with no arguments, so a prefix holding
-            // braces such as "{0}" throws FormatException here.
-            curHandler(DateTime.Now.ToLongTimeString() + " - " + string.Format(this.prefix, new object[] { }) + message, args);
+            // The prefix is added as literal text, so braces in it are kept as they are.
+            curHandler(DateTime.Now.ToLongTimeString() + " - " + this.prefix + message, args);
         }
 
         public void TraceException(Exception e)
