@@ -59,11 +59,14 @@ namespace Interfaces
             return false;
         }
         /// <summary>
-        /// These operators dereference both sides, so comparing with null throws a
-        /// NullReferenceException instead of returning a result.
+        /// These operators compare year and bits; null is equal only to null.
         /// </summary>
         public static bool operator ==(CalendarWeekVector a, CalendarWeekVector b)
         {
+            if (ReferenceEquals(a, b))
+                return true;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return false;
             bool retA = a.Year == b.Year;
             if (retA)
                 retA = a._cw == b._cw;
@@ -71,6 +74,10 @@ namespace Interfaces
         }
         public static bool operator !=(CalendarWeekVector a, CalendarWeekVector b)
         {
+            if (ReferenceEquals(a, b))
+                return false;
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+                return true;
             bool retA = !(a.Year == b.Year);
             if (!retA)
                 retA = !(a._cw == b._cw);
