@@ -264,8 +264,9 @@ namespace Item
     protected void RaisePropertyChanged()
     {
       // Observers receive null event args and must not read a property name.
-      if (this._propertyChanged != null)
-        this._propertyChanged(this, null);
+      EventHandler handler = this._propertyChanged;
+      if (handler != null)
+        handler(this, null);
     }
 
     #endregion IComandRef implementation
