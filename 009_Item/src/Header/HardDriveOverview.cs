@@ -261,10 +261,10 @@ namespace Item.Header {
         _hardDiskTotalTransferNormalizer.SetupIfNecessary(this.Data.ID.Value.ToString(), () => InitilalizeUpdateLineChart());
         _hardDiskTotalTransferNormalizer.StartUpdateFor(feature);
       }, type => {
-        // Only a real deactivation resets the collected bandwidth data. After that, the shared
+        // Only a real deactivation resets this feature's collected bandwidth data. After that, the shared
         // source is torn down if no feature still needs it.
         if (type == FeatureDeactivationType.Deactivate) {
-          ResetHardDiskBandwidth();
+          _hardDiskTotalTransferNormalizer.DoOnContext(feature, normalizer => normalizer.Reset());
         }
         _hardDiskTotalTransferNormalizer.StopUpdateFor(feature);
         _hardDiskTotalTransferNormalizer.TearDownIfPossible(this.Data.ID.Value.ToString(), () => StopTransferRate());
