@@ -916,8 +916,8 @@ namespace Item
             switch (connectState)
             {
                 case ReducedWanState.Online:
-                    UpdateInfoText.Value = ViewStringResources.ItemInfo_NoUpdateAvailable;
-                    UpdateInfoVisibility.Value = Visibility.Visible;
+                    UpdateInfoText.Value = null;
+                    UpdateInfoVisibility.Value = Visibility.Collapsed;
                     UpdateAvailableVisibility.Value = Visibility.Visible;
                     break;
                 case ReducedWanState.Offline:
@@ -926,8 +926,8 @@ namespace Item
                     UpdateAvailableVisibility.Value = Visibility.Collapsed;
                     break;
                 default:
-                    UpdateInfoText.Value = ViewStringResources.ItemInfo_NoUpdateAvailable;
-                    UpdateInfoVisibility.Value = Visibility.Visible;
+                    UpdateInfoText.Value = null;
+                    UpdateInfoVisibility.Value = Visibility.Collapsed;
                     UpdateAvailableVisibility.Value = Visibility.Visible;
                     break;
             }
