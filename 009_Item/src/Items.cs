@@ -146,12 +146,13 @@ namespace Item
         #endregion
         #region destructor
         /// <summary>
-        /// Runs the full Dispose, including deregistration, when the item is collected without
-        /// having been disposed.
+        /// Queues the full Dispose, including deregistration, onto the creating dispatcher when the
+        /// item is collected without having been disposed.
         /// </summary>
         ~HardDriveItem()
         {
-            Dispose();
+            if (_creationDispatcher != null && !_creationDispatcher.HasShutdownStarted)
+                _creationDispatcher.BeginInvoke(new Action(Dispose));
         }
 
         void _setupStateDependendFeaturesForLineChartCtrls()
