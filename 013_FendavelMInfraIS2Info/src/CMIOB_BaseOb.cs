@@ -218,9 +218,9 @@ namespace Fendavel.MInfraIS2.Info
                 }
                 else
                 {
-                    // Unlike Merge, this compares references. A distinct but equal source UserInfo
-                    // replaces the target and counts one change.
-                    UserInfo = MergeValue<UserInfo>(UserInfo, source.UserInfo, ref ChangesBitMask);
+                    // As in Merge, the values are merged field by field into the existing instance
+                    // and the reference is kept.
+                    UserInfo.Merge(source.UserInfo, ref ChangesBitMask);
                 }
             }
 
