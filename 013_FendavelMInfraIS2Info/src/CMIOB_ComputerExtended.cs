@@ -160,18 +160,18 @@ namespace Fendavel.MInfraIS2.Info
                 if (source != null)
                 {
                     target = source;
-                    ChangesBitMask += 1;
+                    ChangesBitMask |= 1;
                 }
             }
             else if (source != null)
             {
                 if (target.merge_Share_Lists(source))
-                    ChangesBitMask += 1;
+                    ChangesBitMask |= 1;
             }
             else
             { // source == null
                 target = null;
-                ChangesBitMask += 1;
+                ChangesBitMask |= 1;
             }
             return target;
         }
@@ -186,18 +186,18 @@ namespace Fendavel.MInfraIS2.Info
                 if (source != null)
                 {
                     target = source;
-                    ChangesBitMask += 1;
+                    ChangesBitMask |= 1;
                 }
             }
             else if (source != null)
             {
                 if (target.merge_Mapped_Drive_Lists(source))
-                    ChangesBitMask += 1;
+                    ChangesBitMask |= 1;
             }
             else
             { // source == null
                 target = null;
-                ChangesBitMask += 1;
+                ChangesBitMask |= 1;
             }
             return target;
         }
