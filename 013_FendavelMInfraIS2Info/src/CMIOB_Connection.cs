@@ -268,7 +268,9 @@ namespace Fendavel.MInfraIS2.Info
             // connection into two keys.
             compare = compare.ToUpper (System.Globalization.CultureInfo.InvariantCulture);
             
-            byte[] data = md5Hash.ComputeHash(Encoding.UTF8.GetBytes (compare));
+            byte[] data;
+            using (md5Hash)
+                data = md5Hash.ComputeHash(Encoding.UTF8.GetBytes (compare));
             for (int i = 0; i < data.Length; i++)
             {
                 // "x2" pads each byte to two digits, so a byte value of 10 becomes "0a" rather
@@ -345,7 +347,7 @@ namespace Fendavel.MInfraIS2.Info
                     aString = string.Format("{0}[{1}{2} {3}]:: {4}",
                     this.eConnectionType.ToString(),
                     (this.WLANBSSID_Key != null ? this.WLANBSSID_Key.ToString() : ".."),
-                    (!string.IsNullOrEmpty (this.WLANorRtrDeviceID)) ? this.WLANorRtrDeviceID.Substring(0,5) : "..", 
+                    (!string.IsNullOrEmpty (this.WLANorRtrDeviceID)) ? this.WLANorRtrDeviceID.Substring(0, Math.Min(5, this.WLANorRtrDeviceID.Length)) : "..", 
                     this.WLANConnectedState.ToString(),
                     this.WLANSSID );
                     break;
