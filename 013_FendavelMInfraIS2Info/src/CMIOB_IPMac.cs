@@ -205,10 +205,13 @@ namespace Fendavel.MInfraIS2.Info
         {
             StringBuilder sBuilder = new StringBuilder();
             // Create a new instance of the MD5 object.
-            MD5 md5Hasher = MD5.Create();
-            String str = Input.ToUpper(CultureInfo.InvariantCulture);
-            // Convert the input string to a byte array and compute the hash.
-            byte[] data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(str));
+            byte[] data;
+            using (MD5 md5Hasher = MD5.Create())
+            {
+                String str = Input.ToUpper(CultureInfo.InvariantCulture);
+                // Convert the input string to a byte array and compute the hash.
+                data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(str));
+            }
             // Loop through each byte of the hashed data and format it as a hexadecimal string.
             for (int i = 0; i < data.Length; i++)
             {
