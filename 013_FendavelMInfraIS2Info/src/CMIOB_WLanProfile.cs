@@ -124,6 +124,7 @@ namespace Fendavel.MInfraIS2.Info
             // Inputs are joined as "name::deviceID" before hashing. A null name or ID concatenates
             // as an empty string, so null and "" give the same key.
             byte[] data = md5Hasher.ComputeHash(Encoding.UTF8.GetBytes(toBeHashed));
+            ((IDisposable)md5Hasher).Dispose();
 
             // Loop through each byte of the hashed data 
             // and format each one as a hexadecimal string.
