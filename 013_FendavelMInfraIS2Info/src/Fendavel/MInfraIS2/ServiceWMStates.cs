@@ -125,7 +125,7 @@ namespace Fendavel.MInfraIS2
             // Please do not dump proxy data, encoded into binary attachment, may destroy escape chars in console
             sb.AppendFormat("{0}{1}<{2}>{3}<{4}>{5}", UserName,
                 (null != UserProxySettings) ? ((((int)UserProxySettings.Flags & 2) == 2) ? " proxy" : " ") : " #no proxy data#",
-                OnlineCheckURI, OnlineCheckInterval.ToString(), OnlineCheckInterval,
+                OnlineCheckURI, OnlineCheckInterval.ToString(), ClientDataRootPath,
                 (null != ScanningMode) ? ScanningMode.ToString() : " #no scan mode params#");
 
             return (sb.ToString());
