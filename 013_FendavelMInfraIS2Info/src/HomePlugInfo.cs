@@ -356,6 +356,7 @@ namespace Fendavel.MInfraIS2.Info
                                 }
                             }
                         }
+                        if (newPhyRates.Count != this.PlcPhyRates.Length) ret = true;
                         //now look for the records in source that have not been traversed yet
                         foreach (PlcPhyRate data2 in source.PlcPhyRates)
                         {
