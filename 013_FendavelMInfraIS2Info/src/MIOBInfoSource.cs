@@ -618,20 +618,21 @@ namespace Fendavel.MInfraIS2.Info
             StringBuilder sb = new StringBuilder();
 
             //Create a MD5 of this
-            System.Security.Cryptography.MD5 md5 =
-                System.Security.Cryptography.MD5.Create();
-
-            string concatString = Bssid.ToString() + "::" + deviceID;
-            //Convert the input string to a byte array and compute the hash.
-            byte[] data = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(concatString));
-
-            for (int i = 0; i < data.Length; i++)
+            using (System.Security.Cryptography.MD5 md5 =
+                System.Security.Cryptography.MD5.Create())
             {
-                // "x2" writes each byte as two lowercase hex digits, padding values below 16 with
-                // a leading zero.
-                sb.Append(data[i].ToString("x2"));
+                string concatString = Bssid.ToString() + "::" + deviceID;
+                //Convert the input string to a byte array and compute the hash.
+                byte[] data = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(concatString));
+
+                for (int i = 0; i < data.Length; i++)
+                {
+                    // "x2" writes each byte as two lowercase hex digits, padding values below 16 with
+                    // a leading zero.
+                    sb.Append(data[i].ToString("x2"));
+                }
+                return sb.ToString();
             }
-            return sb.ToString();
         }
 
         static bool VerifyMd5Hash(MACAddress Bssid, string deviceID, string hash)
