@@ -119,9 +119,8 @@ namespace Fendavel.MInfraIS2.Info
             sb.Append(IPMacVisibilityOnAdapter.ToString());
             sb.Append("<");
             DateTime date = DateTime.Today;
-            // Comparing only DayOfYear means the same calendar day in another year counts as today
-            // and shows only the time.
-            if (date.DayOfYear == this.LastSeenDateTime.DayOfYear)
+            // Only a timestamp from today, year included, shows just the time.
+            if (date == this.LastSeenDateTime.Date)
             { sb.Append(this.LastSeenDateTime.ToShortTimeString()); }
             else
             { sb.Append(this.LastSeenDateTime.ToShortDateString()); }
@@ -151,7 +150,7 @@ namespace Fendavel.MInfraIS2.Info
             sb.Append(IPMacVisibilityOnAdapter.ToString());
             sb.Append("<");
             DateTime date = DateTime.Today;
-            if (date.DayOfYear == this.LastSeenDateTime.DayOfYear)
+            if (date == this.LastSeenDateTime.Date)
             { sb.Append(this.LastSeenDateTime.ToShortTimeString()); }
             else
             { sb.Append(this.LastSeenDateTime.ToShortDateString()); }
@@ -258,12 +257,11 @@ namespace Fendavel.MInfraIS2.Info
         {
             get
             {
-                // This lazy creation is unsynchronised, and the constructor does not call it. Two
-                // threads that touch SyncRoot first at the same time can lock on different
-                // objects.
+                // This lazy creation is atomic, and the constructor does not call it. Threads that
+                // touch SyncRoot first at the same time all lock on the same object.
                 if (this._SyncRoot == null)
                 {
-                    this._SyncRoot = new object();
+                    System.Threading.Interlocked.CompareExchange(ref this._SyncRoot, new object(), null);
                 }
                 return this._SyncRoot;
             }
@@ -279,9 +277,10 @@ namespace Fendavel.MInfraIS2.Info
         /// <returns></returns>
         public override string ToString()
         {
-            // Reads adapters without taking the lock.
-            if (adapters != null)
-            { return "#" + adapters.Length.ToString() + Adapter_RefsToStringShort(adapters); }
+            // Reads adapters once without taking the lock.
+            Adapter_Ref[] list = adapters;
+            if (list != null)
+            { return "#" + list.Length.ToString() + Adapter_RefsToStringShort(list); }
             else
             { return "#0 <>"; }
         }
@@ -478,6 +477,7 @@ namespace Fendavel.MInfraIS2.Info
                         // search all entries from the base list to eliminate multiple entries
                         foreach (Adapter_Ref actualEntry in adapters)
                         {
+                            found = false;
                             foreach (Adapter_Ref sourceEntry in source.adapters)
                             {
                                 if (actualEntry.DBEqual(sourceEntry))
@@ -491,9 +491,12 @@ namespace Fendavel.MInfraIS2.Info
                                     if (ChangesBitMask != 0)
                                     { hasChanged = true; }
                                     newlist.Add(actualEntry);
+                                    found = true;
                                     break;
                                 }
                             }
+                            if (!found)
+                            { hasChanged = true; }
                         }
 
                         // search all entries from source if there is a new one in source, add this
@@ -847,15 +850,15 @@ namespace Fendavel.MInfraIS2.Info
             if (VisibleState == Visibility.Detected)
             { dt = this.LastActiveChangeToNotDetected; }
             date = DateTime.Today;
-            // Only the day of year is compared, not the year. A timestamp from the same day in an
-            // earlier year prints as a time only, and a never-set MinValue prints as a date.
-            if (date.DayOfYear == dt.DayOfYear)
+            // Only a timestamp from today, year included, prints as a time only; a never-set
+            // MinValue prints as a date.
+            if (date == dt.Date)
             { sb.Append(dt.ToShortTimeString()); }
             else
             { sb.Append(dt.ToShortDateString()); }
             sb.Append("> ");
             date = DateTime.Today;
-            if (date.DayOfYear == this.LastSeenDateTime.DayOfYear)
+            if (date == this.LastSeenDateTime.Date)
             { sb.Append(this.LastSeenDateTime.ToShortTimeString()); }
             else
             { sb.Append(this.LastSeenDateTime.ToShortDateString()); }
@@ -880,13 +883,13 @@ namespace Fendavel.MInfraIS2.Info
             if (VisibleState == Visibility.Detected)
             { dt = this.LastActiveChangeToNotDetected; }
             date = DateTime.Today;
-            if (date.DayOfYear == dt.DayOfYear)
+            if (date == dt.Date)
             { sb.Append(dt.ToShortTimeString()); }
             else
             { sb.Append(dt.ToShortDateString()); }
             sb.Append("> ");
             date = DateTime.Today;
-            if (date.DayOfYear == this.LastSeenDateTime.DayOfYear)
+            if (date == this.LastSeenDateTime.Date)
             { sb.Append(this.LastSeenDateTime.ToShortTimeString()); }
             else
             { sb.Append(this.LastSeenDateTime.ToShortDateString()); }
@@ -1023,11 +1026,11 @@ namespace Fendavel.MInfraIS2.Info
         {
             get
             {
-                // This lazy creation is not itself thread-safe; see the constructor, which forces
-                // creation early.
+                // This lazy creation is atomic, so threads that touch SyncRoot first at the same
+                // time, for example on a deserialized list, all lock on the same object.
                 if (this.m_SyncRoot == null)
                 {
-                    this.m_SyncRoot = new object();
+                    System.Threading.Interlocked.CompareExchange(ref this.m_SyncRoot, new object(), null);
                 }
                 return this.m_SyncRoot;
             }
@@ -1035,9 +1038,7 @@ namespace Fendavel.MInfraIS2.Info
 
         public Network_RefList()
         {
-            // The SyncRoot getter creates the lock object lazily without synchronisation. Two
-            // threads calling it first could each get a different object, so the first access
-            // should happen before the list is shared.
+            // The SyncRoot getter creates the lock object lazily; the first access happens here.
             lock (this.SyncRoot)
             {
                 networks = null;
@@ -1217,6 +1218,7 @@ namespace Fendavel.MInfraIS2.Info
                         // search all entries from the base list to eliminate multiple entries
                         foreach (KeyValuePair<string, Network_Ref> originalKvp in networks)
                         {
+                            NewEntry = false;
                             foreach (KeyValuePair<string, Network_Ref> sourceKvp in source.networks)
                             {
                                 // Keys are compared with ordinal, case-sensitive Equals here.
@@ -1228,9 +1230,12 @@ namespace Fendavel.MInfraIS2.Info
                                     if (ChangesBitMask != 0)
                                     { hasChanged = true; }
                                     newdict.Add(new KeyValuePair<string, Network_Ref>(originalKvp.Key, originalKvp.Value));
+                                    NewEntry = true;
                                     break;
                                 }
                             }
+                            if (!NewEntry)
+                            { hasChanged = true; }
                         }
 
                         // search all entries from source if there is a new one in source, add this
