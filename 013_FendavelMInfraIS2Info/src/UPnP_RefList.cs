@@ -199,6 +199,7 @@ namespace Fendavel.MInfraIS2.Info
                                 }
                             }
                         }
+                        if (newAdr.Count != upnpdevices.Count) ret = true;
                         //now look for the records in source that have not been traversed yet
                         foreach (KeyValuePair<string, UPnP_Ref> data2 in source.upnpdevices)
                         {
