@@ -66,8 +66,9 @@ namespace MInfraIS3IF
         sb.Append("was ");
         sb.Append(this.LastScanDuration.ToString());
       }
-      // The count follows the text directly with no separator, e.g. "was 00:00:0503" for 5 s and 3
+      // The count follows the text after a separator, e.g. "was 00:00:05, clients 3" for 5 s and 3
       // clients.
+      sb.Append(", clients ");
       sb.Append(this.ClientCount.ToString());
       return sb.ToString();
     }
