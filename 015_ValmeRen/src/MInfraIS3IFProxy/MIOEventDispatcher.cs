@@ -57,38 +57,43 @@ namespace ValmeRen.MInfraIS3IFProxy
         void MInfraIS3IF.IClientInfoCallback.ClientCommand(Guid launcherGuid, ClientCommand A_command, string A_arg1, string A_arg2)
         {
             // With no subscriber the command is dropped without any report.
-            if(ClientCommand_Changed != null)
-                ClientCommand_Changed(this, new ClientCommandEventArgs(A_command, A_arg1, A_arg2));   
+            EventHandler<ClientCommandEventArgs> handler = ClientCommand_Changed;
+            if(handler != null)
+                handler(this, new ClientCommandEventArgs(A_command, A_arg1, A_arg2));   
         }
 
         void MInfraIS3IF.IClientInfoCallback.InfoServiceState(MIO_ServiceState sys_state)
         {
-            // The handler is read twice. A subscriber leaving between the check and the call can
-            // cause a NullReferenceException.
-            if (InfoServiceState_Changed == null)
+            // The handler is read once into a local, so a subscriber leaving between the check and
+            // the call cannot cause a NullReferenceException.
+            EventHandler<MISCBCustomEventArgs<MIO_ServiceState>> handler = InfoServiceState_Changed;
+            if (handler == null)
                 return;
-            InfoServiceState_Changed(this, new MISCBCustomEventArgs<MIO_ServiceState>(sys_state));
+            handler(this, new MISCBCustomEventArgs<MIO_ServiceState>(sys_state));
         }
 
         void MInfraIS3IF.IClientInfoCallback.PhysDiskListReceived(MIO_PhysDisk[] arg)
         {
-            if (PhysDiskListReceived_Changed == null)
+            EventHandler<MISCBCustomEventArgs<MIO_PhysDisk[]>> handler = PhysDiskListReceived_Changed;
+            if (handler == null)
                 return;
-            PhysDiskListReceived_Changed(this, new MISCBCustomEventArgs<MIO_PhysDisk[]>(arg));
+            handler(this, new MISCBCustomEventArgs<MIO_PhysDisk[]>(arg));
         }
 
         void MInfraIS3IF.IClientInfoCallback.ProcessorListReceived(MIO_Processor[] aProcessors)
         {
-            if (ProcessorListReceived_Changed == null)
+            EventHandler<MISCBCustomEventArgs<MIO_Processor[]>> handler = ProcessorListReceived_Changed;
+            if (handler == null)
                 return;
-            ProcessorListReceived_Changed(this, new MISCBCustomEventArgs<MIO_Processor[]>(aProcessors));
+            handler(this, new MISCBCustomEventArgs<MIO_Processor[]>(aProcessors));
         }
 
         void MInfraIS3IF.IClientInfoCallback.UPnPRtrReceived(MIO_UPnPRtr A_upnp_info)
         {
-            if (UPnPRtrReceived_Changed == null)
+            EventHandler<MISCBCustomEventArgs<MIO_UPnPRtr>> handler = UPnPRtrReceived_Changed;
+            if (handler == null)
                 return;
-            UPnPRtrReceived_Changed(this, new MISCBCustomEventArgs<MIO_UPnPRtr>(A_upnp_info));
+            handler(this, new MISCBCustomEventArgs<MIO_UPnPRtr>(A_upnp_info));
         }
 
         #endregion
