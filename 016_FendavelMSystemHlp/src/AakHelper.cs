@@ -42,10 +42,13 @@ namespace Fendavel.MSystemHlp
 
             // Only one check may run per instance, because the result fields and the done event
             // are shared with the callbacks.
-            if (m_req != null)
-                return AakAvailabilityResult.AAKCheckInProgress;
+            lock (m_csReqEnd)
+            {
+                if (m_req != null)
+                    return AakAvailabilityResult.AAKCheckInProgress;
 
-            m_req = new HttpRequest();
+                m_req = new HttpRequest();
+            }
 
             string strReqName = "AakRedirectCheck";
 
@@ -60,6 +63,7 @@ namespace Fendavel.MSystemHlp
 
             if (m_reqDoneMutex == null)
                 m_reqDoneMutex = new AutoResetEvent(false);
+            m_reqDoneMutex.Reset();
 
             Uri dstUri = new Uri(strAakCheckUri);
 
