@@ -16,8 +16,8 @@ namespace Fendavel.MSystemHlp {
          }  public static int GetLocalPrinter(List<Fendavel.MSystemHlp.WMI.Local_Printer> PrinterList) { ManagementObjectSearcher mgmSearcher = null; try { 
     // Only printers with Local=true are queried, so network connections to printers on other
     // machines are left out.
-    mgmSearcher = new ManagementObjectSearcher(new ObjectQuery("SELECT * FROM Win32_Printer where Local=true")); foreach(ManagementObject mgmObj in mgmSearcher.Get()) 
-    { Fendavel.MSystemHlp.WMI.Local_Printer printer = FillWMIWin32_Printer(mgmObj); if( printer != null ) { PrinterList.Add(printer); } mgmObj.Dispose(); }
+    mgmSearcher = new ManagementObjectSearcher(new ObjectQuery("SELECT * FROM Win32_Printer where Local=true")); using (ManagementObjectCollection mgmObjs = mgmSearcher.Get()) { foreach(ManagementObject mgmObj in mgmObjs) 
+    { try { Fendavel.MSystemHlp.WMI.Local_Printer printer = FillWMIWin32_Printer(mgmObj); if( printer != null ) { PrinterList.Add(printer); } } finally { mgmObj.Dispose(); } } }
          } finally { if( mgmSearcher != null ) { mgmSearcher.Dispose(); mgmSearcher = null; } }  return PrinterList.Count; } }
         public class Local_Printer { public bool? _DefaultPrinter { get; set; }
             public string _DeviceID { get; set; }
@@ -170,11 +170,10 @@ namespace Fendavel.MSystemHlp {
                 }
 
                 sb.Append("|");
-                // Minutes and seconds come from one DateTime.Now read and the milliseconds from a
-                // second read, so across a second boundary the two parts can come from different
-                // instants.
-                sb.Append(System.DateTime.Now.ToString("mm:ss."));
-                sb.Append(System.DateTime.Now.Millisecond.ToString("000"));
+                // Minutes, seconds and milliseconds all come from one DateTime.Now read.
+                System.DateTime now = System.DateTime.Now;
+                sb.Append(now.ToString("mm:ss."));
+                sb.Append(now.Millisecond.ToString("000"));
                 sb.Append("> ");
 
                 sb.Append(str);
@@ -227,8 +226,8 @@ namespace Fendavel.MSystemHlp {
                     lock(syncroot) { if( !GenericEventDelegates.Contains(value) ) { 
                         lock(syncroot) { GenericEventDelegates.Add(value); } } } }
                 remove { // Remove event from list of delegate wanting events - If present in list.
-                    // The Contains check runs before the lock is taken, unlike in add.
-                    if( GenericEventDelegates.Contains(value) ) { lock(syncroot) { GenericEventDelegates.Remove(value); } } } }
+                    // The Contains check runs inside the lock, as in add.
+                    lock(syncroot) { if( GenericEventDelegates.Contains(value) ) { GenericEventDelegates.Remove(value); } } } }
             /// <summary>Typesafe argument in the Generic Event</summary>
             public void RaiseGenericEvent(object sender, T t) { try {
                 List<GenericEventHandler<T>> GenericEventDelegatesC = new List<GenericEventHandler<T>>();
