@@ -167,7 +167,7 @@ namespace Fendavel.MSystemHlp.Mbn
 //---------------------- Public Lifetime API
         public static bool IsOpen
         {
-            // True from the first successful Open until a Close that finds the counter at zero.
+            // True from the first successful Open until the Close that brings the counter back to zero.
             get
             {
                 if (_instance == null)
@@ -202,8 +202,11 @@ namespace Fendavel.MSystemHlp.Mbn
         {
             lock (INSTANCE_LOCK)
             {
-                // Teardown happens only when the counter is zero. Close itself never changes the
-                // counter.
+                // Each Close undoes one Open. Teardown happens only when the counter reaches zero.
+                if (_instanceCounter > 0)
+                {
+                    _instanceCounter--;
+                }
                 if (0 == _instanceCounter)
                 {
                     // Events are unsubscribed before the listener maps are cleared and the
@@ -647,7 +650,10 @@ namespace Fendavel.MSystemHlp.Mbn
         {
             ExtDebugout(String.Format(">>GetPinState for Device {0}  ", InterfaceID));
             uint requestID = 0;
-            HRESULT hr = TryStandardCatcher("GetPinState", () =>
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("GetPinState", () =>
             {
                 requestID = IFMng.GetPinState(InterfaceID);
                 ExtDebugout(String.Format("------Add-----{1}-----IGetPinState add requestID{1} to PinEventListenerList  Device {0}  ", InterfaceID, requestID));                
@@ -663,6 +669,7 @@ namespace Fendavel.MSystemHlp.Mbn
                     PinEventListenerList.Add (requestID, callback);
                 }
             }
+            }
             
             return hr;
         }
@@ -677,7 +684,10 @@ namespace Fendavel.MSystemHlp.Mbn
 
             // PUK and new PIN are passed straight to Unblock. The completion goes through
             // ManagePinState, so the callback sees the resulting pin state, not just a status.
-            HRESULT hr = TryStandardCatcher("EnterPuk", () =>
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("EnterPuk", () =>
             {
                 MbnApi.IMbnPinManager pinManager = IFMng.GetPinInterface(InterfaceID);
 
@@ -694,6 +704,7 @@ namespace Fendavel.MSystemHlp.Mbn
                     PinEventListenerList.Add(requestId, callback);
                 }
             }
+            }
             return hr;
         }
 
@@ -702,7 +713,10 @@ namespace Fendavel.MSystemHlp.Mbn
             ExtDebugout(string.Format(">>EnterPin for Device {0} PIN:{1} PinType:{2}  get IMbnPinManager", InterfaceID, "****", PinType.ToString()));
 
             uint requestID = 0;
-            HRESULT hr = TryStandardCatcher("EnterPin", () =>
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("EnterPin", () =>
             {
                 MbnApi.IMbnPinManager pinManager = IFMng.GetPinInterface(InterfaceID);
                 // Enter PIN.
@@ -717,6 +731,7 @@ namespace Fendavel.MSystemHlp.Mbn
                     PinEventListenerList.Add(requestID, callback);
                 }
             }
+            }
             return hr;
         }
 
@@ -725,7 +740,10 @@ namespace Fendavel.MSystemHlp.Mbn
             // requestID this is the ID we are obtaining after the request, it will be stored in the callback, in order to 
             // catch it after the pinEvent with the same requestID has been delivered
             uint requestID = 0;
-            HRESULT hr = TryStandardCatcher("ChangePin", () =>
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("ChangePin", () =>
             {
 
                 MbnApi.IMbnPinManager pinManager = IFMng.GetPinInterface (InterfaceID);
@@ -741,6 +759,7 @@ namespace Fendavel.MSystemHlp.Mbn
                     PinEventListenerList.Add(requestID, callback);
                 }
             }
+            }
             return hr;
         }
 
@@ -748,7 +767,10 @@ namespace Fendavel.MSystemHlp.Mbn
         {
             uint requestID = 0;
             
-            HRESULT hr = TryStandardCatcher("EnablePin", () => 
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("EnablePin", () => 
             {
                 MbnApi.IMbnPinManager pinManager = IFMng.GetPinInterface (InterfaceID);
                 pinManager.GetPin((MbnApi.MBN_PIN_TYPE)PinType).Enable(PIN, out requestID);
@@ -762,13 +784,17 @@ namespace Fendavel.MSystemHlp.Mbn
                     PinEventListenerList.Add(requestID, callback);
                 }
             }
+            }
             return hr;
         }
 
         public static HRESULT DisablePin(string PIN, MbnPinType PinType, string InterfaceID, IPinStateEvent callback)
         {
             uint requestID = 0;
-            HRESULT hr = TryStandardCatcher("DisablePin", () => 
+            HRESULT hr;
+            lock (PIN_STATE_LOCK)
+            {
+            hr = TryStandardCatcher("DisablePin", () => 
             {
                 MbnApi.IMbnPinManager pinManager = IFMng.GetPinInterface(InterfaceID);
                 pinManager.GetPin((MbnApi.MBN_PIN_TYPE)PinType).Disable(PIN, out requestID);
@@ -781,6 +807,7 @@ namespace Fendavel.MSystemHlp.Mbn
                 {
                     PinEventListenerList.Add(requestID, callback);
                 }
+            }
             }
             
             return hr;
