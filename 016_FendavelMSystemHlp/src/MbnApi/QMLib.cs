@@ -11,6 +11,10 @@ namespace MbnApi
     [ComImport, Guid("B196B286-BAB4-101A-B69C-00AA00341D07"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IConnectionPoint
     {
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void GetConnectionInterface(out Guid pIID);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void GetConnectionPointContainer([MarshalAs(UnmanagedType.IUnknown)] out object ppCPC);
         /// <summary>
         /// The returned cookie is the only handle for Unadvise; losing it leaves the sink
         /// registered.
