@@ -449,10 +449,10 @@ namespace Fendavel.MSystemHlp.OS
             value = defaultValue;
             try
             {
-                // Convert accepts int as well as uint, so a DWORD read back as int converts. A
-                // negative stored int such as -1 overflows, and OverflowException is reported as
-                // UNKNOWN.
-                value = System.Convert.ToUInt32(key.GetValue(name, defaultValue));
+                // A DWORD comes back as int, so its bits are taken as uint; other types go through
+                // Convert, and an out-of-range value there is reported as UNKNOWN.
+                object raw = key.GetValue(name, defaultValue);
+                value = (raw is int) ? unchecked((uint)(int)raw) : System.Convert.ToUInt32(raw);
                 return RegistryError.SUCCESS;
             }
             catch (SecurityException e)
@@ -540,8 +540,7 @@ namespace Fendavel.MSystemHlp.OS
         /// <param name="kind">Kind of ubkey to set.</param>
         public static RegistryError SetValueHKLM(string strKey, string name, object value, RegistryValueKind kind)
         {
-            // The key opened here is never disposed, so its handle is released only when the
-            // RegistryKey object is finalized.
+            // The key opened here is disposed once the value has been set.
             RegistryKey key;
             // ReadWriteSubTree is required because SetValue on a read-only key throws
             // UnauthorizedAccessException.
@@ -551,7 +550,10 @@ namespace Fendavel.MSystemHlp.OS
                 return re;
             }
             // Reports the same codes as SetValue, after any error from the open step.
-            return SetValue(key, name, value, kind);
+            using (key)
+            {
+                return SetValue(key, name, value, kind);
+            }
         }
 
         /// <summary>
@@ -570,7 +572,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return SetValue(key, name, value, kind);
+            using (key)
+            {
+                return SetValue(key, name, value, kind);
+            }
         }
 
         /// <summary>
@@ -596,7 +601,10 @@ namespace Fendavel.MSystemHlp.OS
             }
             // On a later read failure the object overload of GetValue resets value to null, not to
             // defaultValue.
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -620,7 +628,10 @@ namespace Fendavel.MSystemHlp.OS
             }
             // On any failure value ends up as defaultValue, both on the open path and inside
             // GetValue.
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -642,7 +653,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -664,7 +678,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -686,7 +703,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -708,7 +728,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -730,7 +753,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
 
         /// <summary>
@@ -752,7 +778,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return GetValue(key, name, defaultValue, out value);
+            using (key)
+            {
+                return GetValue(key, name, defaultValue, out value);
+            }
         }
         /// <summary>
         /// Delete entry in subkey.
@@ -770,7 +799,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return DeleteValue(key, name);
+            using (key)
+            {
+                return DeleteValue(key, name);
+            }
         }
 
         /// <summary>
@@ -788,7 +820,10 @@ namespace Fendavel.MSystemHlp.OS
             {
                 return re;
             }
-            return DeleteValue(key, name);
+            using (key)
+            {
+                return DeleteValue(key, name);
+            }
         }
 
         #region Debugout
