@@ -503,8 +503,12 @@ namespace Fendavel.MSystemHlp.OS
       catch (Exception)
       {
         // Non-COM failures fall back to the thread's last Win32 error, which may not relate to the
-        // exception.
+        // exception; a zero code is reported as ERROR_INVALID_FUNCTION.
         olRet = Win32Error.GetLastError();
+        if (SystemErrorCodes.SUCCESS == olRet)
+        {
+          olRet = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+        }
         goto CleanUp;
       }
       finally
@@ -590,6 +594,10 @@ namespace Fendavel.MSystemHlp.OS
       catch (Exception)
       {
         olRet = Win32Error.GetLastError();
+        if (SystemErrorCodes.SUCCESS == olRet)
+        {
+          olRet = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+        }
         goto CleanUp;
       }
       finally
@@ -716,6 +724,10 @@ namespace Fendavel.MSystemHlp.OS
       catch (Exception)
       {
         olRet = Win32Error.GetLastError();
+        if (SystemErrorCodes.SUCCESS == olRet)
+        {
+          olRet = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+        }
         goto CleanUp;
       }
       finally
