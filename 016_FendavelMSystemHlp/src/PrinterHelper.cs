@@ -161,6 +161,9 @@ namespace Fendavel.MSystemHlp {
       return rc;
     }
 
+    [DllImport("winspool.drv", SetLastError = true)]
+    private static extern bool ClosePrinter(IntPtr hPrinter);
+
     //	wizard to connect to a printer to be run synchronous
     private static OS.SystemErrorCodes ConnectToPrinterDlgSync(IntPtr ParentHandle)
     {
@@ -168,13 +171,17 @@ namespace Fendavel.MSystemHlp {
       try 
       {
         // A zero handle is treated as cancelled, though the dialog also returns zero on real
-        // failure. The returned printer handle is not closed here.
+        // failure. A returned printer handle is closed once the connection exists.
         IntPtr h = PrinterApiInterop.ConnectToPrinterDlg(ParentHandle, 0);
         if (IntPtr.Zero == h)
         {
           rc = OS.SystemErrorCodes.ERROR_CANCELLED;
           PrinterHelper.Debugout(
                       String.Format("ConnectToPrinterDlgSync: error ConnectToPrinterDlg failed with rc = {0}", rc));
+        }
+        else
+        {
+          ClosePrinter(h);
         }
       }
       catch (DllNotFoundException ex)
