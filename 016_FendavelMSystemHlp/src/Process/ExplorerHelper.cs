@@ -56,7 +56,9 @@ namespace Fendavel.MSystemHlp.Process
             // single argument.
             sb.AppendFormat("{0}{1}{0}", quote, completePathToShare);
             Debugout("ExplorerHelper:OpenShareInExplorer trying to open location:" + sb.ToString());
-            System.Diagnostics.Process.Start("explorer.exe", sb.ToString());
+            using (System.Diagnostics.Process explorerProcess = System.Diagnostics.Process.Start("explorer.exe", sb.ToString()))
+            {
+            }
         }
 
         public static SystemErrorCodes ExploreFindFolder(string strFolder)
