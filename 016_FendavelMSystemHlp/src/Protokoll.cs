@@ -156,9 +156,8 @@ namespace Fendavel.MSystemHlp
                 }
                 else
                 {
-                    // The id is quoted without escaping; an apostrophe in it breaks the XPath and
-                    // the lookup returns null.
-                    xp = String.Format("{0}[@ID='{1}' or @name='{1}']", section, id.Trim());
+                    // The id is written as an XPath string literal, so it may contain quotes.
+                    xp = String.Format("{0}[@ID={1} or @name={1}]", section, XPathLiteral(id.Trim()));
                 }
                 return Document.DocumentElement.SelectSingleNode(xp);
             }
@@ -187,6 +186,19 @@ namespace Fendavel.MSystemHlp
                 Debugout("GetElement; Exception :" + e.ToString());
                 return null;
             }
+        }
+
+        private static string XPathLiteral(string s)
+        {
+            if (s.IndexOf('\'') < 0)
+            {
+                return "'" + s + "'";
+            }
+            if (s.IndexOf('"') < 0)
+            {
+                return "\"" + s + "\"";
+            }
+            return "concat('" + s.Replace("'", "',\"'\",'") + "')";
         }
 
         public bool SetValue(string section, string id, string value)
