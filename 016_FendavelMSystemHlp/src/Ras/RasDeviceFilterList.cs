@@ -208,7 +208,7 @@ namespace Fendavel.MSystemHlp.Ras
 
             result = FilterModemISDNDeviceName(deviceName);
 
-            if(!result)
+            if(result)
             {
                 result = FilterModemISDNDeviceNameNotGer(deviceName);
             }
