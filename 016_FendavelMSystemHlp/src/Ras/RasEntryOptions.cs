@@ -12,7 +12,7 @@ namespace Fendavel.MSystemHlp.Ras
 
     public enum RasEntryProtocolOptions : uint
     {
-        RASNP_Ip = 0x00000001,
+        RASNP_Ip = 0x00000004,
         RASNP_Ipx = 0x00000002
     }
 
