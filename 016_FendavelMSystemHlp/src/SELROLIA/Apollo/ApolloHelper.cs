@@ -168,11 +168,13 @@ namespace Fendavel.MSystemHlp.SELROLIA.Apollo
                 catch (ArgumentException ex)
                 {
                     Debugout(string.Format("ParseJson: exception {0}", ex));
+                    data = null;
                     rc = SystemErrorCodes.ERROR_INVALID_DATA;
                 }
                 catch (System.Runtime.Serialization.SerializationException excep)
                 {
                     Debugout(string.Format("ParseJson: exception {0}", excep));
+                    data = null;
                     rc = SystemErrorCodes.ERROR_INVALID_DATA;
                 }
             }
