@@ -71,6 +71,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
 
                 onProgress(Progress.PARSING_XML_STARTED);
                 ret = InformationParser.CreateList(loc.InformationXMLDestinationPath + loc.InformationXMLDestinationFileName);
+                onProgress(Progress.PARSING_XML_FINISHED);
             }
             catch (ArgumentException e)
             { throw new ApplicationException("No argument has been given to function", e); }
