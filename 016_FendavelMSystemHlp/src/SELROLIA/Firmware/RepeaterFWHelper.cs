@@ -207,7 +207,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
                     return FlashResultCodes.Error_NetworkConnectFailure;
 
                 case RepeaterUpgradeResult.UnknownError:
-                    return FlashResultCodes.Success;
+                    return FlashResultCodes.Error_Unspecified;
 
                 case RepeaterUpgradeResult.WrongProcessing:
                 case RepeaterUpgradeResult.DeviceNotExist:
