@@ -73,7 +73,7 @@ namespace Fendavel.MSystemHlp.SELROLIA.Firmware
                     {
                         a = 0;
                     }
-                    if (i > maxLength) // dann ist a grösser!
+                    if (i >= maxLength) // dann ist a grösser!
                     {
                         return 1; // dann ist Firmware 1 die Neuere
                     }
