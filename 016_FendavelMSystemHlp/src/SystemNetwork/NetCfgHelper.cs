@@ -389,7 +389,7 @@ namespace Fendavel.MSystemHlp.SystemNetwork
                 }
 
                 // pLock and netCfg are the same COM object seen through two interfaces, so the
-                // finally block calls ReleaseComObject on that one object twice.
+                // finally block calls ReleaseComObject on that one object only once.
                 pLock = (INetCfgLock)netCfg;
 
                 if (pLock == null)
@@ -422,11 +422,11 @@ namespace Fendavel.MSystemHlp.SystemNetwork
 
             finally
             {
-                if (pLock != null)
+                if ((pLock != null) && !Object.ReferenceEquals(pLock, netCfg))
                 {
                     Marshal.ReleaseComObject(pLock);
-                    pLock = null;
                 }
+                pLock = null;
 
                 if (netCfg != null)
                 {
