@@ -107,8 +107,10 @@ namespace Fendavel.MSystemHlp.UPnP
             {
                 Debugout("Init: Exception " + exc.Message.ToString());
                 // A failure here reports the thread's last Win32 error, which may not relate to
-                // the exception.
+                // the exception, or a generic failure code when none is set.
                 rc = Win32Error.GetLastError();
+                if (rc == SystemErrorCodes.SUCCESS)
+                { rc = SystemErrorCodes.ERROR_INVALID_FUNCTION; }
             }
             return rc;
         }
@@ -195,6 +197,8 @@ namespace Fendavel.MSystemHlp.UPnP
             catch (Exception exc)
             {
                 rc = Win32Error.GetLastError();
+                if (rc == SystemErrorCodes.SUCCESS)
+                { rc = SystemErrorCodes.ERROR_INVALID_FUNCTION; }
                 Debugout("SyncFindDevicesByType: Exception " + exc.Message.ToString());
             }
             return rc;
@@ -417,9 +421,8 @@ namespace Fendavel.MSystemHlp.UPnP
                                 SystemErrorCodes _rc = UPnPHelper.DownloadIconsForDevice(childDev, strLocalDir);
                                 if (_rc != SystemErrorCodes.SUCCESS)
                                 {
-                                    // This logs rc, not _rc, so the value shown may be an earlier
-                                    // code or SUCCESS.
-                                    Debugout(string.Format("RequestDeviceData: download icons for subdevice failed with rc = {0}", rc));
+                                    // This logs the child's own result code.
+                                    Debugout(string.Format("RequestDeviceData: download icons for subdevice failed with rc = {0}", _rc));
                                     rc = (rc == SystemErrorCodes.SUCCESS) ? _rc : rc;
                                 }
                             }
