@@ -233,10 +233,11 @@ namespace Fendavel.MSystemHlp.WLAN
 				if (IntPtr.Zero != m_hClientHandle)
 				{
 					// Notifications must be unregistered while the handle is still valid. If
-					// unregistration fails, the native close is skipped.
+					// unregistration fails, the handle is still closed and that error is returned.
 					status = RemoveAllConnectionNotifications();
+					SystemErrorCodes closeStatus = WlanApiInterop.WlanCloseHandle(m_hClientHandle, IntPtr.Zero);
 					if (status == SystemErrorCodes.SUCCESS)
-						status = WlanApiInterop.WlanCloseHandle(m_hClientHandle, IntPtr.Zero);
+						status = closeStatus;
 				}
                 else status = SystemErrorCodes.ERROR_INVALID_HANDLE;
             }
@@ -1526,9 +1527,9 @@ namespace Fendavel.MSystemHlp.WLAN
 			SystemErrorCodes status;
             try
             {
-                // Reads the 32-bit value returned for the BssType opcode and casts it to the
+                // Reads the 32-bit value returned for the InterfaceState opcode and casts it to the
                 // interface state.
-                status = WlanQueryInterface(guid, WlanIntfOpcode.BssType, out dataSize, out ppData, out pWlanOpcodeValueType);
+                status = WlanQueryInterface(guid, WlanIntfOpcode.InterfaceState, out dataSize, out ppData, out pWlanOpcodeValueType);
                 if (status == SystemErrorCodes.SUCCESS)
                 {
                     interfaceState = (WlanInterfaceState)Marshal.ReadInt32(ppData);
@@ -1748,9 +1749,9 @@ namespace Fendavel.MSystemHlp.WLAN
 			SystemErrorCodes status;
             try
             {
-				// A fixed buffer of 1024 is allocated and the same size is passed to the native
-				// call. Longer texts come back truncated by the native function.
-				pString = WlanApiInterop.WlanAllocateMemory(1024);
+				// A buffer of 1024 wide characters is allocated and that character count is passed
+				// to the native call. Longer texts come back truncated by the native function.
+				pString = WlanApiInterop.WlanAllocateMemory(1024 * sizeof(char));
 				status = WlanApiInterop.WlanReasonCodeToString(wlanReason, 1024, pString, IntPtr.Zero);
                 // The text is read even when the status is not success. On failure it may be empty
                 // or undefined.
@@ -1934,7 +1935,7 @@ namespace Fendavel.MSystemHlp.WLAN
             {
                 if (WlanConnectionNotificationEventDelegates.Count > 0)
                 {
-                    foreach (WlanConnectionNotificationEventHandler handler in WlanConnectionNotificationEventDelegates)
+                    foreach (WlanConnectionNotificationEventHandler handler in WlanConnectionNotificationEventDelegates.ToArray())
                     {
                         try
                         {
@@ -2503,7 +2504,7 @@ namespace Fendavel.MSystemHlp.WLAN
                 }
                 catch (Exception )
                 {
-                    status = Win32Error.GetLastError();
+                    status = SystemErrorCodes.ERROR_INVALID_DATA;
                     goto end;
                 }
                 finally
