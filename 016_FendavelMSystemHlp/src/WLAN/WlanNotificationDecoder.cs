@@ -207,13 +207,18 @@ namespace Fendavel.MSystemHlp.WLAN
                             target.SignalACM_ProfileUnblocked(e.guid);
                             ec = SystemErrorCodes.SUCCESS;
                             break;
-                        // Unlike the other payload cases, acmNotifyScreenPowerData.Value is read
-                        // without a HasValue check. If the field is null, Nullable.Value throws
-                        // InvalidOperationException out of this method instead of returning an
-                        // error code.
+                        // Like the other payload cases, acmNotifyScreenPowerData is checked with
+                        // HasValue. A missing payload leaves ERROR_INVALID_PARAMETER as the result.
                         case WlanNotificationCodeAcm.ScreenPowerChange:
-                            target.SignalACM_ScreenPowerChange(e.guid, e.acmNotifyScreenPowerData.Value);
-                            ec = SystemErrorCodes.SUCCESS;
+                            if(e.acmNotifyScreenPowerData.HasValue)
+                            {
+                                target.SignalACM_ScreenPowerChange(e.guid, e.acmNotifyScreenPowerData.Value);
+                                ec = SystemErrorCodes.SUCCESS;
+                            } 
+                            else
+                            {
+                                Debugout("foo exception #24");
+                            }
                             break;
                         case WlanNotificationCodeAcm.ProfileBlocked:
                             target.SignalACM_ProfileBlocked(e.guid);
