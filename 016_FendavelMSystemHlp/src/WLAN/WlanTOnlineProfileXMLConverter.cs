@@ -58,8 +58,8 @@ namespace Fendavel.MSystemHlp.WLAN
                     {
                         // The path grows by ":Name" on each start tag, e.g. "<Import><Wep>" gives
                         // ":Import:Wep". Empty elements raise no end tag, so a self-closing
-                        // element would leave its name on the path and break later matches.
-                        if (r.NodeType == XmlNodeType.Element)
+                        // element is not added to the path.
+                        if (r.NodeType == XmlNodeType.Element && !r.IsEmptyElement)
                             fullElementPath = fullElementPath + ":" + r.Name;
                         else if (r.NodeType == XmlNodeType.EndElement)
                         {
