@@ -16,15 +16,19 @@ namespace Fendavel.MSystemHlp.WLAN
         public static RegistryError FindRegKeyWlanApi()
         {
             RegistryKey rmkLogin = null;
-            // The opened key is discarded without being closed; only the RegistryError is
+            // The opened key is closed again; only the RegistryError is
             // returned.
-            return RegistryHelper.OpenSubKeyHKLM(pathWinUpdate + pathWlanApi, RegistryKeyPermissionCheck.ReadSubTree, out rmkLogin);
+            RegistryError result = RegistryHelper.OpenSubKeyHKLM(pathWinUpdate + pathWlanApi, RegistryKeyPermissionCheck.ReadSubTree, out rmkLogin);
+            if (rmkLogin != null) rmkLogin.Close();
+            return result;
         }
 
         public static RegistryError FindRegKeyWpa2Patch()
         {
             RegistryKey rmkLogin = null;
-            return RegistryHelper.OpenSubKeyHKLM(pathWinUpdate + pathWPA2Patch, RegistryKeyPermissionCheck.ReadSubTree, out rmkLogin);
+            RegistryError result = RegistryHelper.OpenSubKeyHKLM(pathWinUpdate + pathWPA2Patch, RegistryKeyPermissionCheck.ReadSubTree, out rmkLogin);
+            if (rmkLogin != null) rmkLogin.Close();
+            return result;
         }
     }
 }
