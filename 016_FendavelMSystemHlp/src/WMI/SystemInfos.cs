@@ -114,6 +114,21 @@ namespace Fendavel.MSystemHlp.WMI
 					{
 						RelatedClass = "Win32_DiskPartition"
 					};
+					if (managementObjectEnumerator != null)
+					{
+						managementObjectEnumerator.Dispose();
+						managementObjectEnumerator = null;
+					}
+					if (managementObjectCollection2 != null)
+					{
+						managementObjectCollection2.Dispose();
+						managementObjectCollection2 = null;
+					}
+					if (managementObjectSearcher2 != null)
+					{
+						managementObjectSearcher2.Dispose();
+						managementObjectSearcher2 = null;
+					}
 					managementObjectSearcher2 = new ManagementObjectSearcher(query2);
 					managementObjectCollection2 = managementObjectSearcher2.Get();
 					managementObjectEnumerator = managementObjectCollection2.GetEnumerator();
@@ -126,6 +141,21 @@ namespace Fendavel.MSystemHlp.WMI
 						{
 							RelatedClass = "Win32_LogicalDisk"
 						};
+						if (managementObjectEnumerator2 != null)
+						{
+							managementObjectEnumerator2.Dispose();
+							managementObjectEnumerator2 = null;
+						}
+						if (managementObjectCollection3 != null)
+						{
+							managementObjectCollection3.Dispose();
+							managementObjectCollection3 = null;
+						}
+						if (managementObjectSearcher3 != null)
+						{
+							managementObjectSearcher3.Dispose();
+							managementObjectSearcher3 = null;
+						}
 						managementObjectSearcher3 = new ManagementObjectSearcher(query3);
 						managementObjectCollection3 = managementObjectSearcher3.Get();
 						managementObjectEnumerator2 = managementObjectCollection3.GetEnumerator();
@@ -934,9 +964,9 @@ namespace Fendavel.MSystemHlp.WMI
 		public static WinAutoUpdateSettings GetCurrentWindowsAutoUpdateSettings()
 		{
 			WinAutoUpdateSettings winAutoUpdateSettings = null;
+            Microsoft.Win32.RegistryKey registryKey = null;
             try
             {
-                Microsoft.Win32.RegistryKey registryKey;
                 RegistryHelper.OpenSubKeyHKLM(@"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\", 
                     Microsoft.Win32.RegistryKeyPermissionCheck.ReadSubTree, out registryKey);
                 if (registryKey != null)
@@ -963,6 +993,13 @@ namespace Fendavel.MSystemHlp.WMI
             catch (Exception )
             {
                 winAutoUpdateSettings = null;
+            }
+            finally
+            {
+                if (registryKey != null)
+                {
+                    registryKey.Close();
+                }
             }
 			return winAutoUpdateSettings;
 		}
@@ -1067,7 +1104,7 @@ namespace Fendavel.MSystemHlp.WMI
                     break;
                    
                 }
-                while (bytes > 1000);
+                while (bytes >= 1000);
             }
 			// num counts how many times the value was divided, plus one: 1 is bytes, 2 is KB, and
 			// so on up to ZB.
