@@ -541,13 +541,22 @@ namespace Fendavel.MSystemHlp.Web
         private void _timer_TimeoutCb(Object state)
         {
             // A null event means RequestThread has already finished its cleanup.
-            if (_heventTerminateThread == null)
+            ManualResetEvent heventTerminate = _heventTerminateThread;
+            ResultEventHandler resultEvent = _ResultEvent;
+            if (heventTerminate == null)
                 return;
             // Setting the terminate event first wakes RequestThread with index 0, so it raises
             // nothing and cleans up; the Timeout result is raised here instead. The id is read
             // from _RequestCounter at firing time, not from the request state.
-            _heventTerminateThread.Set();
-            RaiseResultEvent(_ResultEvent
+            try
+            {
+                heventTerminate.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+                return;
+            }
+            RaiseResultEvent(resultEvent
                              , new ResultEventArgs(false
                                                  , EndHttpRequestReason.Timeout
                                                  , _RequestCounter.ToString()
