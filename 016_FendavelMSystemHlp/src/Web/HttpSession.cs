@@ -202,6 +202,8 @@ namespace Fendavel.MSystemHlp.Web
                                new HttpRequest.WebCBEventHandler(this.WebCBEventHandler), new HttpRequest.ResultEventHandler(this.ResultEventHandler), strLabel, uri, proxySettings))
                             {
                                 ret_val = SystemErrorCodes.ERROR_HOST_UNREACHABLE;
+                                m_req.Dispose();
+                                m_req = null;
                             }
                             SignalNavigate_PostRequest(m_httpFile);
 
@@ -209,6 +211,10 @@ namespace Fendavel.MSystemHlp.Web
                         else
                         {
                             ret_val = SystemErrorCodes.ERROR_OPEN_FILES;
+                        }
+                        if (bResult)
+                        {
+                            Monitor.Exit(m_RequestEngineLock);
                         }
                     }
                 }
@@ -221,10 +227,10 @@ namespace Fendavel.MSystemHlp.Web
         /// </summary>
         public void StopNavigate()
         {
-            if (m_req != null)
+            HttpRequest req = Interlocked.Exchange(ref m_req, null);     // used to assure thread safety
+            if (req != null)
             {
-                m_req.Dispose();
-                m_req = null;     // used to assure thread safety
+                req.Dispose();
             }
         }
         /// <summary>
@@ -303,6 +309,7 @@ namespace Fendavel.MSystemHlp.Web
                         httpFile.NavigateCode = SystemErrorCodes.ERROR_INVALID_STATE;
                     }
                 }
+                Monitor.Exit(m_RequestEngineLock);
             }
             else
             {
@@ -378,11 +385,11 @@ namespace Fendavel.MSystemHlp.Web
 #if DEBUG_OUT
             string strReason = string.Empty;
 #endif
-            if (m_req != null)
+            HttpRequest req = Interlocked.Exchange(ref m_req, null);     // used to assure thread safety
+            if (req != null)
             {
-                m_req.Dispose();
+                req.Dispose();
             }
-            m_req = null;     // used to assure thread safety
 
             m_httpFile.IsFinished = true;
             bool bSuccess = false;
