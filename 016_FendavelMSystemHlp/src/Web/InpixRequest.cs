@@ -240,6 +240,7 @@ namespace Fendavel.MSystemHlp.Web
             bool ret_val = false;
             lock (_lock_HttpRequest)
             {
+                Stop();
                 _HttpRequest = new HttpRequest();
                 // For example, ProgName "P" and Label "L" give "Mozilla/4.0 (compatible; P L)".
                 _HttpRequest.UserAgent = String.Format("Mozilla/4.0 (compatible; {0} {1})", ProgName, Label);
