@@ -727,6 +727,7 @@ namespace Fendavel.MSystemHlp.Web
       static AutoResetEvent m_mtxStopRouteChangeWorker = new AutoResetEvent(false);
       static IntPtr m_pOverlapRouteChange = IntPtr.Zero;
       static Thread m_routeChangeScanner = null;
+      static Thread m_routeChangeStoppedScanner = null;
 
       static object m_routeChangeNotifyLock = new Object();
       static List<RouteChangeNotificationEventHandler> m_routeChangeNotificationEventDelegates = new List<RouteChangeNotificationEventHandler>();
@@ -830,6 +831,33 @@ namespace Fendavel.MSystemHlp.Web
 
         try
         {
+          // A listener that was asked to stop is waited for before a new one starts, so only one
+          // thread uses the shared events and overlapped block. The lock is released while waiting
+          // so the old listener can finish a notification in progress.
+          while (null != m_routeChangeStoppedScanner)
+          {
+            Thread stoppedScanner = m_routeChangeStoppedScanner;
+            Monitor.Exit(m_routeChangeNotifyLock);
+            try
+            {
+              stoppedScanner.Join();
+            }
+            finally
+            {
+              Monitor.Enter(m_routeChangeNotifyLock);
+            }
+            if (stoppedScanner == m_routeChangeStoppedScanner)
+            {
+              m_routeChangeStoppedScanner = null;
+              m_mtxStopRouteChangeWorker.Reset();
+            }
+            if (m_routeChangeNotificationEventDelegates.Count > 0)
+            {
+              // Another subscriber started a listener while this one waited.
+              return ec;
+            }
+          }
+
           // The route change event is cleared before the thread starts, so a signal left over from
           // an earlier listener is not read as a new route change.
           m_mtxRouteChange.Reset();
@@ -861,6 +889,7 @@ namespace Fendavel.MSystemHlp.Web
         }
 
         // signal mtxStopRouteChangeWorker event to stop thread.
+        m_routeChangeStoppedScanner = m_routeChangeScanner;
         m_routeChangeScanner = null;
 
         // This always returns SUCCESS, so the remove accessor's exception for a failed stop cannot
@@ -1004,6 +1033,7 @@ namespace Fendavel.MSystemHlp.Web
       static AutoResetEvent m_mtxStopAddrChangeWorker = new AutoResetEvent(false);
       static IntPtr m_pOverlapAddrChange = IntPtr.Zero;
       static Thread m_addrChangeScanner = null;
+      static Thread m_addrChangeStoppedScanner = null;
 
       static object m_addrChangeNotifyLock = new Object();
       static List<AddrChangeNotificationEventHandler> m_addrChangeNotificationEventDelegates = new List<AddrChangeNotificationEventHandler>();
@@ -1081,6 +1111,33 @@ namespace Fendavel.MSystemHlp.Web
 
         try
         {
+          // A listener that was asked to stop is waited for before a new one starts, so only one
+          // thread uses the shared events and overlapped block. The lock is released while waiting
+          // so the old listener can finish a notification in progress.
+          while (null != m_addrChangeStoppedScanner)
+          {
+            Thread stoppedScanner = m_addrChangeStoppedScanner;
+            Monitor.Exit(m_addrChangeNotifyLock);
+            try
+            {
+              stoppedScanner.Join();
+            }
+            finally
+            {
+              Monitor.Enter(m_addrChangeNotifyLock);
+            }
+            if (stoppedScanner == m_addrChangeStoppedScanner)
+            {
+              m_addrChangeStoppedScanner = null;
+              m_mtxStopAddrChangeWorker.Reset();
+            }
+            if (m_addrChangeNotificationEventDelegates.Count > 0)
+            {
+              // Another subscriber started a listener while this one waited.
+              return ec;
+            }
+          }
+
           // The address change event is cleared before the thread starts, so a signal left over
           // from an earlier listener is not read as a new address change.
           m_mtxAddrChange.Reset();
@@ -1112,6 +1169,7 @@ namespace Fendavel.MSystemHlp.Web
         }
 
         // signal mtxStopAddrChangeWorker event to stop thread.
+        m_addrChangeStoppedScanner = m_addrChangeScanner;
         m_addrChangeScanner = null;
 
         // This always returns SUCCESS, so the remove accessor's exception for a failed stop cannot
@@ -1262,6 +1320,7 @@ namespace Fendavel.MSystemHlp.Web
       public delegate void IPInterfaceChangeNotificationEventHandler(object sender, IPInterfaceChangeNotificationEventArgs e);
 
       static object m_ipInterfaceChangeNotifyLock = new Object();
+      static object m_ipInterfaceChangeRegisterLock = new Object();
       static List<IPInterfaceChangeNotificationEventHandler> m_ipInterfaceChangeNotificationEventDelegates = new List<IPInterfaceChangeNotificationEventHandler>();
 
       /// <summary>
@@ -1271,6 +1330,7 @@ namespace Fendavel.MSystemHlp.Web
       {
         add
         {
+          lock (m_ipInterfaceChangeRegisterLock)
           lock (m_ipInterfaceChangeNotifyLock)
           {
             // Native registration happens only for the first subscriber. If it fails, an exception
@@ -1292,20 +1352,28 @@ namespace Fendavel.MSystemHlp.Web
 
         remove
         {
-          lock (m_ipInterfaceChangeNotifyLock)
+          lock (m_ipInterfaceChangeRegisterLock)
           {
-            if (m_ipInterfaceChangeNotificationEventDelegates.Contains(value))
+            bool bCancel = false;
+            lock (m_ipInterfaceChangeNotifyLock)
             {
-              m_ipInterfaceChangeNotificationEventDelegates.Remove(value);
-
-              // The native registration is cancelled only when the last handler is removed. If
-              // that cancel fails, the handle and delegate are kept for a later retry.
-              if (m_ipInterfaceChangeNotificationEventDelegates.Count == 0)
+              if (m_ipInterfaceChangeNotificationEventDelegates.Contains(value))
               {
-                if (SystemErrorCodes.SUCCESS != CancelNotifyIPInterfaceChange())
-                {
-                  throw new System.ApplicationException("IPInterfaceChange unregistering event failed!");
-                }
+                m_ipInterfaceChangeNotificationEventDelegates.Remove(value);
+
+                // The native registration is cancelled only when the last handler is removed. If
+                // that cancel fails, the handle and delegate are kept for a later retry.
+                bCancel = (m_ipInterfaceChangeNotificationEventDelegates.Count == 0);
+              }
+            }
+
+            // The cancel runs outside the list lock, because it waits for a callback in progress,
+            // and that callback takes the list lock.
+            if (bCancel)
+            {
+              if (SystemErrorCodes.SUCCESS != CancelNotifyIPInterfaceChange())
+              {
+                throw new System.ApplicationException("IPInterfaceChange unregistering event failed!");
               }
             }
           }
@@ -1316,11 +1384,19 @@ namespace Fendavel.MSystemHlp.Web
       {
         SystemErrorCodes ec = SystemErrorCodes.SUCCESS;
 
-        lock (m_ipInterfaceChangeNotifyLock)
+        lock (m_ipInterfaceChangeRegisterLock)
         {
-          if (m_ipInterfaceChangeNotificationEventDelegates.Count > 0)
+          bool bCancel = false;
+          lock (m_ipInterfaceChangeNotifyLock)
           {
-            m_ipInterfaceChangeNotificationEventDelegates.Clear();
+            if (m_ipInterfaceChangeNotificationEventDelegates.Count > 0)
+            {
+              m_ipInterfaceChangeNotificationEventDelegates.Clear();
+              bCancel = true;
+            }
+          }
+          if (bCancel)
+          {
             ec = CancelNotifyIPInterfaceChange();
           }
         }
