@@ -197,10 +197,10 @@ namespace Fendavel.MSystemHlp
                     String quotaAvailableBytes = quotaAvailableBytesRegex.Match(response).Groups["QuotaAvail"].Value;
                     Regex quotaUsedBytesRegex = new Regex("<\\s*[dDa]:quota-used-bytes\\s*>\\s*(?<QuotaUsed>[0-9]+)\\s*<\\s*/[dDa]:quota-used-bytes\\s*>");
                     String quotaUsedBytes = quotaUsedBytesRegex.Match(response).Groups["QuotaUsed"].Value;
-                    // The display-name pattern allows only word characters and whitespace; a name
-                    // with "-", "." or similar gives an empty match, which still counts as success
+                    // The display-name pattern takes any text up to the closing tag; a missing
+                    // element gives an empty match, which still counts as success
                     // with DisplayName "".
-                    Regex displaynameRegex = new Regex("<\\s*[dDa]:displayname\\s*>\\s*(?<DisplayName>[\\w\\s]*)\\s*<\\s*/[dDa]:displayname\\s*>");
+                    Regex displaynameRegex = new Regex("<\\s*[dDa]:displayname\\s*>\\s*(?<DisplayName>[^<]*?)\\s*<\\s*/[dDa]:displayname\\s*>");
                     String displayName = displaynameRegex.Match(response).Groups["DisplayName"].Value;
 
                     // Group.Value is never null, so the display-name test never fires; only the
@@ -438,6 +438,9 @@ namespace Fendavel.MSystemHlp
                                     }
                                     DebugOut("Catched Exception: {0}", wEx.Message);
                                     myException = wEx;
+                                    if (null == response) {
+                                        response = wEx.Response as HttpWebResponse;
+                                    }
                                 }
                                 catch (Exception myEx)
                                 {
