@@ -79,8 +79,7 @@ namespace Fendavel.MSystemHlp
             try
             {
                 Storage.WriteConfiguration(this._SettingsFile, this.Document);
-                // Reloads after writing so the in-memory copy reflects the 4 MB cut-off that
-                // WriteDocument applies.
+                // Reloads after writing so the in-memory copy matches what was saved.
                 document = Storage.GetConfiguration(this._SettingsFile);
                 return true;
             }

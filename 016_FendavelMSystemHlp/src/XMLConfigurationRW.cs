@@ -80,9 +80,8 @@ namespace Fendavel.MSystemHlp
             try
             {
                 Storage.WriteConfiguration(this._SettingsFile, this.Document);
-                // Reloads from disk so the in-memory document matches what was saved, including
-                // the 4 MB cut-off; if the reload fails, the next access builds a fresh default
-                // document.
+                // Reloads from disk so the in-memory document matches what was saved; if the
+                // reload fails, the next access builds a fresh default document.
                 document = Storage.GetConfiguration(this._SettingsFile);
                 return true;
             }
@@ -163,9 +162,9 @@ namespace Fendavel.MSystemHlp
                 }
                 else
                 {
-                    // The id is put inside single quotes without escaping; an id containing "'"
-                    // produces invalid XPath, which the catch below turns into null.
-                    xp = String.Format("{0}[@ID='{1}' or @name='{1}']", section, id.Trim());
+                    // The id is written as an XPath string literal, so quotes in it are matched
+                    // literally.
+                    xp = String.Format("{0}[@ID={1} or @name={1}]", section, XPathLiteral(id.Trim()));
                 }
                 return Document.DocumentElement.SelectSingleNode(xp);
             }
@@ -256,6 +255,19 @@ namespace Fendavel.MSystemHlp
         public bool SetValue(string section, string value)
         {
             return SetValue(section, null, value);
+        }
+
+        private static string XPathLiteral(string s)
+        {
+            if (s.IndexOf('\'') < 0)
+            {
+                return "'" + s + "'";
+            }
+            if (s.IndexOf('"') < 0)
+            {
+                return "\"" + s + "\"";
+            }
+            return "concat('" + s.Replace("'", "',\"'\",'") + "')";
         }
 
         #region Debugging-Helperfunctions
@@ -436,69 +448,86 @@ namespace Fendavel.MSystemHlp
                     {
                         Directory.CreateDirectory(path4Save);
                     }
+                    // Output is capped at 4 MB (4194304 bytes); a larger document is not written,
+                    // so the existing file stays intact.
+                    MemoryStream ms = new MemoryStream();
+                    document.Save(ms);
+                    if (ms.Length > 4194304L)
+                    {
+                        throw new IOException("Die Konfiguration ist größer als 4194304 Bytes.");
+                    }
                     // FileMode.Create truncates an existing file, so a failure during Save can
                     // leave it empty or partly written.
                     using (FileStream fs = new FileStream(SettingsFile.FullName, FileMode.Create))
                     {
-                        document.Save(fs);
-                        // Output is hard-capped at 4 MB (4194304 bytes); a larger document is cut
-                        // mid-markup, so the reload that follows fails and the caller falls back
-                        // to a default document.
-                        if (fs.Length > 4194304L)
-                        {
-                            fs.SetLength(4194304L);
-                        }
+                        ms.WriteTo(fs);
                     }
                 }
             }
             catch (UnauthorizedAccessException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (ArgumentNullException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (ArgumentOutOfRangeException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (ArgumentException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (FileNotFoundException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (DirectoryNotFoundException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (PathTooLongException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (IOException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (NotSupportedException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (System.Security.SecurityException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (XmlException e)
             {
                 Debugout("WriteDocument; Exception :" + e.ToString());
+                throw WriteFailed(e, SettingsFile);
             }
             catch (Exception e)
             {
                 throw new ApplicationException(String.Format("Dokument '{0}' in '{1}' konnte nicht geschrieben werden.", e, SettingsFile.FullName));
             }
+        }
+
+        private static ApplicationException WriteFailed(Exception e, FileInfo SettingsFile)
+        {
+            return new ApplicationException(String.Format("Dokument '{0}' in '{1}' konnte nicht geschrieben werden.", e, SettingsFile.FullName));
         }
 
         #region Debugging-Helperfunctions
