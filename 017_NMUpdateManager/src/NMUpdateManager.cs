@@ -370,7 +370,7 @@ namespace NMUpdateManager
             // first: if on checking on, check again
             DisposeTimer();
 
-            m_updateCheckTimer				= new Timer(relTimeSpan.TotalMilliseconds);
+            m_updateCheckTimer				= new Timer(Math.Min(relTimeSpan.TotalMilliseconds, (double)Int32.MaxValue));
             m_updateCheckTimer.Elapsed      += this.UpdateTimerElapsed;
             // One-shot: each elapse disposes the timer and rearms it through StartUpdateCheck or
             // UpdateDone.
@@ -439,6 +439,7 @@ namespace NMUpdateManager
                     NMUpdateCheckProcessing processing  = MapUpdateDownloadToUpdateCheckProcessing(eC, null);
                     m_updateCheckProcessing             = processing;
                     OutUpdateCheckProgress(processing);
+                    CreateTimer(m_minCheckTimerDelta);
                 }
             }
             else
