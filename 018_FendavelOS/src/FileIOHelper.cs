@@ -335,9 +335,11 @@ namespace Fendavel.OS
 				if( File.Exists(strPath) )
 				{
 
-					StreamReader srtemp = new StreamReader(strPath, encoding);
-					strData = srtemp.ReadToEnd();
-					srtemp.Close();
+					using (StreamReader srtemp = new StreamReader(strPath, encoding))
+					{
+						strData = srtemp.ReadToEnd();
+						srtemp.Close();
+					}
 				}
 				else
 				{
@@ -482,10 +484,12 @@ namespace Fendavel.OS
 						goto cleanup;
 					}
 				}
-				StreamWriter sw = new StreamWriter (strPath,bAppend,encoding);
-				sw.Write(strData);
-				sw.Flush();
-				sw.Close();
+				using (StreamWriter sw = new StreamWriter (strPath,bAppend,encoding))
+				{
+					sw.Write(strData);
+					sw.Flush();
+					sw.Close();
+				}
 			}
 			catch (System.Threading.ThreadAbortException te)
 			{
@@ -1153,7 +1157,7 @@ namespace Fendavel.OS
 					returnVal = SystemErrorCodes.ERROR_INVALID_PARAMETER;
 					goto cleanup;
 				}
-				if (diDestination.FullName.StartsWith(diSource.FullName + @"\"))
+				if (diDestination.FullName.StartsWith(diSource.FullName + @"\", StringComparison.OrdinalIgnoreCase))
 				{
 					returnVal = SystemErrorCodes.ERROR_INVALID_PARAMETER;
 					goto cleanup;
@@ -1442,9 +1446,12 @@ namespace Fendavel.OS
 			{
 				MD5 md5 = new MD5CryptoServiceProvider();
 				const int bufferSize = 65536;
-				FileStream fs = new FileStream(strPath, FileMode.Open, FileAccess.Read, FileShare.Read, bufferSize);
-				byte[] hash = md5.ComputeHash(fs);
-				fs.Close();
+				byte[] hash;
+				using (FileStream fs = new FileStream(strPath, FileMode.Open, FileAccess.Read, FileShare.Read, bufferSize))
+				{
+					hash = md5.ComputeHash(fs);
+					fs.Close();
+				}
 				strHash = BitConverter.ToString(hash).Replace("-", "");
 			}
 			catch (InvalidOperationException ioe)
