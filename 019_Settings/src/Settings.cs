@@ -77,8 +77,9 @@ namespace Settings
 		/// </summary>
 		private void RaisePropertyChanged(String propertyName)
 		{
-			if (_propertyChanged != null)
-				_propertyChanged(this, new PropertyChangedEventArgs(propertyName));
+			PropertyChangedEventHandler handler = _propertyChanged;
+			if (handler != null)
+				handler(this, new PropertyChangedEventArgs(propertyName));
 		}
 		#endregion
 
