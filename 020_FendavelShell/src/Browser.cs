@@ -145,11 +145,15 @@ namespace Fendavel.Shell
                 // The buffer holds MAX_PATH (0x104 = 260) characters, the size FindExecutable
                 // expects for lpResult.
                 StringBuilder   sbPathBuffer      = new StringBuilder(BrowserConstants.MAX_PATH);
-                // FindExecutable only needs a name with a .htm extension to look up the
-                // association. The file does not have to exist. With the constant "empty.htm" the
-                // directory is an empty string.
-                string          strSearchPath     = Path.GetFileName(BrowserConstants.HTM_FILE);
-                string          strStartIn        = Path.GetDirectoryName(BrowserConstants.HTM_FILE);
+                // FindExecutable needs an existing file with a .htm extension to look up the
+                // association, so an empty one is created in the temp folder if it is missing.
+                string          strHtmFile        = Path.Combine(Path.GetTempPath(), BrowserConstants.HTM_FILE);
+                if (!File.Exists(strHtmFile))
+                {
+                    File.WriteAllText(strHtmFile, String.Empty);
+                }
+                string          strSearchPath     = Path.GetFileName(strHtmFile);
+                string          strStartIn        = Path.GetDirectoryName(strHtmFile);
 
                 // call the shell
                 eReturnValue  = FindExecutable(
@@ -299,7 +303,7 @@ namespace Fendavel.Shell
         static class BrowserConstants
         {
             internal const int MAX_PATH = 0x104;
-            internal const string HTM_FILE = @"empty.htm"; // the actual file doesn't need to exist!
+            internal const string HTM_FILE = @"empty.htm"; // created in the temp folder if missing
 
             // IE
             internal const string IEXPLORER_PATH = @"iexplore.exe";
@@ -410,8 +414,8 @@ namespace Fendavel.Shell
                 // retrieve the string from the table from its field position
                 string strArgs = m_Args[(int)browser, bUseNewInstance ? 1 : 0];
 
-                // replace <URI> with the string passed
-                strArgs = strArgs.Replace(@"<URI>", strURI);
+                // replace <URI> with the quoted string passed
+                strArgs = strArgs.Replace(@"<URI>", "\"" + strURI + "\"");
 
                 return strArgs;
             }
