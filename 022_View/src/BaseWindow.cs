@@ -139,8 +139,12 @@ namespace View
                 return null;
             }
             // ContainerFromIndex gives null when no container has been generated yet, for example
-            // before layout or for a virtualized entry, and the next line then throws.
+            // before layout or for a virtualized entry, and null is then returned.
             FrameworkElement containerOfViewItem = listBox.ItemContainerGenerator.ContainerFromIndex(indexOfViewItem) as FrameworkElement;
+            if (containerOfViewItem == null)
+            {
+                return null;
+            }
             Point viewItemTopInWindow = containerOfViewItem.TransformToAncestor(this).Transform(new Point(0, 0));
             topHeight.TopOfWindow = Top;
                 
