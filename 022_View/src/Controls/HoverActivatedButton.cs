@@ -134,11 +134,9 @@ namespace View.Controls
 
         private void HoverActivatedButton_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Local null values take precedence over bindings, so after unload these commands stay
-            // empty unless set again.
-            Command = null;
-            HoverCommand = null;
-            MenuOpeningCommand = null;
+            // Bindings stay in place so the commands work again after a reload; only a pending
+            // hover countdown is ended.
+            StopTimer();
         }
 
         /// <summary>
