@@ -47,7 +47,7 @@ namespace View.Controls
         }
 
         /// <summary>
-        /// Handlers are removed on Unloaded, so the link runs no command until Command is set
+        /// Handlers are removed on Unloaded, so the link runs no command until it is loaded
         /// again.
         /// </summary>
         private static void link_Unloaded(object sender, RoutedEventArgs e)
@@ -55,6 +55,18 @@ namespace View.Controls
             if (sender is Hyperlink link)
             {
                 Deconfigure(link);
+                link.Loaded -= link_Loaded;
+                link.Loaded += link_Loaded;
+            }
+        }
+
+        private static void link_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is Hyperlink link)
+            {
+                link.Loaded -= link_Loaded;
+                if (GetCommand(link) != null)
+                    Configure(link);
             }
         }
 
