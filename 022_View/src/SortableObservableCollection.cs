@@ -48,7 +48,7 @@ namespace View
         /// <returns>True if the order of the items changed.</returns>
         private bool ApplySort(IEnumerable<T> sortedItems)
         {
-            // Materialized first, because IndexOf needs a list and Items changes during the moves.
+            // Materialized first, because it is indexed and Items changes during the moves.
             var sortedItemsList = sortedItems.ToList();
 
             var hasChanged = false;
@@ -56,10 +56,10 @@ namespace View
             // its final item and each item moves at most once. Example: [C,A,B] sorted to [A,B,C].
             // A moves 1→0, giving [A,C,B]. B moves 2→1, giving [A,B,C]. C stays, and the method
             // returns true.
-            foreach (var item in sortedItemsList)
+            for (var newIndex = 0; newIndex < sortedItemsList.Count; newIndex++)
             {
-                var oldIndex = Items.IndexOf(item);
-                var newIndex = sortedItemsList.IndexOf(item);
+                var item = sortedItemsList[newIndex];
+                var oldIndex = IndexOfFrom(item, newIndex);
 
                 if (oldIndex == newIndex)
                     continue; // Item hasn't moved, no change necessary.
@@ -70,6 +70,15 @@ namespace View
             }
 
             return hasChanged;
+        }
+
+        private int IndexOfFrom(T item, int start)
+        {
+            var comparer = EqualityComparer<T>.Default;
+            for (var i = start; i < Items.Count; i++)
+                if (comparer.Equals(Items[i], item))
+                    return i;
+            return -1;
         }
 
         private bool _handleCollectionChanged = true;
