@@ -1532,7 +1532,7 @@ namespace Fendavel.Web
                         // A duplicate subscription is ignored, so one remove undoes it.
                         if (false == m_ipInterfaceChangeNotificationEventDelegates.Contains(value))
                         {
-                            m_ipInterfaceChangeNotificationEventDelegates.Add(value);
+                            m_ipInterfaceChangeNotificationEventDelegates = new List<IPInterfaceChangeNotificationEventHandler>(m_ipInterfaceChangeNotificationEventDelegates) { value };
                         }
                     }
                 } // add
@@ -1545,7 +1545,9 @@ namespace Fendavel.Web
                         // The native registration is cancelled only when the list becomes empty.
                         if (m_ipInterfaceChangeNotificationEventDelegates.Contains(value))
                         {
-                            m_ipInterfaceChangeNotificationEventDelegates.Remove(value);
+                            List<IPInterfaceChangeNotificationEventHandler> remaining = new List<IPInterfaceChangeNotificationEventHandler>(m_ipInterfaceChangeNotificationEventDelegates);
+                            remaining.Remove(value);
+                            m_ipInterfaceChangeNotificationEventDelegates = remaining;
 
                             // unRegister only on 0 subscriber count;
                             if (0 == m_ipInterfaceChangeNotificationEventDelegates.Count)
@@ -1571,7 +1573,7 @@ namespace Fendavel.Web
                 {
                     if (m_ipInterfaceChangeNotificationEventDelegates.Count > 0)
                     {
-                        m_ipInterfaceChangeNotificationEventDelegates.Clear();
+                        m_ipInterfaceChangeNotificationEventDelegates = new List<IPInterfaceChangeNotificationEventHandler>();
                         rc = CancelNotifyIPInterfaceChange();
                     }
                 }
@@ -1661,17 +1663,19 @@ namespace Fendavel.Web
             {
                 try
                 {
-                    lock (m_ipInterfaceChangeNotifyLock)
+                    // The list is replaced, never changed in place, so the callback reads a
+                    // stable copy without taking the lock that the cancel is called under.
+                    List<IPInterfaceChangeNotificationEventHandler> delegates = m_ipInterfaceChangeNotificationEventDelegates;
                     {
-                        if (m_ipInterfaceChangeNotificationEventDelegates.Count > 0)
+                        if (delegates.Count > 0)
                         {
-                            foreach (IPInterfaceChangeNotificationEventHandler ipInterfaceChangeNotificationEvent in m_ipInterfaceChangeNotificationEventDelegates)
+                            foreach (IPInterfaceChangeNotificationEventHandler ipInterfaceChangeNotificationEvent in delegates)
                             {
                                 try
                                 {
                                     // BeginInvoke queues each handler on the thread pool. The
                                     // native callback returns without waiting for subscribers, and
-                                    // the lock is held only while queueing. The sender is always
+                                    // no lock is held while queueing. The sender is always
                                     // null, and every handler gets its own args object.
                                     ipInterfaceChangeNotificationEvent.BeginInvoke(
                                         null,
@@ -1689,7 +1693,7 @@ namespace Fendavel.Web
                                 }
                             } // foreach
                         } // if
-                    } // lock
+                    }
                 } // try
                 catch (Exception e)
                 {
