@@ -314,6 +314,8 @@ namespace Fendavel.Web
 
 			internal Stream responseStream;
 
+			internal Decoder decoder;
+
 			internal bool bDebugHTTPReqquest;
 
 			internal event WebCBEventHandler WebCBEvent;
@@ -425,10 +427,14 @@ namespace Fendavel.Web
 						if (this.ResponseCharset != null)
 							enc = this.ResponseCharset;
 						
-                        // Each 1024-byte block is decoded on its own. A multi-byte character split
-                        // across two blocks comes out garbled. ResponseCharset null falls back to
+                        // Blocks go through one decoder per request, so a multi-byte character split
+                        // across two blocks stays whole. ResponseCharset null falls back to
                         // UTF-8.
-                        str = enc.GetString(myRequestState.bufferRead, 0, read);
+                        if (myRequestState.decoder == null)
+                            myRequestState.decoder = enc.GetDecoder();
+                        char[] chars = new char[myRequestState.decoder.GetCharCount(myRequestState.bufferRead, 0, read)];
+                        int charCount = myRequestState.decoder.GetChars(myRequestState.bufferRead, 0, read, chars, 0);
+                        str = new string(chars, 0, charCount);
 
                         // Retrieve the response.
                         myRequestState.requestData.Append(str);
