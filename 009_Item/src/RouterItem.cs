@@ -159,11 +159,11 @@ namespace Item
                                                         },
                                                         deactivationType =>
                                                         {
-                                                          // On a partial deactivation the chart data is
-                                                          // cleared; on a complete deactivation it is left
+                                                          // On a partial deactivation this feature's chart data
+                                                          // is cleared; on a complete deactivation it is left
                                                           // alone, since teardown follows.
                                                           if (deactivationType != FeatureDeactivationType.CompletelyDeactivate)
-                                                            ResetLinechartdatas();
+                                                            _sourceCache.DoOnContext(feature, d => d.Reset());
 
                                                           _sourceCache.StopUpdateFor(feature);
 
