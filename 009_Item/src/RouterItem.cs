@@ -121,11 +121,12 @@ namespace Item
     }
 
     /// <summary>
-    /// The finalizer routes through Dispose, which the _disposed flag keeps to a single run.
+    /// The finalizer queues Dispose onto the GUI dispatcher; the _disposed flag keeps it to a single run.
     /// </summary>
     ~RouterItem()
     {
-      Dispose();
+      if (_utils != null)
+        _utils.DoOnGuiDispatcher(Dispose);
     }
 
     private void RegisterAllStateDependentActionsToState()
