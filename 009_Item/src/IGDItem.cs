@@ -210,12 +210,13 @@ namespace Item
 		}
 
 		/// <summary>
-		/// The finalizer reuses Dispose, so Dispose can run on the finalizer thread; the volatile
-		/// flag makes repeated calls return early.
+		/// The finalizer queues Dispose onto the GUI dispatcher rather than running it on the
+		/// finalizer thread; the volatile flag makes repeated calls return early.
 		/// </summary>
 		~IGDItem()
 		{
-		 	Dispose();
+		 	if (_utils != null)
+		 		_utils.DoOnGuiDispatcher(Dispose);
 		}
         #endregion
 
