@@ -201,10 +201,11 @@ namespace Item.Header {
     }
     
     /// <summary>
-    /// The finalizer calls Dispose. The _isDisposed guard makes a second call a no-op.
+    /// The finalizer queues Dispose onto the GUI dispatcher. The _isDisposed guard makes a second call a no-op.
     /// </summary>
     ~HardDriveOverviewItem() {
-      Dispose();
+      if (_utils != null)
+        _utils.DoOnGuiDispatcher(Dispose);
     }
     
     private void _hardDiskInfo_HardDiskInformationChanged(object sender, EventArgs e) {
