@@ -77,6 +77,10 @@ namespace ValmeRen.MInfraIS3IFProxy
                 if (_channel != null && (comObj == null || comObj.State == CommunicationState.Faulted))
                 {
                     _tracer.Writeline("MInfraIS3 ClientInfoClient.Channel: channel faulted");
+                    if (comObj != null)
+                    {
+                        comObj.Abort();
+                    }
                     _channel = null;
                     if (_registerClientGUID != Guid.Empty)
                     {
