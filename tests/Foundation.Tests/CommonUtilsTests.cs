@@ -38,6 +38,19 @@ namespace Foundation.Tests
             Assert.Null(tracer.Traced);
         }
 
+        /// <summary>
+        /// The prefix is written as it is, also when it holds braces.
+        /// </summary>
+        [Fact]
+        public void DebugTracer_PrefixWithBracesIsWrittenAsItIs()
+        {
+            string written = null;
+            ITrace tracer = TraceFactory.Create((message, args) => written = message).GetDebugTracer("{0} ");
+
+            tracer.Writeline("hello");
+            Assert.EndsWith("] {0} hello", written);
+        }
+
         private class TraceRecorder : ITrace
         {
             public Exception Traced;
