@@ -29,7 +29,7 @@ namespace Fendavel.MInfraIS2.Info
             {
                 if (_SyncRoot == null)
                 {
-                    _SyncRoot = new object();
+                    System.Threading.Interlocked.CompareExchange(ref _SyncRoot, new object(), null);
                 }
                 return _SyncRoot;
             }
