@@ -78,6 +78,7 @@ namespace Fendavel.MInfraIS2.Info
                                         break;
                                     }
                             }
+                            if (copy.Count != Devices.Length) lastModifiedFresh = true;
                             // Remaining new entries of source. 
                             // Must be Overwritten becuase set cannot be sorted in DB.                                
                             bool inCopyToo;
