@@ -685,8 +685,13 @@ namespace Fendavel.Shell
             catch (Exception)
             {
                 // A managed exception carries no Win32 code, so the thread's last error is
-                // reported instead. It may be unrelated to the failure.
+                // reported instead. It may be unrelated to the failure; a zero code is reported
+                // as ERROR_INVALID_FUNCTION.
                 error = Win32Error.GetLastError();
+                if (SystemErrorCodes.ERROR_SUCCESS == error)
+                {
+                    error = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+                }
             }
             finally
             {
@@ -774,6 +779,10 @@ namespace Fendavel.Shell
             catch (Exception)
             {
                 error = Win32Error.GetLastError();
+                if (SystemErrorCodes.ERROR_SUCCESS == error)
+                {
+                    error = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+                }
             }
             finally
             {
@@ -913,6 +922,10 @@ namespace Fendavel.Shell
             catch (Exception)
             {
                 error = Win32Error.GetLastError();
+                if (SystemErrorCodes.ERROR_SUCCESS == error)
+                {
+                    error = SystemErrorCodes.ERROR_INVALID_FUNCTION;
+                }
             }
             finally
             {
