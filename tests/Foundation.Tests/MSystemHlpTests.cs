@@ -61,6 +61,29 @@ namespace Foundation.Tests
             Assert.Equal("default", value);
         }
 
+        [Fact]
+        public void RegistryHelper_UintReadsDwordAboveIntMax()
+        {
+            string path = @"Software\RegistryHelperTest" + Guid.NewGuid().ToString("N");
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
+            try
+            {
+                key.SetValue("Flags", unchecked((int)0x80000001u), RegistryValueKind.DWord);
+                key.Flush();
+
+                uint value;
+                RegistryError re = RegistryHelper.GetValueHKCU(path, "Flags", 7u, out value);
+
+                Assert.Equal(RegistryError.SUCCESS, re);
+                Assert.Equal(0x80000001u, value);
+            }
+            finally
+            {
+                key.Close();
+                Registry.CurrentUser.DeleteSubKeyTree(path);
+            }
+        }
+
         /// <summary>
         /// The proxy read for a scan: without WinINet the call fails with a code, and the settings
         /// handed back are still an object the scan parameters can carry.
