@@ -749,7 +749,7 @@ namespace Fendavel.Web
                         String quotaUsedStr = quotaRegexMatch.Match(responsestr).Groups["QuotaUsed"].Value;
 
                         quotaRegexMatch = new Regex(
-                            "<\\s*[dDa]:displayname\\s*>\\s*(?<DisplayName>[\\w\\s]*)\\s*<\\s*/[dDa]:displayname\\s*>");
+                            "<\\s*[dDa]:displayname\\s*>\\s*(?<DisplayName>[^<]*?)\\s*<\\s*/[dDa]:displayname\\s*>");
                         String displayName = quotaRegexMatch.Match(responsestr).Groups["DisplayName"].Value;
 
                         // interpret result
@@ -984,6 +984,10 @@ namespace Fendavel.Web
 
                                             DebugOut("Catched Exception: {0}", webExcep.Message);
                                             e_Catched = webExcep;
+                                            if (null == response)
+                                            {
+                                                response = webExcep.Response as HttpWebResponse;
+                                            }
                                         }
                                         catch (Exception e)
                                         {
