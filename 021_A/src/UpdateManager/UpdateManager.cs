@@ -527,7 +527,7 @@ namespace UpdateManager
             // able to fire a second check.
             this.StopTimer();  // clear any existing timer
 
-            this.timer = new Timer(interval.TotalMilliseconds);
+            this.timer = new Timer(Math.Min(interval.TotalMilliseconds, (double)Int32.MaxValue));
             this.timer.Elapsed += this.OnTimerElapsed;
             // One-shot timer: each firing leads to an explicit SetTimer for the next period.
             this.timer.AutoReset = false;
@@ -596,6 +596,7 @@ namespace UpdateManager
 
                     this.updateCheckProcessing = processing;
                     this.RaiseUpdateCheckProgressChanged(processing);
+                    this.SetTimer(this.checkDelta);
                 }
             }
             else if (result == SystemErrorCodes.Success)
