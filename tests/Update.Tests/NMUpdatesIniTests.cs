@@ -73,5 +73,32 @@ namespace Update.Tests
             File.Delete(m_iniPath);
             Assert.False(StateAtStart().UpdateAvailable);
         }
+
+        /// <summary>
+        /// An interval of 25 days or more (the ini allows up to 365) still arms the timer for the
+        /// time left when a WAN connect finds no check due.
+        /// </summary>
+        [Fact]
+        public void WanConnect_LongIntervalNotDue_ArmsTimerWithoutError()
+        {
+            IUtilities utils = new Fake<IUtilities>().On("GetFullProgrammDataPath", a => m_dataDir).Object;
+            INMUpdateConfig config = new Fake<INMUpdateConfig>().On("get_InstallVersionString", a => "3.0")
+                .On("get_LastOnlineUpdateCheck", a => DateTime.Now.AddDays(-1)).On("get_UpdateNextLoadInterval", a => 30u).Object;
+            EventHandler<WANStateEventArgs> wanChanged = null;
+            IConnectionInformation connection = new Fake<IConnectionInformation>()
+                .On("add_WANStateChanged", a => { wanChanged = (EventHandler<WANStateEventArgs>)a[0]; return null; })
+                .On("IsConnectedWANState", a => true).Object;
+            NMUpdateManager.NMUpdateManager manager = new NMUpdateManager.NMUpdateManager(new Tracer(), utils, config);
+            try
+            {
+                manager.SetIConnectionInformation(connection);
+
+                Assert.Null(Record.Exception(() => wanChanged(null, new WANStateEventArgs(WANState.UP))));
+            }
+            finally
+            {
+                ((IDisposable)manager).Dispose();
+            }
+        }
     }
 }

@@ -249,5 +249,19 @@ namespace Update.Tests
             Assert.Equal("p1", Last<NotificationChangedEventArgs>().Notification.Id);
             lock (m_events) Assert.DoesNotContain(m_events, e => e is UpdateCheckProcessing);
         }
+
+        /// <summary>
+        /// An interval of 25 days or more (next_load allows up to 365) still arms the timer for
+        /// the time left.
+        /// </summary>
+        [Fact]
+        public void WanConnect_LongIntervalNotDue_ArmsTimerWithoutError()
+        {
+            m_config.UpdateNextLoadInterval = 30;
+            m_config.LastOnlineUpdateCheck = DateTime.Now.AddDays(-1);
+            NewManager();
+
+            Assert.Null(Record.Exception(() => m_wanChanged(null, new WANStateEventArgs(WANState.UP))));
+        }
     }
 }
