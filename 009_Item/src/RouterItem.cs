@@ -121,11 +121,12 @@ namespace Item
     }
 
     /// <summary>
-    /// The finalizer routes through Dispose, which the _disposed flag keeps to a single run.
+    /// The finalizer queues Dispose onto the GUI dispatcher; the _disposed flag keeps it to a single run.
     /// </summary>
     ~RouterItem()
     {
-      Dispose();
+      if (_utils != null)
+        _utils.DoOnGuiDispatcher(Dispose);
     }
 
     private void RegisterAllStateDependentActionsToState()
@@ -159,11 +160,11 @@ namespace Item
                                                         },
                                                         deactivationType =>
                                                         {
-                                                          // On a partial deactivation the chart data is
-                                                          // cleared; on a complete deactivation it is left
+                                                          // On a partial deactivation this feature's chart data
+                                                          // is cleared; on a complete deactivation it is left
                                                           // alone, since teardown follows.
                                                           if (deactivationType != FeatureDeactivationType.CompletelyDeactivate)
-                                                            ResetLinechartdatas();
+                                                            _sourceCache.DoOnContext(feature, d => d.Reset());
 
                                                           _sourceCache.StopUpdateFor(feature);
 

@@ -201,10 +201,11 @@ namespace Item.Header {
     }
     
     /// <summary>
-    /// The finalizer calls Dispose. The _isDisposed guard makes a second call a no-op.
+    /// The finalizer queues Dispose onto the GUI dispatcher. The _isDisposed guard makes a second call a no-op.
     /// </summary>
     ~HardDriveOverviewItem() {
-      Dispose();
+      if (_utils != null)
+        _utils.DoOnGuiDispatcher(Dispose);
     }
     
     private void _hardDiskInfo_HardDiskInformationChanged(object sender, EventArgs e) {
@@ -261,10 +262,10 @@ namespace Item.Header {
         _hardDiskTotalTransferNormalizer.SetupIfNecessary(this.Data.ID.Value.ToString(), () => InitilalizeUpdateLineChart());
         _hardDiskTotalTransferNormalizer.StartUpdateFor(feature);
       }, type => {
-        // Only a real deactivation resets the collected bandwidth data. After that, the shared
+        // Only a real deactivation resets this feature's collected bandwidth data. After that, the shared
         // source is torn down if no feature still needs it.
         if (type == FeatureDeactivationType.Deactivate) {
-          ResetHardDiskBandwidth();
+          _hardDiskTotalTransferNormalizer.DoOnContext(feature, normalizer => normalizer.Reset());
         }
         _hardDiskTotalTransferNormalizer.StopUpdateFor(feature);
         _hardDiskTotalTransferNormalizer.TearDownIfPossible(this.Data.ID.Value.ToString(), () => StopTransferRate());
