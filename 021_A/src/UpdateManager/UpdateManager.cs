@@ -29,7 +29,7 @@ namespace UpdateManager
         private IUtilities                     utilities;
         private IConnectionInformation         connectionInformation;
         private IUpdateConfig                  updateConfig;
-        private PF                             updateLoader;
+        private UpdateLoader                   updateLoader;
         private object                         syncRoot = new object();
         private DateTime                       lastWanCheck = DateTime.MinValue;
         private readonly TimeSpan              checkDelta = new TimeSpan(5, 0, 0);
@@ -72,7 +72,7 @@ namespace UpdateManager
         /// <param name="settings">(I, Req) Application Settings</param>
         /// <seealso cref="IUtilities"/>
         /// <seealso cref="IUpdateConfig"/>
-        /// <seealso cref="A.PF" />
+        /// <seealso cref="A.UpdateLoader" />
         public UpdateManager(Fendavel.CommonUtils.ITraceFactory tFactory,
                              IUtilities               utils,
                              IConnectionInformation   connInfo,
@@ -101,8 +101,8 @@ namespace UpdateManager
 
                 this.updateConfig = updateConfig;
 
-                this.updateLoader = new PF(this.traceFactory, this.utilities, settings);
-                this.updateLoader.B
+                this.updateLoader = new UpdateLoader(this.traceFactory, this.utilities, settings);
+                this.updateLoader.IniLoaded
                     += this.OnUpdatesIniLoaded;
 
                 // The locally stored update info is loaded first so that state and notifications
@@ -137,7 +137,7 @@ namespace UpdateManager
 
                 this.updatesIni = null;
 
-                this.updateLoader.B
+                this.updateLoader.IniLoaded
                     -= this.OnUpdatesIniLoaded;
                 this.updateLoader = null;
 
@@ -188,7 +188,7 @@ namespace UpdateManager
             lock (this.syncRoot)
             {
                 SystemErrorCodes downloadResult
-                    = this.updateLoader.A(PF.MF.B);
+                    = this.updateLoader.LoadFile(UpdateLoader.UpdateFile.SetupPackage);
 
                 result = ToUpdateStatus(downloadResult);
             }
@@ -402,28 +402,28 @@ namespace UpdateManager
         #region Event management functions
 
         private void OnUpdatesIniLoaded(object _,
-                                        PF.NF arg)
+                                        UpdateLoader.IniLoadedEventArgs arg)
         {
             lock (this.syncRoot)
             {
                 if (arg != null)
                 {
-                    if (arg.A == SystemErrorCodes.Success &&
-                        arg.au != null)
+                    if (arg.Result == SystemErrorCodes.Success &&
+                        arg.UpdatesIni != null)
                     {
                         DateTime now = DateTime.Now;
 
-                        this.updatesIni = arg.au;
+                        this.updatesIni = arg.UpdatesIni;
 
                         // The check time is stored before the notification and state are built, so
                         // the reported state uses the same "now".
-                        this.StoreCheckTime(this.updateConfig, arg.au.NextLoad, now);
+                        this.StoreCheckTime(this.updateConfig, arg.UpdatesIni.NextLoad, now);
 
                         INotification notification
-                                          = this.CreateNotification(this.updateConfig, arg.au);
+                                          = this.CreateNotification(this.updateConfig, arg.UpdatesIni);
                         this.RaiseNotificationChanged(notification);
 
-                        QF state = this.CreateUpdateCheckState(arg.au, now);
+                        UpdateCheckState state = this.CreateUpdateCheckState(arg.UpdatesIni, now);
                         this.RaiseUpdateCheckStateChanged(state);
                     }
 
@@ -432,7 +432,7 @@ namespace UpdateManager
                     if (!this.backgroundCheckStarted)
                     {
                         UpdateCheckProcessing processing
-                            = this.ToUpdateCheckProcessing(arg.A, arg.au);
+                            = this.ToUpdateCheckProcessing(arg.Result, arg.UpdatesIni);
                         this.updateCheckProcessing = processing;
                         this.RaiseUpdateCheckProgressChanged(processing);
                     }
@@ -571,7 +571,7 @@ namespace UpdateManager
             this.StopTimer();
 
             SystemErrorCodes result =
-                this.updateLoader.A(installVersion);
+                this.updateLoader.StartIniLoad(installVersion);
 
             // Only user-started checks report progress, and they clear backgroundCheckStarted so
             // the load callback reports their result. A silent background check sets the flag
@@ -743,10 +743,10 @@ namespace UpdateManager
         }
 
         /* LOCKS: INTERNAL */
-        private QF CreateUpdateCheckState(UpdatesIni updateIni,
+        private UpdateCheckState CreateUpdateCheckState(UpdatesIni updateIni,
                                           DateTime  at)
         {
-            QF result = null;
+            UpdateCheckState result = null;
 
             if (updateIni != null)
             {
@@ -786,20 +786,20 @@ namespace UpdateManager
                     }
                 }
 
-                result = new QF(updateIni.UpdateAvailable,
-                                     at,
-                                     updateIni.CoCPitUpdateVersion,
-                                     updateIni.Description,
-                                     updateIni.ReportingIDs,
-                                     updateIni.ReportingNextWriteInterval,
-                                     socialNetwUserAgent,
-                                     socialNetwTwitterUserAgent);
+                result = new UpdateCheckState(updateIni.UpdateAvailable,
+                                                   at,
+                                                   updateIni.CoCPitUpdateVersion,
+                                                   updateIni.Description,
+                                                   updateIni.ReportingIDs,
+                                                   updateIni.ReportingNextWriteInterval,
+                                                   socialNetwUserAgent,
+                                                   socialNetwTwitterUserAgent);
             }
             else
             {
-                result = new QF(false,
-                                     at,
-                                     null, null, null, 0, null, null);
+                result = new UpdateCheckState(false,
+                                                   at,
+                                                   null, null, null, 0, null, null);
             }
 
             return result;

@@ -6,16 +6,16 @@ namespace A
     /// <summary>
     /// The update check state: the result of the last check and what the update ini offered.
     /// </summary>
-    internal sealed class QF : IUpdateCheckState
+    internal sealed class UpdateCheckState : IUpdateCheckState
     {
-        internal QF(bool updateAvailable,
-                    DateTime lastUpdateCheck,
-                    string coCPitUpdateVersion,
-                    string description,
-                    string reportingIDs,
-                    uint reportingNextWriteInterval,
-                    string socialNetwUserAgent,
-                    string socialNetwTwitterUserAgent)
+        internal UpdateCheckState(bool updateAvailable,
+                                  DateTime lastUpdateCheck,
+                                  string coCPitUpdateVersion,
+                                  string description,
+                                  string reportingIDs,
+                                  uint reportingNextWriteInterval,
+                                  string socialNetwUserAgent,
+                                  string socialNetwTwitterUserAgent)
         {
             this.UpdateAvailable = updateAvailable;
             this.LastUpdateCheck = lastUpdateCheck;

@@ -15,31 +15,31 @@ namespace A
     /// RedirectWebUriType.upd_update_ini into the program data folder, and the setup package
     /// from beside it.
     /// </summary>
-    internal sealed class PF
+    internal sealed class UpdateLoader
     {
         /// <summary>
-        /// What A(MF) loads: A the update ini, B the setup package (started once loaded).
+        /// What LoadFile loads: the update ini, or the setup package (started once loaded).
         /// </summary>
-        internal enum MF
+        internal enum UpdateFile
         {
-            A,
-            B,
+            UpdatesIni,
+            SetupPackage,
         }
 
         /// <summary>
         /// End of an update ini load: the error code and, on success, the loaded ini.
         /// </summary>
-        internal sealed class NF : EventArgs
+        internal sealed class IniLoadedEventArgs : EventArgs
         {
-            internal NF(SystemErrorCodes result, UpdatesIni updatesIni)
+            internal IniLoadedEventArgs(SystemErrorCodes result, UpdatesIni updatesIni)
             {
-                this.A = result;
-                this.au = updatesIni;
+                this.Result = result;
+                this.UpdatesIni = updatesIni;
             }
 
-            internal SystemErrorCodes A { get; private set; }
+            internal SystemErrorCodes Result { get; private set; }
 
-            internal UpdatesIni au { get; private set; }
+            internal UpdatesIni UpdatesIni { get; private set; }
         }
 
         private const string SetupFileName = "CoCPitSetup.exe";
@@ -52,11 +52,11 @@ namespace A
         private bool loadRunning;
 
         /// <summary>
-        /// Raised on a worker thread when a load started with A(string) has ended.
+        /// Raised on a worker thread when a load started with StartIniLoad(string) has ended.
         /// </summary>
-        internal event EventHandler<NF> B;
+        internal event EventHandler<IniLoadedEventArgs> IniLoaded;
 
-        internal PF(ITraceFactory tFactory, IUtilities utils, ISettings settings)
+        internal UpdateLoader(ITraceFactory tFactory, IUtilities utils, ISettings settings)
         {
             this.traceFactory = tFactory;
             this.trace = tFactory.GetDebugTracer("UpdLoader");
@@ -65,11 +65,11 @@ namespace A
         }
 
         /// <summary>
-        /// Starts loading the update ini; the result comes with event B.
+        /// Starts loading the update ini; the result comes with event IniLoaded.
         /// </summary>
         /// <returns>Success; ERROR_INVALID_STATE while a load runs; ERROR_INVALID_PARAMETER
         /// when the settings give no valid address</returns>
-        internal SystemErrorCodes A(string installVersion)
+        internal SystemErrorCodes StartIniLoad(string installVersion)
         {
             Uri iniUri = this.GetIniUri();
             if (iniUri == null)
@@ -93,7 +93,7 @@ namespace A
         /// <summary>
         /// Loads the file at once; the setup package is then started.
         /// </summary>
-        internal SystemErrorCodes A(MF file)
+        internal SystemErrorCodes LoadFile(UpdateFile file)
         {
             Uri iniUri = this.GetIniUri();
             if (iniUri == null)
@@ -101,10 +101,10 @@ namespace A
                 return SystemErrorCodes.ERROR_INVALID_PARAMETER;
             }
 
-            string fileName = file == MF.B ? SetupFileName : UpdatesIni.UPDATE_INI_NAME;
+            string fileName = file == UpdateFile.SetupPackage ? SetupFileName : UpdatesIni.UPDATE_INI_NAME;
             string path = this.utilities.GetFullProgrammDataPath(fileName);
             SystemErrorCodes result = FileIOHelper.DownloadFile(new Uri(iniUri, fileName), path, this.DebugOut);
-            if (result == SystemErrorCodes.Success && file == MF.B)
+            if (result == SystemErrorCodes.Success && file == UpdateFile.SetupPackage)
             {
                 try
                 {
@@ -145,10 +145,10 @@ namespace A
                 this.loadRunning = false;
             }
 
-            EventHandler<NF> loaded = this.B;
+            EventHandler<IniLoadedEventArgs> loaded = this.IniLoaded;
             if (loaded != null)
             {
-                loaded(this, new NF(result, result == SystemErrorCodes.Success ? ini : null));
+                loaded(this, new IniLoadedEventArgs(result, result == SystemErrorCodes.Success ? ini : null));
             }
         }
 
