@@ -24,7 +24,7 @@ namespace NMUpdateManager
         /// <summary>
         /// Section names. They must match the section headers in the file text exactly.
         /// </summary>
-        private static class TH //Table-Header
+        private static class Sections
         {
             internal const string NetzManagerUpdate = "NetzmanagerUpdate";
             internal const string PushInfo = "PushInfo";
@@ -36,7 +36,7 @@ namespace NMUpdateManager
         /// <summary>
         /// Key names inside the sections. They must match the key text in the file exactly.
         /// </summary>
-        private static class SH //Subkey-Header
+        private static class Keys
         {
             internal const string NEXT_LOAD = "next_load";
             internal const string PushNotificationTrigger = "PushNotificationTrigger";
@@ -301,63 +301,63 @@ namespace NMUpdateManager
 
             // Each read below only logs a failure and continues. The property then takes the
             // default passed in, 0 or null, so one bad entry never stops the rest of the load.
-            readResult = IniFileHandler.GetPrivateProfileInt(TH.NetzManagerUpdate, SH.NEXT_LOAD, 0U, path, ref nextLoad);
+            readResult = IniFileHandler.GetPrivateProfileInt(Sections.NetzManagerUpdate, Keys.NEXT_LOAD, 0U, path, ref nextLoad);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to load next_load");
             }
             NextLoad = nextLoad;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationTrigger, null, path, out pushTrigger);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.PushInfo, Keys.PushNotificationTrigger, null, path, out pushTrigger);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to load PushNotificationTrigger");
             }
             PushNotificationTrigger = pushTrigger;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.PushInfo, SH.PushNotificationIconsZIPTrigger, null, path, out pushIconsTrigger);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.PushInfo, Keys.PushNotificationIconsZIPTrigger, null, path, out pushIconsTrigger);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Error occured while scanning updates.ini");
             }
             PushNotificationIconsZIPTrigger = pushIconsTrigger;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone1, null, path, out phone1);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.HotlineNumbers, Keys.Phone1, null, path, out phone1);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Phone1");
             }
             Phone1 = phone1;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.HotlineNumbers, SH.Phone2, null, path, out phone2);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.HotlineNumbers, Keys.Phone2, null, path, out phone2);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Phone2");
             }
             Phone2 = phone2;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1, null, path, out data1);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.NetzmanagerData, Keys.DATA1, null, path, out data1);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data1");
             }
             Data1 = data1;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2, null, path, out data2);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.NetzmanagerData, Keys.DATA2, null, path, out data2);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data2");
             }
             Data2 = data2;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA1_107, null, path, out data1_107);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.NetzmanagerData, Keys.DATA1_107, null, path, out data1_107);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data1_107");
             }
             Data1_107 = data1_107;
 
-            readResult = IniFileHandler.GetPrivateProfileString(TH.NetzmanagerData, SH.DATA2_107, null, path, out data2_107);
+            readResult = IniFileHandler.GetPrivateProfileString(Sections.NetzmanagerData, Keys.DATA2_107, null, path, out data2_107);
             if (readResult != SystemErrorCodes.ERROR_SUCCESS)
             {
                 LOGM("Failed to Load Data2_107");
@@ -369,14 +369,14 @@ namespace NMUpdateManager
             // that value is shortened below.
             if (!string.IsNullOrEmpty(NetzmanagerUpdateVersion))
             {
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Description, null, path, out description);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, Keys.Description, null, path, out description);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Description {0}", NetzmanagerUpdateVersion));
                 }
                 Description = description;
 
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Parameters, null, path, out parameters);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, Keys.Parameters, null, path, out parameters);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Parameters {0}", NetzmanagerUpdateVersion));
@@ -384,7 +384,7 @@ namespace NMUpdateManager
                 Parameters = parameters;
 
                 string reboot = null;
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Reboot, null, path, out reboot);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, Keys.Reboot, null, path, out reboot);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Reboot {0}", NetzmanagerUpdateVersion));
@@ -397,7 +397,7 @@ namespace NMUpdateManager
                 }
 
                 string silent = null;
-                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, SH.Silent, null, path, out silent);
+                readResult = IniFileHandler.GetPrivateProfileString(NetzmanagerUpdateVersion, Keys.Silent, null, path, out silent);
                 if (readResult != SystemErrorCodes.ERROR_SUCCESS)
                 {
                     LOGM(string.Format("Failed to Load Silent {0}", NetzmanagerUpdateVersion));

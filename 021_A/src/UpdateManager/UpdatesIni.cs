@@ -18,7 +18,7 @@ namespace UpdateManager
         /// <summary>
         /// Section names.
         /// </summary>
-        private static class TH
+        private static class Sections
         {
             internal const string CoCPit = "CoCPit";
             internal const string CoCPitUpdate = "CoCPitUpdate";
@@ -28,7 +28,7 @@ namespace UpdateManager
         /// <summary>
         /// Key names inside the sections.
         /// </summary>
-        private static class SH
+        private static class Keys
         {
             internal const string NEXT_LOAD = "next_load";
             internal const string ReportingIDs = "ReportingIDs";
@@ -100,7 +100,7 @@ namespace UpdateManager
             string updateSection = null;
             Dictionary<string, string> versions = null;
             if (!string.IsNullOrEmpty(installVersion) &&
-                IniFileHandler.GetPrivateProfileSection(TH.CoCPitUpdate, path, ref versions) == SystemErrorCodes.ERROR_SUCCESS &&
+                IniFileHandler.GetPrivateProfileSection(Sections.CoCPitUpdate, path, ref versions) == SystemErrorCodes.ERROR_SUCCESS &&
                 versions != null)
             {
                 versions.TryGetValue(installVersion, out updateSection);
@@ -110,24 +110,24 @@ namespace UpdateManager
             if (this.UpdateAvailable)
             {
                 this.CoCPitUpdateVersion = updateSection.Substring(updateSection.LastIndexOf(' ') + 1);
-                string description = this.Read(updateSection, SH.Description, path);
+                string description = this.Read(updateSection, Keys.Description, path);
                 this.Description = description == null ? null : description.Replace("\\n", Environment.NewLine);
             }
 
             uint number = 0;
-            IniFileHandler.GetPrivateProfileInt(TH.CoCPit, SH.NEXT_LOAD, 0U, path, ref number);
+            IniFileHandler.GetPrivateProfileInt(Sections.CoCPit, Keys.NEXT_LOAD, 0U, path, ref number);
             this.NextLoad = number;
             number = 0;
-            IniFileHandler.GetPrivateProfileInt(TH.CoCPit, SH.ReportingNextWriteInterval, 0U, path, ref number);
+            IniFileHandler.GetPrivateProfileInt(Sections.CoCPit, Keys.ReportingNextWriteInterval, 0U, path, ref number);
             this.ReportingNextWriteInterval = number;
 
-            this.ReportingIDs = this.Read(TH.CoCPit, SH.ReportingIDs, path);
-            this.SocialNetwUserAgent = this.Read(TH.CoCPit, SH.SocialNetwUserAgent, path);
-            this.SocialNetwTwitterUserAgent = this.Read(TH.CoCPit, SH.SocialNetwTwitterUserAgent, path);
-            this.PushInfoID = this.Read(TH.PushInfo, SH.PushInfoID, path);
-            this.PushInfoText = this.Read(TH.PushInfo, SH.PushInfoText, path);
-            this.PushInfoLinkText = this.Read(TH.PushInfo, SH.PushInfoLinkText, path);
-            this.PushInfoLinkURL = this.Read(TH.PushInfo, SH.PushInfoLinkURL, path);
+            this.ReportingIDs = this.Read(Sections.CoCPit, Keys.ReportingIDs, path);
+            this.SocialNetwUserAgent = this.Read(Sections.CoCPit, Keys.SocialNetwUserAgent, path);
+            this.SocialNetwTwitterUserAgent = this.Read(Sections.CoCPit, Keys.SocialNetwTwitterUserAgent, path);
+            this.PushInfoID = this.Read(Sections.PushInfo, Keys.PushInfoID, path);
+            this.PushInfoText = this.Read(Sections.PushInfo, Keys.PushInfoText, path);
+            this.PushInfoLinkText = this.Read(Sections.PushInfo, Keys.PushInfoLinkText, path);
+            this.PushInfoLinkURL = this.Read(Sections.PushInfo, Keys.PushInfoLinkURL, path);
 
             return SystemErrorCodes.ERROR_SUCCESS;
         }
