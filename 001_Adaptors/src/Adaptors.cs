@@ -363,9 +363,9 @@ namespace Adaptors
             /// <summary>
             /// Popup size and position are passed by reference, so the signal can change them.
             /// </summary>
-            bool ILifeSpanHandler.OnBeforePopup(IWebBrowser A, String B, ref int C, ref int D, ref int E, ref int F)
+            bool ILifeSpanHandler.OnBeforePopup(IWebBrowser browser, String url, ref int x, ref int y, ref int width, ref int height)
             {
-                return (this._signal.OnBeforePopup(B, ref C, ref D, ref E, ref F));
+                return (this._signal.OnBeforePopup(url, ref x, ref y, ref width, ref height));
             }
 
             private bool OnSchemeRequest(String url, String scheme)
