@@ -14,7 +14,7 @@ namespace Adaptors
         public FacebookAdaptor(ITraceFactory tFactory, IConnectionInformation connectionInformation, ICommandFactory commandFactory, IUtilities utils, IToolbarInteraction toolbarInteraction)
             : base(connectionInformation, commandFactory, utils, toolbarInteraction)
         {
-            base.A = tFactory.GetDebugTracer(nameof(FacebookAdaptor));
+            base.m_tracer = tFactory.GetDebugTracer(nameof(FacebookAdaptor));
         }
 
         public override string GetWebsite()

@@ -27,7 +27,7 @@ namespace Adaptors
         /// <summary>
         /// The tracer; each adaptor sets it in its constructor.
         /// </summary>
-        protected ITrace A;
+        protected ITrace m_tracer;
 
         public event EventHandler StateChanged;
         public event EventHandler<BrowserBecameVisibleEventArgs> BrowserBecameVisible;
@@ -111,7 +111,7 @@ namespace Adaptors
         /// </summary>
         public virtual bool OnBeforePopup(string url, int x, int y, int width, int height)
         {
-            A.Writeline("OnBeforePopup {0}", url);
+            m_tracer.Writeline("OnBeforePopup {0}", url);
             m_commandFactory.OpenDefaultBrowser(url)();
             m_toolbarInteraction.CloseAllButToolbar();
             return true;
@@ -119,13 +119,13 @@ namespace Adaptors
 
         public virtual bool OnBeforeSchemeRequest(string url, string scheme)
         {
-            A.Writeline("OnBeforeSchemeRequest {0} {1}", scheme, url);
+            m_tracer.Writeline("OnBeforeSchemeRequest {0} {1}", scheme, url);
             return false;
         }
 
         public void LogEntry(string str)
         {
-            A.Writeline("{0}", str);
+            m_tracer.Writeline("{0}", str);
             EventHandler<LogEventArgs> handler = LogChanged;
             if (handler != null)
             {
@@ -148,12 +148,12 @@ namespace Adaptors
 
         public virtual void TriggerLoadHomePage()
         {
-            A.Writeline("TriggerLoadHomePage {0}", GetWebsite());
+            m_tracer.Writeline("TriggerLoadHomePage {0}", GetWebsite());
         }
 
         public ITrace GetTracer()
         {
-            return A;
+            return m_tracer;
         }
 
         public void FireRefreshBrowserEvent()

@@ -16,7 +16,7 @@ namespace Adaptors
         public TwitterAdaptor(ITraceFactory tFactory, IConnectionInformation connectionInformation, ICommandFactory commandFactory, IUtilities utils, IToolbarInteraction toolbarInteraction, IUpdateManager updateManager)
             : base(connectionInformation, commandFactory, utils, toolbarInteraction)
         {
-            base.A = tFactory.GetDebugTracer(nameof(TwitterAdaptor));
+            base.m_tracer = tFactory.GetDebugTracer(nameof(TwitterAdaptor));
             m_userAgent = updateManager.GetUpdateCheckState().SocialNetwTwitterUserAgent;
         }
 

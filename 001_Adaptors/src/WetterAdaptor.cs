@@ -18,7 +18,7 @@ namespace Adaptors
 		public WetterAdaptor(ITraceFactory tFactory, IConnectionInformation connectionInformation, IInteraction interaction, ICommandFactory commandFactory, IUtilities utils, IToolbarInteraction toolbarInteraction, IUpdateManager updateManager) : base(connectionInformation, commandFactory, utils, toolbarInteraction)
 		{
 			this.traceFactory = tFactory;
-			base.A = tFactory.GetDebugTracer(global::A.ET.A(34970));
+			base.m_tracer = tFactory.GetDebugTracer(global::A.ET.A(34970));
 			this.utils = utils;
 			this.browserShown = false;
 			// Read once at construction; later changes to the update state are not picked up.

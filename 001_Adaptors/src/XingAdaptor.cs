@@ -14,7 +14,7 @@ namespace Adaptors
         public XingAdaptor(ITraceFactory tFactory, IConnectionInformation connectionInformation, ICommandFactory commandFactory, IUtilities utils, IToolbarInteraction toolbarInteraction)
             : base(connectionInformation, commandFactory, utils, toolbarInteraction)
         {
-            base.A = tFactory.GetDebugTracer(nameof(XingAdaptor));
+            base.m_tracer = tFactory.GetDebugTracer(nameof(XingAdaptor));
         }
 
         public override string GetWebsite()
