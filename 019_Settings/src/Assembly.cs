@@ -878,11 +878,11 @@ namespace Settings
         private const string ProductName = "CoCPit-NE"; //Specific to this module
         #endregion
 
-        private Fendavel.CommonUtils.ITrace q;
+        private Fendavel.CommonUtils.ITrace trace;
 
         public Autostart(ITraceFactory tFactory)
         {
-            q = tFactory.GetDebugTracer();
+            trace = tFactory.GetDebugTracer();
         }
 
         public bool ValidateAndCorrectSettings(bool isAutostartEnabled)
