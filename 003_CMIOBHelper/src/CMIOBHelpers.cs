@@ -182,9 +182,7 @@ namespace CMIOBHelper
 						text = timeSpan.Days + " Tage ";
 					}
 					text = text + timeSpan.Hours.ToString().PadLeft(2, '0') + ":";
-					string text2 = text;
-					int minutes = timeSpan.Minutes;
-					text = text2 + minutes.ToString().PadLeft(2, '0') + ":";
+					text += timeSpan.Minutes.ToString().PadLeft(2, '0') + ":";
 					text += timeSpan.Seconds.ToString().PadLeft(2, '0');
 				}
 			}
@@ -388,7 +386,6 @@ namespace CMIOBHelper
 
 		private bool ContainsDeviceOfType(List<CMIOB_UPnPDevice> devices, UPnPDeviceType type)
 		{
-			bool flag = false;
 			if (devices == null)
 			{
 				return false;
@@ -406,7 +403,7 @@ namespace CMIOBHelper
 					}
 				}
 			}
-			return flag;
+			return false;
 		}
 
 		private string GetDeviceTypeUri(CMIOB_UPnPDevice upnp)
@@ -529,9 +526,8 @@ namespace CMIOBHelper
 
 		public IEnumerable<ShareData> GetShareFrom(CMIOB_IPMac ipmac, IUtilities utils)
 		{
-			bool flag = ipmac.NodeTyp == IPMacType.Router;
 			List<ShareData> list = new List<ShareData>();
-			if (flag)
+			if (ipmac.NodeTyp == IPMacType.Router)
 			{
 				// Router nodes report the local machine's shares rather than their own NetBIOS
 				// share list.
@@ -931,10 +927,9 @@ namespace CMIOBHelper
 
 		public bool IsFritzBox(CMIOB_IPMac ipmac)
 		{
-			bool flag = false;
 			if (ipmac == null)
 			{
-				return flag;
+				return false;
 			}
 			// Comparisons are exact and case-sensitive; any one match is enough.
 			if (string.Equals(ipmac.NetBiosComment, "FRITZ!Box"))
@@ -953,7 +948,7 @@ namespace CMIOBHelper
 			{
 				return true;
 			}
-			return flag;
+			return false;
 		}
 	}
 }
