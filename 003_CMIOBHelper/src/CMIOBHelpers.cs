@@ -120,14 +120,10 @@ namespace CMIOBHelper
 			// default(T).
 			if (array == null)
 			{
-				ITrace trace = _trace;
-				string message = "No {0}-Element in list found.";
-				object[] obj = new object[1] { typeof(T).Name };
-				trace.AssertAndWriteLine(message, obj);
+				_trace.AssertAndWriteLine("No {0}-Element in list found.", typeof(T).Name);
 				return default(T);
 			}
-			T[] array2 = array;
-			foreach (T val in array2)
+			foreach (T val in array)
 			{
 				if (match(val))
 				{
@@ -446,8 +442,7 @@ namespace CMIOBHelper
 				// A null array gives null, not an empty list, so callers must check for null.
 				return null;
 			}
-			CMIOB_UPnPDevice[] array = upnps;
-			foreach (CMIOB_UPnPDevice device in array)
+			foreach (CMIOB_UPnPDevice device in upnps)
 			{
 				if (!string.IsNullOrEmpty(device.IPAddress) && device.Visibility == Visibility.Detected && device.isSignaled)
 				{
@@ -476,8 +471,7 @@ namespace CMIOBHelper
 			{
 				return null;
 			}
-			CMIOB_UPnPDevice[] array = upnps;
-			foreach (CMIOB_UPnPDevice device in array)
+			foreach (CMIOB_UPnPDevice device in upnps)
 			{
 				if (device.UDN == upnpIGDRef.UPnP_UDNRef)
 				{
@@ -601,8 +595,7 @@ namespace CMIOBHelper
 			{
 				return null;
 			}
-			MIO_UPnPRtr[] array = igdInfos;
-			foreach (MIO_UPnPRtr igdInfo in array)
+			foreach (MIO_UPnPRtr igdInfo in igdInfos)
 			{
 				// Only visible IGD infos whose UDN appears in the node's UPnP reference list
 				// count; the first in array order wins.
@@ -621,8 +614,7 @@ namespace CMIOBHelper
 			{
 				return result;
 			}
-			CMIOB_Connection[] array = connections;
-			foreach (CMIOB_Connection connection in array)
+			foreach (CMIOB_Connection connection in connections)
 			{
 				// A best proxy route always takes priority over a best route; with neither flagged
 				// the result is null.
@@ -634,8 +626,7 @@ namespace CMIOBHelper
 			}
 			if (result == null)
 			{
-				CMIOB_Connection[] array2 = connections;
-				foreach (CMIOB_Connection connection2 in array2)
+				foreach (CMIOB_Connection connection2 in connections)
 				{
 					if (connection2.IsBestRoute)
 					{
