@@ -86,12 +86,10 @@ namespace Adaptors
             // cefSettings and the browser list untouched.
             if (CEF.IsInitialized)
             {
-                trace.Writeline("Instance of cefsharp is already present",
-                    new object[0]);
+                trace.Writeline("Instance of cefsharp is already present");
                 return;
             }
-            trace.Writeline("Not found instance of cefsharp so initializing once now",
-                new object[0]);
+            trace.Writeline("Not found instance of cefsharp so initializing once now");
 
             string cultureInfoName;
             cefSettings = new CefSharp.Settings();
@@ -148,8 +146,7 @@ namespace Adaptors
             cefSettings.UserAgent = CalculateUserAgent();
 
             trace.Writeline(string.Format("Starting with user agent: <= {0} =>",
-                    cefSettings.UserAgent),
-                new object[0]);
+                    cefSettings.UserAgent));
 
             if (OSInfo.IsOSWinXP() || OSInfo.IsOSWinVista())
             {
@@ -165,8 +162,7 @@ namespace Adaptors
                 bool regResultHttps = CEF.RegisterScheme("https", new SchemeHandlerFactory(traceFactory, this));
                 bool regResultHttp = CEF.RegisterScheme("http", new SchemeHandlerFactory(traceFactory, this));
                 trace.Writeline(string.Format("Registering of default schemes done - chromium version={0}, cefsharp version={1}, csef version={2}.",
-                        CEF.ChromiumVersion, CEF.CefVersion, CEF.CefSharpVersion),
-                        new object[0]);
+                        CEF.ChromiumVersion, CEF.CefVersion, CEF.CefSharpVersion));
 
                 string strCookieFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 if (string.IsNullOrEmpty(strCookieFolderPath))
@@ -179,8 +175,7 @@ namespace Adaptors
                 bool bCookiePathSet = CEF.SetCookiePath(strCookieFolderPath);
             }
 
-            trace.Writeline("Checking Display Settings Events",
-                new object[0]);
+            trace.Writeline("Checking Display Settings Events");
             lock (cefBrowserWrapperLock)
             {
                 cefBrowserList = new List<CefSharpBrowserWrapper>();
@@ -194,7 +189,7 @@ namespace Adaptors
 
         void OnDisplaySettingsChanged(object sender, EventArgs e)
         {
-            trace.Writeline("OnDisplaySettingsChanged = ", new object[0]);
+            trace.Writeline("OnDisplaySettingsChanged = ");
             lock (cefBrowserWrapperLock)
             {
                 if (cefBrowserList == null)
@@ -206,7 +201,7 @@ namespace Adaptors
 
         void OnDisplaySettingsChanging(object sender, EventArgs e)
         {
-            trace.Writeline("OnDisplaySettingsChanged = ", new object[0]);
+            trace.Writeline("OnDisplaySettingsChanged = ");
             lock (cefBrowserWrapperLock)
             {
                 if (cefBrowserList != null)
@@ -220,8 +215,7 @@ namespace Adaptors
                     foreach (CefSharpBrowserWrapper cefSharpBrowserWrapper in cefBrowserList)
                     {
                         trace.Writeline(String.Format("CefSharpBrowser Close {0}", 
-                            cefSharpBrowserWrapper.strInstanceId), 
-                            new object[0]);
+                            cefSharpBrowserWrapper.strInstanceId));
 
                         cefSharpBrowserWrapper.Close();
                     }
@@ -239,8 +233,7 @@ namespace Adaptors
         /// </summary>
         void ICefSharpAdapter.CefShutdown()
         {
-            trace.Writeline("Triggering Sapphire7 Shutdown",
-                new object[0]);
+            trace.Writeline("Triggering Sapphire7 Shutdown");
             CefShutdown();
         }
 
@@ -280,7 +273,7 @@ namespace Adaptors
                 {
                     if (trace != null)
                     {
-                        trace.Writeline("CefSharp not initialized so not shutting it down.", new object[0]);
+                        trace.Writeline("CefSharp not initialized so not shutting it down.");
                     }
                 }
             }
@@ -302,10 +295,9 @@ namespace Adaptors
             SystemEvents.DisplaySettingsChanging -= OnDisplaySettingsChanging;
             SystemEvents.DisplaySettingsChanged -= OnDisplaySettingsChanged;
 
-            trace.Writeline("Calling ImplementDispose",
-                new object[0]);
+            trace.Writeline("Calling ImplementDispose");
 
-            trace.Writeline("Disposing off all chromium manual instances.", new object[0]);
+            trace.Writeline("Disposing off all chromium manual instances.");
             lock (cefBrowserWrapperLock)
             {
                 if (cefBrowserList != null)
@@ -316,8 +308,7 @@ namespace Adaptors
                     foreach (CefSharpBrowserWrapper cefSharpBrowserWrapper in cefBrowserList)
                     {
                         trace.Writeline(String.Format("CefSharpBrowser Close {0}",
-                            cefSharpBrowserWrapper.strInstanceId),
-                            new object[0]);
+                            cefSharpBrowserWrapper.strInstanceId));
 
                         cefSharpBrowserWrapper.Close();
                     }
@@ -367,8 +358,7 @@ namespace Adaptors
             // The wrapper receives cefSettings, which stays null if CefInitialize has not run in
             // this instance.
             CefSharpBrowserWrapper cefSharpBrowserWrapper = new CefSharpBrowserWrapper(traceFactory, iWebBrowser, signal, new Action<CefSharpBrowserWrapper>(this.RemoveItemFromWrapperList), this.cefSettings);
-            trace.Writeline("GetBrowserWrapper, creating a new CefSharpBrowserWrapper",
-                new object[0]);
+            trace.Writeline("GetBrowserWrapper, creating a new CefSharpBrowserWrapper");
 
             lock (cefBrowserWrapperLock)
             {
@@ -387,8 +377,7 @@ namespace Adaptors
         public ICefSharpBrowserSignal GetFirstCefSharpBrowserSignal()
         {
             ICefSharpBrowserSignal cefBrowserSignal = null;
-            trace.Writeline("Returning first CEF browser signal for use.",
-                new object[0]);
+            trace.Writeline("Returning first CEF browser signal for use.");
             lock (cefBrowserWrapperLock)
             {
                 if (cefBrowserList != null)
@@ -408,11 +397,10 @@ namespace Adaptors
         {
             if (trace != null)
             {
-                trace.Writeline("CefShutdown started",
-                    new object[0]);
+                trace.Writeline("CefShutdown started");
             }
             CEF.Shutdown();
-            if (trace != null) trace.Writeline("CefShutdown Finished", new object[0]);
+            if (trace != null) trace.Writeline("CefShutdown Finished");
         }
 
         bool blockAddRemove = false;
@@ -423,8 +411,7 @@ namespace Adaptors
         /// <param name="cefSharpBrowserWrapper">Instance to be removed.</param>
         void RemoveItemFromWrapperList(CefSharpBrowserWrapper cefSharpBrowserWrapper)
         {
-            trace.Writeline("RemoveItemFromWrapperList, trying to remove an instance of CefSharpBrowserWrapper.",
-                new object[0]);
+            trace.Writeline("RemoveItemFromWrapperList, trying to remove an instance of CefSharpBrowserWrapper.");
 
             lock (cefBrowserWrapperLock)
             {

@@ -20,9 +20,9 @@ namespace Utilities
 		/// </summary>
 		private void CalculatePosition(ToolbarAlignment alignment, double width, double height, ref double x, ref double y)
 		{
-			tracer.Writeline("" + StringTable.Get(1) + width + StringTable.Get(78) + height, new object[0]);
+			tracer.Writeline("" + StringTable.Get(1) + width + StringTable.Get(78) + height);
 			System.Windows.Forms.Screen primaryScreen = System.Windows.Forms.Screen.PrimaryScreen;
-			tracer.Writeline("" + StringTable.Get(109) + primaryScreen.WorkingArea.X + StringTable.Get(230) + primaryScreen.WorkingArea.Width, new object[0]);
+			tracer.Writeline("" + StringTable.Get(109) + primaryScreen.WorkingArea.X + StringTable.Get(230) + primaryScreen.WorkingArea.Width);
 			if (alignment == ToolbarAlignment.Right)
 			{
 				x = (double)(primaryScreen.WorkingArea.X + primaryScreen.WorkingArea.Width - (int)width);
@@ -41,7 +41,7 @@ namespace Utilities
 			{
 				y = (double)primaryScreen.WorkingArea.Y;
 			}
-			tracer.Writeline("" + StringTable.Get(311) + x + StringTable.Get(374) + y, new object[0]);
+			tracer.Writeline("" + StringTable.Get(311) + x + StringTable.Get(374) + y);
 		}
 		public void GetToolbarPositionLeftDIP(double dpiX, double dpiY, double toolbarWidth, double toolbarHeight, ref double xpos, ref double ypos)
 		{
@@ -65,7 +65,7 @@ namespace Utilities
 			this.CalculatePosition(alignment, widthPixels, heightPixels, ref xPixels, ref yPixels);
 			xpos = xPixels * (96.0 / dpiX);
 			ypos = yPixels * (96.0 / dpiY);
-			tracer.Writeline("" + StringTable.Get(389) + xpos + StringTable.Get(374) + ypos, new object[0]);
+			tracer.Writeline("" + StringTable.Get(389) + xpos + StringTable.Get(374) + ypos);
 		}
 		public int GetPrimaryScreenWorkingAreaWidth()
 		{

@@ -461,7 +461,7 @@ namespace NMUpdateManager
             // exception.
             if (trace != null)
             {
-                trace.Writeline(message, new object[0]);
+                trace.Writeline(message);
             }
         }
     }
