@@ -1,5 +1,0 @@
-using Interfaces;
-
-namespace Item
-{
-}
