@@ -16,7 +16,7 @@ namespace CMIOBHelper
 		{
 			get
 			{
-				return ((IServiceInterface)_service).Lists;
+				return _service.Lists;
 			}
 		}
 

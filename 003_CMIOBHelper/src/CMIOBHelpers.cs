@@ -548,7 +548,7 @@ namespace CMIOBHelper
 			List<ShareData> list = new List<ShareData>();
 			// Only the first entry of the computer list is used as the local machine; a null or
 			// empty list yields no shares.
-			CMIOB_ComputerExtended[] computers = ((IServiceInterface)_service).Lists.GetCMIOB_ComputerExtendedList();
+			CMIOB_ComputerExtended[] computers = _service.Lists.GetCMIOB_ComputerExtendedList();
 			if (computers == null || computers.Length == 0)
 			{
 				return list;
@@ -665,7 +665,7 @@ namespace CMIOBHelper
 
 		public int GetCountOfLocalShares()
 		{
-			CMIOB_ComputerExtended[] computers = ((IServiceInterface)_service).Lists.GetCMIOB_ComputerExtendedList();
+			CMIOB_ComputerExtended[] computers = _service.Lists.GetCMIOB_ComputerExtendedList();
 			if (computers == null || computers.Length == 0)
 			{
 				return 0;

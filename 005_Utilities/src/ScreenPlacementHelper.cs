@@ -25,21 +25,21 @@ namespace Utilities
 			tracer.Writeline("" + StringTable.Get(109) + primaryScreen.WorkingArea.X + StringTable.Get(230) + primaryScreen.WorkingArea.Width);
 			if (alignment == ToolbarAlignment.Right)
 			{
-				x = (double)(primaryScreen.WorkingArea.X + primaryScreen.WorkingArea.Width - (int)width);
+				x = primaryScreen.WorkingArea.X + primaryScreen.WorkingArea.Width - (int)width;
 				// Centres the toolbar vertically. Integer division rounds toward zero: an area
 				// height of 1040 and a toolbar height of 301 give an offset of 369.
-				y = (double)(primaryScreen.WorkingArea.Y + (primaryScreen.WorkingArea.Height - (int)height) / 2);
+				y = primaryScreen.WorkingArea.Y + (primaryScreen.WorkingArea.Height - (int)height) / 2;
 			}
 			else if (alignment == ToolbarAlignment.Left)
 			{
-				x = (double)primaryScreen.WorkingArea.X;
-				y = (double)(primaryScreen.WorkingArea.Y + (primaryScreen.WorkingArea.Height - (int)height) / 2);
+				x = primaryScreen.WorkingArea.X;
+				y = primaryScreen.WorkingArea.Y + (primaryScreen.WorkingArea.Height - (int)height) / 2;
 			}
 			// A toolbar taller than the working area gets a negative offset. Clamping keeps its
 			// top edge from going above the area's top.
-			if (y < (double)primaryScreen.WorkingArea.Y)
+			if (y < primaryScreen.WorkingArea.Y)
 			{
-				y = (double)primaryScreen.WorkingArea.Y;
+				y = primaryScreen.WorkingArea.Y;
 			}
 			tracer.Writeline("" + StringTable.Get(311) + x + StringTable.Get(374) + y);
 		}
@@ -80,7 +80,7 @@ namespace Utilities
 		/// </summary>
 		public double GetScreenHeight(double dpiY)
 		{
-			return (double)System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height * (96.0 / dpiY);
+			return System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height * (96.0 / dpiY);
 		}
 	}
 }

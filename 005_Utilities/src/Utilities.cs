@@ -420,7 +420,7 @@ namespace Utilities
                         // upward stay in Yotta with a scaled value above 1000.
                         SizeIndicator = Math.Min(SizeIndicator, 8);
 
-                        return string.Format(number_format_, value / Math.Pow(1000.0, (double)SizeIndicator), SizeTags[SizeIndicator], unitString);
+                        return string.Format(number_format_, value / Math.Pow(1000.0, SizeIndicator), SizeTags[SizeIndicator], unitString);
                     };
         }
 

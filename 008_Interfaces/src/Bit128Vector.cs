@@ -68,7 +68,7 @@ namespace Interfaces
             int rest;
             int integerDivision = Math.DivRem(bitFlag, 64, out rest);
 
-            ulong bit = (ulong)(((ulong)1) << (Convert.ToByte(rest)));
+            ulong bit = ((ulong)1) << (Convert.ToByte(rest));
 
             if (integerDivision == 0)
                 val = val | bit;

@@ -22,7 +22,7 @@ namespace Interfaces
         /// </summary>
         public void CheckSetInBits(byte bitFlag)
         {
-            ulong bit = (ulong)(((ulong)1) << (bitFlag));
+            ulong bit = ((ulong)1) << (bitFlag);
             this.val = this.val | bit;
         }
 

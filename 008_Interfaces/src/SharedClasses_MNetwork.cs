@@ -254,7 +254,7 @@ namespace Interfaces
         {
             // Integer division truncates toward zero, so 1610612736 bytes (1.5 GB) shows as 1 and
             // anything under 1073741824 bytes shows as 0.
-            return (ulong)(bytes / 1073741824);
+            return bytes / 1073741824;
         }
 
         /// <summary>

@@ -259,7 +259,7 @@ namespace Item
 		/// </summary>
 		private List<List<double>> returnCachedLineChartEntries()
 		{
-			List<TransferRate> cachedEntries = ipmacAdaptor.GetCachedRouterTransferRateEntries(((NWDData)IGDDataContainer).ID.Value);
+			List<TransferRate> cachedEntries = ipmacAdaptor.GetCachedRouterTransferRateEntries(IGDDataContainer.ID.Value);
 			return cachedEntries.Aggregate(new List<List<double>>() { new List<double>(), new List<double>() },
 				(lines, rate) => {
 					lines[0].Add(rate.Up);
@@ -292,7 +292,7 @@ namespace Item
 
 		private void tearDownBoxLogIfNecessary()
 		{
-			boxLog.TearDownIfPossible(((NWDData)this.IGDDataContainer).ID.Value.ToString(), tearDownBoxLog);
+			boxLog.TearDownIfPossible(this.IGDDataContainer.ID.Value.ToString(), tearDownBoxLog);
 		}
 		private void AddLineChartNormalizerItem(double up, double down)
 		{
@@ -308,7 +308,7 @@ namespace Item
 			if(disposed)
 				return;
 			
-			boxLog.TearDownIfPossible(((NWDData)this.IGDDataContainer).ID.Value.ToString(), tearDownBoxLog);
+			boxLog.TearDownIfPossible(this.IGDDataContainer.ID.Value.ToString(), tearDownBoxLog);
 			tearDownSelf ();
 			disposed = true;
             base.Dispose(); 

@@ -25,7 +25,7 @@ namespace Item
 		/// </summary>
 		public override string SortDiscription 
 		{
-			get { return ((NWDData)Data).Name.Value; }
+			get { return Data.Name.Value; }
 		}
 
 		public IGDNWDList(IGDItem IGDItem, int layer, long ID, ISettings settings) :

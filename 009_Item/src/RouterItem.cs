@@ -284,7 +284,7 @@ namespace Item
     }
     public override void SetDetectionState(ItemDetectionState detectState)
     {
-      ((NWDData) Data).SetDetectionState(detectState);
+      Data.SetDetectionState(detectState);
     }
     public override void EnableFeatures()
     {

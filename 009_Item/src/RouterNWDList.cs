@@ -43,7 +43,7 @@ namespace Item
     /// </summary>
     public override string SortDiscription
     {
-      get { return ((NWDData)this.Data).Name.Value; }
+      get { return this.Data.Name.Value; }
     }
 
     private void Pin()

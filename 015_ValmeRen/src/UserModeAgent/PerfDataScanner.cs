@@ -91,21 +91,21 @@ namespace ValmeRen.UserModeAgent
             if (valid) {
                 PerfDataEntry entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryPageInputs);
                 entry.calculatedValue = 0;
-                entry.calculatedValue2 = (float)memoryStatus.ullAvailPhys;
+                entry.calculatedValue2 = memoryStatus.ullAvailPhys;
                 memBlock.Counters.Add(entry);
 
                 entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryAvailableBytes);
                 entry.calculatedValue = 0;
-                entry.calculatedValue2 = (float)memoryStatus.ullAvailVirtual;
+                entry.calculatedValue2 = memoryStatus.ullAvailVirtual;
                 memBlock.Counters.Add(entry);
 
                 entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryPageReads);
                 entry.calculatedValue = 0;
-                entry.calculatedValue2 = (float)memoryStatus.ullAvailPageFile;
+                entry.calculatedValue2 = memoryStatus.ullAvailPageFile;
                 memBlock.Counters.Add(entry);
 
                 entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryTotalPhys);
-                entry.calculatedValue2 = (float)memoryStatus.ullTotalPhys;
+                entry.calculatedValue2 = memoryStatus.ullTotalPhys;
                 memBlock.Counters.Add(entry);
 
                 entry = new PerfDataEntry(MIOptimalizationConstants.CounterName_MemoryLoad);
