@@ -316,7 +316,7 @@ namespace Item
 
         void _licenseInformationStateMachine_ProgressChanged(object sender, GenericEventArgs<LicensingProcessing> value)
         {
-            _tracer.Writeline("Licensing Processing: {0}", (object)value.Value);
+            _tracer.Writeline("Licensing Processing: {0}", value.Value);
             switch (value.Value)
             {
                 //Licencing informations
@@ -356,7 +356,7 @@ namespace Item
 
         void _licenseInformationStateMachine_StateChanged(object sender, GenericEventArgs<LicState> value)
         {
-            _tracer.Writeline("License State changed to: {0}", (object)value.Value);         
+            _tracer.Writeline("License State changed to: {0}", value.Value);         
             ChangeAppearanceForState(value.Value, GetConnectInformation());
         }
 
@@ -826,7 +826,7 @@ namespace Item
 
         private void _updateManager_UpdateCheckProgressChanged(object sender, GenericEventArgs<UpdateCheckProcessing> value)
         {
-            _tracer.Writeline("Checking update Processing: {0}", (object)value.Value);
+            _tracer.Writeline("Checking update Processing: {0}", value.Value);
             switch (value.Value)
             {
                 case UpdateCheckProcessing.GetUpdateInfo:
@@ -853,7 +853,7 @@ namespace Item
 
         private void _updateManager_UpdateCheckStateChanged(object sender, GenericEventArgs<IUpdateCheckState> value)
         {
-            _tracer.Writeline("Checking update state: {0}", (object)value.Value);
+            _tracer.Writeline("Checking update state: {0}", value.Value);
             if (!value.Value.UpdateAvailable && _isUpdateInfoListShowing)
             {
                 return;
@@ -996,7 +996,7 @@ namespace Item
             // Only the key-value and corrupted results show a message; an installed licence and
             // all other results rely on the state events to redraw.
             EnterLicenseKeyResult res = _licenseInformationStateMachine.ActivateKey(LicenceKey.Value);
-            _tracer.Writeline("Text License was entered it returend {0}", (object)res);
+            _tracer.Writeline("Text License was entered it returend {0}", res);
             switch (res)
             {
                 case EnterLicenseKeyResult.keyValue:

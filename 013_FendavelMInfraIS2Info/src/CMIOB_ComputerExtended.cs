@@ -136,9 +136,9 @@ namespace Fendavel.MInfraIS2.Info
             
             this.LocDriveList = MergeMappedDriveList(this.LocDriveList, source.LocDriveList, ref changesBitMask);
 
-            // The cast selects the base class overload, which merges visibility data into the same
+            // The base class overload merges visibility data into the same
             // mask.
-            this.Merge((CMIOB_VisibilityBaseOb)source, ref changesBitMask);
+            this.Merge(source, ref changesBitMask);
 
             return changesBitMask;
         }

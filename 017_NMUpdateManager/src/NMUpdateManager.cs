@@ -370,7 +370,7 @@ namespace NMUpdateManager
             // first: if on checking on, check again
             DisposeTimer();
 
-            m_updateCheckTimer				= new Timer(Math.Min(relTimeSpan.TotalMilliseconds, (double)Int32.MaxValue));
+            m_updateCheckTimer				= new Timer(Math.Min(relTimeSpan.TotalMilliseconds, Int32.MaxValue));
             m_updateCheckTimer.Elapsed      += this.UpdateTimerElapsed;
             // One-shot: each elapse disposes the timer and rearms it through StartUpdateCheck or
             // UpdateDone.
@@ -486,7 +486,7 @@ namespace NMUpdateManager
             else
             {
                 UInt32  days            = updateConfig.UpdateNextLoadInterval;
-                basedDateTime           = basedDateTime.AddDays((double)days);
+                basedDateTime           = basedDateTime.AddDays(days);
                 int nextRemainingDays   = basedDateTime.CompareTo(now);
                 // Once the interval has passed, TimeSpan.MinValue is returned, so StartUpdateCheck
                 // runs the check at once instead of arming a timer.

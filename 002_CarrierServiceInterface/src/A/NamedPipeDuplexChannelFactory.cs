@@ -22,7 +22,7 @@ namespace A {
         /// and CreateDuplexChannel picks the creation path from which one is non-null.
         /// </summary>
         public NamedPipeDuplexChannelFactory(TCallback callback): 
-                base(((Object)(callback)))
+                base(callback)
         {
             this.callbackObject = callback;
             this.Initialize();
@@ -47,7 +47,7 @@ namespace A {
         /// stored binding with the shared named-pipe one.
         /// </summary>
         public NamedPipeDuplexChannelFactory(TCallback callback, Binding binding): 
-                base(((Object)(callback)), binding)
+                base(callback, binding)
         {
             this.callbackObject = callback;
             this.Initialize();

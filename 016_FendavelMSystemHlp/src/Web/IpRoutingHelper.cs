@@ -166,7 +166,7 @@ namespace Fendavel.MSystemHlp.Web
         long lpOpt = pOpts.ToInt64();
 
         // Copy the array over into that spot in memory.
-        for (int i = 0; i < (long)dwOptionCount; ++i)
+        for (int i = 0; i < dwOptionCount; ++i)
         {
           // Only dwOption is written into each unmanaged slot. The value union is left as whatever
           // AllocHGlobal returned, and the query fills it.
@@ -195,7 +195,7 @@ namespace Fendavel.MSystemHlp.Web
           // Start at the first element, and copy each element from the 
           // unmanaged heap back into our array.
           lpOpt = ((IntPtr)List.pOptions).ToInt64();
-          for (int i = 0; i < (long)dwOptionCount; ++i)
+          for (int i = 0; i < dwOptionCount; ++i)
           {
             pOptions[i] = (INTERNET_PER_CONN_OPTION)Marshal.PtrToStructure(new IntPtr(lpOpt), typeof(INTERNET_PER_CONN_OPTION));
             lpOpt += Marshal.SizeOf(typeof(INTERNET_PER_CONN_OPTION));
@@ -285,7 +285,7 @@ namespace Fendavel.MSystemHlp.Web
           }
 
 
-          connProxySettings.AutoconfigReloadDelayMins = (UInt32)pOptions[6].Value.dwValue;
+          connProxySettings.AutoconfigReloadDelayMins = pOptions[6].Value.dwValue;
 
           // The FILETIME is converted through GetDateTime. An all-zero time comes back as whatever
           // that helper maps zero to.
