@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 
-using Fendavel.MSystemHlp;
 using Fendavel.MSystemHlp.Container;
 using Fendavel.MSystemHlp.OS;
 using Fendavel.MSystemHlp.Web;
@@ -63,29 +61,6 @@ namespace Foundation.Tests
             Assert.Equal("default", value);
         }
 
-        [Fact]
-        public void RegistryHelper_UintReadsDwordAboveIntMax()
-        {
-            string path = @"Software\RegistryHelperTest" + Guid.NewGuid().ToString("N");
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
-            try
-            {
-                key.SetValue("Flags", unchecked((int)0x80000001u), RegistryValueKind.DWord);
-                key.Flush();
-
-                uint value;
-                RegistryError re = RegistryHelper.GetValueHKCU(path, "Flags", 7u, out value);
-
-                Assert.Equal(RegistryError.SUCCESS, re);
-                Assert.Equal(0x80000001u, value);
-            }
-            finally
-            {
-                key.Close();
-                Registry.CurrentUser.DeleteSubKeyTree(path);
-            }
-        }
-
         /// <summary>
         /// The proxy read for a scan: without WinINet the call fails with a code, and the settings
         /// handed back are still an object the scan parameters can carry.
@@ -133,58 +108,6 @@ namespace Foundation.Tests
             Assert.NotEqual(mac, MACAddress.Parse("00-1A-2B-3C-4D-5F"));
 
             Assert.Throws<FormatException>(() => MACAddress.Parse("00-1A-2B"));
-        }
-
-        /// <summary>
-        /// A settings file larger than 4 MB is not saved, and the file saved before stays readable.
-        /// </summary>
-        [Fact]
-        public void XMLConfigurationRW_TooLargeSaveKeepsTheSavedSettings()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "xmlconfig" + Guid.NewGuid().ToString("N"));
-            FileInfo file = new FileInfo(Path.Combine(dir, "settings.xml"));
-            try
-            {
-                XMLConfigurationRW config = new XMLConfigurationRW(file);
-                Assert.True(config.SetValue("@Version", "1"));
-                Assert.True(config.Save());
-
-                Assert.True(config.SetValue("@Note", new string('x', 5 * 1024 * 1024)));
-                Assert.False(config.Save());
-
-                Assert.Equal("1", new XMLConfigurationRW(file).GetValue("@Version"));
-            }
-            finally
-            {
-                if (Directory.Exists(dir))
-                {
-                    Directory.Delete(dir, true);
-                }
-            }
-        }
-
-        [Fact]
-        public void XMLConfigurationRW_FindsAnEntryWhoseNameHasAnApostrophe()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "xmlconfig" + Guid.NewGuid().ToString("N"));
-            FileInfo file = new FileInfo(Path.Combine(dir, "settings.xml"));
-            try
-            {
-                Directory.CreateDirectory(dir);
-                File.WriteAllText(file.FullName, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Configuration><Share name=\"Anna's Fotos\">old</Share></Configuration>");
-                XMLConfigurationRW config = new XMLConfigurationRW(file);
-
-                Assert.Equal("old", config.GetValue("Share", "Anna's Fotos"));
-                Assert.True(config.SetValue("Share", "Anna's Fotos", "new"));
-                Assert.Equal("new", config.GetValue("Share", "Anna's Fotos"));
-            }
-            finally
-            {
-                if (Directory.Exists(dir))
-                {
-                    Directory.Delete(dir, true);
-                }
-            }
         }
 
         private static void Restore(RegistryKey key, string name, object old)

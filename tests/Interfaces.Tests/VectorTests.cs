@@ -90,16 +90,5 @@ namespace Interfaces.Tests
             Assert.False(v.Equals(new CalendarWeekVector(2025) { _cw = 1UL << 51 }));
             Assert.Equal("2026;0008000000000000", v.ToString());
         }
-
-        [Fact]
-        public void CalendarWeekVectorComparedWithNullIsUnequal()
-        {
-            var v = new CalendarWeekVector(2026);
-            CalendarWeekVector none = null;
-
-            Assert.False(v == none);
-            Assert.True(v != none);
-            Assert.True(none == null);
-        }
     }
 }

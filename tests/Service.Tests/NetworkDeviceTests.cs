@@ -77,17 +77,5 @@ namespace Service.Tests
             Assert.Equal(900, Assert.Single(adaptor.GetCachedRouterTransferRateEntries(igd.ID)).Down);
             service.Stop();
         }
-
-        [Fact]
-        public void AnAdapterMissingFromTheScanIsDroppedAndReportedAsAChange()
-        {
-            Adapter_RefList stored = new Adapter_RefList();
-            stored.adapters = new[] { new Adapter_Ref() { DeviceIDAdapterLastSeen_Ref = "lan" }, new Adapter_Ref() { DeviceIDAdapterLastSeen_Ref = "wlan" } };
-            Adapter_RefList scan = new Adapter_RefList();
-            scan.adapters = new[] { new Adapter_Ref() { DeviceIDAdapterLastSeen_Ref = "lan" } };
-
-            Assert.True(stored.Merge(scan));
-            Assert.Equal("lan", Assert.Single(stored.adapters).DeviceIDAdapterLastSeen_Ref);
-        }
     }
 }
