@@ -35,7 +35,6 @@ namespace Item
         internal const string ItemInfo_LicenseStateCompany = "ItemInfo_LicenseStateCompany {0}";
         internal const string ItemInfo_LicenseStateDays = "ItemInfo_LicenseStateDays";
         internal const string ItemInfo_LipenceExtension = "ItemInfo_LipenceExtension";
-        internal const string ItemInfo_NoUpdateAvailable = "ItemInfo_NoUpdateAvailable";
         internal const string ItemInfo_OpenByLicence = "ItemInfo_OpenByLicence";
         internal const string ItemInfo_UpdateError_NothingAvailable = "ItemInfo_UpdateError_NothingAvailable";
         internal const string ItemInfo_UpdateError_Offline = "ItemInfo_UpdateError_Offline";
