@@ -156,7 +156,7 @@ namespace Fendavel.MSystemHlp
                 else
                 {
                     // The id is written as an XPath string literal, so it may contain quotes.
-                    xp = String.Format("{0}[@ID={1} or @name={1}]", section, XPathLiteral(id.Trim()));
+                    xp = String.Format("{0}[@ID={1} or @name={1}]", section, XMLConfigurationRW.XPathLiteral(id.Trim()));
                 }
                 return Document.DocumentElement.SelectSingleNode(xp);
             }
@@ -185,19 +185,6 @@ namespace Fendavel.MSystemHlp
                 Debugout("GetElement; Exception :" + e.ToString());
                 return null;
             }
-        }
-
-        private static string XPathLiteral(string s)
-        {
-            if (s.IndexOf('\'') < 0)
-            {
-                return "'" + s + "'";
-            }
-            if (s.IndexOf('"') < 0)
-            {
-                return "\"" + s + "\"";
-            }
-            return "concat('" + s.Replace("'", "',\"'\",'") + "')";
         }
 
         public bool SetValue(string section, string id, string value)

@@ -257,7 +257,7 @@ namespace Fendavel.MSystemHlp
             return SetValue(section, null, value);
         }
 
-        private static string XPathLiteral(string s)
+        internal static string XPathLiteral(string s)
         {
             if (s.IndexOf('\'') < 0)
             {
