@@ -77,7 +77,7 @@ namespace Interfaces
 
             // The help overlay only applies when no other overlay image is already set, so an
             // existing hint is kept.
-            if (OverlayImage.Value == ImagesEnum.Transparent)
+            if (OverlayImage.Value == ImagesEnum.iNone)
                 Initialize_OverlayHelp();
         }
         /// <summary>
@@ -179,7 +179,7 @@ namespace Interfaces
                 // gateway.
                 foreach (var entry in IpMac.Adapter_RefList.adapters)
                 {
-                    if (!entry.WasInitialDetectProcessed)
+                    if (entry == null || !entry.WasInitialDetectProcessed)
                     {
                         continue;
                     }
@@ -244,7 +244,7 @@ namespace Interfaces
         /// </summary>
         private void Initialize_OverlayInfo(CMIOB_IPMac IpMac, CMIOB_TR64Router Router, CMIOB_Connection BestRoute, ICMIOBHelper helper, WANState wanState)
         {
-            if (OverlayImage.Value != ImagesEnum.Transparent)
+            if (OverlayImage.Value != ImagesEnum.iNone)
                 return;
 
             if (Router == null)
@@ -282,7 +282,7 @@ namespace Interfaces
 
             else if (HasLimitedBuffers)
             {
-                Initialize_OverlayInfo_AuthenticationError();
+                Initialize_OverlayInfo_LimitedBuffers();
             }
 
             else if (ProvisioningCodePrevInProg)
@@ -292,12 +292,12 @@ namespace Interfaces
 
             else if (HasAuthenticationError)
             {
-                Initialize_OverlayInfo_ProvCodeOutIsActive();
+                Initialize_OverlayInfo_AuthenticationError();
             }
 
             else if (ProvisioningCodePrevOut)
             {
-                Initialize_OverlayInfo_LimitedBuffers();
+                Initialize_OverlayInfo_ProvCodeOutIsActive();
             }
         }
 

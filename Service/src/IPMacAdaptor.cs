@@ -197,6 +197,15 @@ namespace Service
             return m_helper.GetAssociatedUPnPs(ipmac, snap.UPnPs) ?? new List<CMIOB_UPnPDevice>();
         }
 
+        /// <summary>
+        /// The helper's Visible is the Detected that the device data shows; InVisible and Removed
+        /// show as not detected.
+        /// </summary>
+        private ItemDetectionState DetectionStateOf(CMIOB_IPMac ipmac)
+        {
+            return m_helper.DetermineDetectionState(ipmac) == ItemDetectionState.Visible ? ItemDetectionState.Detected : ItemDetectionState.NotDetected;
+        }
+
         private CMIOB_TR64Router RouterOf(CMIOB_IPMac ipmac, Snapshot snap)
         {
             return ipmac.MacAddress != null ? m_helper.GetAssociatedRouter(ipmac, snap.Routers) : null;
@@ -220,7 +229,7 @@ namespace Service
                 {
                     continue;
                 }
-                result.Add(new NWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), m_helper.DetermineDetectionState(ipmac),
+                result.Add(new NWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), DetectionStateOf(ipmac),
                     ipmac, UPnPsOf(ipmac, snap), ImageFor(ipmac), m_helper, snap.BestRoute, snap.WANState));
             }
             return result;
@@ -246,7 +255,7 @@ namespace Service
                 {
                     continue;
                 }
-                result.Add(new RouterNWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), m_helper.DetermineDetectionState(ipmac),
+                result.Add(new RouterNWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), DetectionStateOf(ipmac),
                     ipmac, router, snap.BestRoute, UPnPsOf(ipmac, snap), m_utils, m_helper, snap.WANState));
             }
             return result;
@@ -267,7 +276,7 @@ namespace Service
                 {
                     continue;
                 }
-                result.Add(new IGDNWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), m_helper.DetermineDetectionState(ipmac),
+                result.Add(new IGDNWDData(m_helper.UserDataIsSet(ipmac), IsNetworkGateway(ipmac), DetectionStateOf(ipmac),
                     ipmac, igdRef, m_helper.GetAssociatedIGDInfo(ipmac, snap.IGDInfos), m_helper.GetAssociatedUPnP(igdRef, snap.UPnPs),
                     UPnPsOf(ipmac, snap), snap.BestRoute, m_utils, m_helper, snap.WANState));
             }

@@ -28,6 +28,7 @@ namespace Service.Tests
         {
             Factory factory = new Factory();
             CMIOB_IPMac pc = Entry("001122334401", "10.0.0.2");
+            pc.Visibility = Visibility.Detected;
             pc.NBShareList = new NBShareList() { SharesEx = new[] { new NBShare() { Name = "music", IsSeen = true }, new NBShare() { Name = "old", IsSeen = false } } };
             CMIOB_IPMac router = Entry("001122334402", "10.0.0.1");
             CMIOB_IPMac igd = Entry("001122334403", "10.0.0.254");
@@ -42,6 +43,7 @@ namespace Service.Tests
 
             List<NWDData> devices = adaptor.GetNWDData();
             Assert.Equal(new[] { "pc-10.0.0.2" }, devices.ConvertAll(d => d.Name.Value));
+            Assert.Equal(ItemDetectionState.Detected, devices[0].DetectionState.Value);
             Assert.Equal(router.ID, Assert.Single(adaptor.GetRouterNWDData()).ID.Value);
             Assert.Equal(igd.ID, Assert.Single(adaptor.GetIGDNWDData()).ID.Value);
             Assert.Equal(new[] { "music" }, adaptor.GetShareData().ConvertAll(s => s.Name));
@@ -51,6 +53,26 @@ namespace Service.Tests
             factory.Side.Callback.InfoCMIOB_IPMac(SignalTyp.New, Entry("001122334404", "10.0.0.5"));
             Assert.Equal(1, changes);
             Assert.Equal(2, adaptor.GetNWDData().Count);
+            service.Stop();
+        }
+
+        [Fact]
+        public void ADslRouterWithoutRatesShowsTheLimitedBuffersOverlay()
+        {
+            Factory factory = new Factory();
+            CMIOB_IPMac router = Entry("001122334402", "10.0.0.1");
+            router.Visibility = Visibility.Detected;
+            // an adapter entry the service left empty, beside the one that saw the router
+            router.Adapter_RefList.adapters = new[] { null, new Adapter_Ref("adapter", DateTime.Now, Visibility.Detected, "001122334402", true, "001122334499", "10.0.0.2", "255.255.255.0") };
+            factory.Side.IPMacs = new[] { router };
+            factory.Side.Routers = new[] { new CMIOB_TR64Router() { MacAddressRtr = MACAddress.Parse("001122334402"), Visibility = Visibility.Detected, WANAccessMode = "ADSL" } };
+            factory.Side.Connections = new[] { new CMIOB_Connection() { IsBestRoute = true } };
+            AsyncService service = Connected.Start(factory);
+            CMIOBHelpers helper = new CMIOBHelpers(new Tracer(), service);
+            IPMacAdaptor adaptor = new IPMacAdaptor(service, helper, new Utilities.Utilities(new Tracer(), null), new ConnectionInformation(service, helper, new Tracer()), new Tracer());
+
+            RouterNWDData data = Assert.Single(adaptor.GetRouterNWDData());
+            Assert.StartsWith("Ihr DSL-Anschluss kann neue Informationen", data.OverlayText.Value);
             service.Stop();
         }
 
