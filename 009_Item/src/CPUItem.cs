@@ -58,9 +58,6 @@ namespace Item
                                                                                 "0.##");
             _adapter = cpuAdaptor;
             _service = service;
-            // The handler is registered before the initial state is built, so if the service is
-            // already initialized it may run while the constructor is still going.
-            _service.RegisterOrCallInitializationHandlerForMInfraIS3(this.ServiceStateChangedHandler);
             _licenseStateMachine = licenseStateMachine;
             // The initial state starts as detected with a valid licence. InitLineChartBindings
             // then replaces LicenseState with the real value from the licence state machine.
@@ -69,6 +66,9 @@ namespace Item
             // Data must exist before these calls, because both of them write into it.
             InitCpuName();
             InitLineChartBindings();
+            // Registered last: if the service is already initialized, the handler runs at once
+            // and fills Data.
+            _service.RegisterOrCallInitializationHandlerForMInfraIS3(this.ServiceStateChangedHandler);
         }
 
         #endregion CPUItem

@@ -69,8 +69,7 @@ namespace Startup.Tests
             Assert.Equal(1u, data.NMSTSLoginCommandsClicked);
         }
 
-        [Fact]
-        public void TheCpuTileShowsTheMemoryInBytes()
+        private void UseIS3WithMemory()
         {
             var lists = new Fake<ValmeRen.IMInfraIS3GetMIOLists>()
                 .On("GetMIO_ProcessorList", a => new MIO_Processor[0])
@@ -80,17 +79,38 @@ namespace Startup.Tests
                 .On("get_MInfraIS3Events", a => new Fake<ValmeRen.IMInfraIS3Events>().Object)
                 .On("get_MInfraIS3Control", a => new Fake<ValmeRen.MInfraIS3IFProxy.IMInfraIS3Control>().Object).Object;
             m_kernel.Rebind<ValmeRen.IValmeRenFactory>().ToConstant(new Fake<ValmeRen.IValmeRenFactory>().On("CreateValmeRenWithLocalPerf", a => is3).Object);
-            // the item is built before the service starts, as MasterManager is
-            CPUItemData data = ((CPUItem)m_kernel.Get<IItemProvider>("cpu").GetAnchorItem()).Data;
+        }
+
+        private void StartService()
+        {
             IAsyncService service = m_kernel.Get<IAsyncService>();
             var initialized = new ManualResetEvent(false);
             service.RegisterOrCallInitializationHandlerForMInfraIS3(s => { if (s == ServiceConnectionState.Initialized) initialized.Set(); });
             service.StartAsync();
             Assert.True(initialized.WaitOne(5000));
+        }
+
+        [Fact]
+        public void TheCpuTileShowsTheMemoryInBytes()
+        {
+            UseIS3WithMemory();
+            // the item is built before the service starts, as MasterManager is
+            CPUItemData data = ((CPUItem)m_kernel.Get<IItemProvider>("cpu").GetAnchorItem()).Data;
+            StartService();
 
             Assert.Equal("25.28 GigaByte", data.MemoryTotal.Value.Replace(",", "."));
             Assert.Equal("413.28 MegaByte", data.MemoryFree.Value.Replace(",", "."));
             Assert.Equal("24.87 GigaByte", data.MemoryUsed.Value.Replace(",", "."));
+        }
+
+        [Fact]
+        public void ACpuTileBuiltOnceTheServiceRunsShowsTheMemoryAtOnce()
+        {
+            UseIS3WithMemory();
+            StartService();
+
+            CPUItemData data = ((CPUItem)m_kernel.Get<IItemProvider>("cpu").GetAnchorItem()).Data;
+            Assert.Equal("25.28 GigaByte", data.MemoryTotal.Value.Replace(",", "."));
         }
     }
 }
