@@ -101,6 +101,7 @@ namespace Item {
     }
     
     public override void SetDetectionState(Interfaces.ItemDetectionState state) {
+      base.SetDetectionState(state);
       Data.SetDetectionState(state);
     }
 

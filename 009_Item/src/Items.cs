@@ -416,6 +416,7 @@ namespace Item
 
         public override void SetDetectionState(ItemDetectionState state)
         {
+            base.SetDetectionState(state);
             Data.SetDetectionState(state);
         }
 
