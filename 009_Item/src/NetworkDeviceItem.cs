@@ -179,13 +179,15 @@ namespace Item
 
     /// <summary>
     /// HasChanged takes the result of the data merge, so an item filled with identical data reads
-    /// as unchanged; per-property change callbacks are ignored here.
+    /// as unchanged; a change is reported once through DataPropertyChanged, not per property.
     /// </summary>
     public NetworkDeviceItem FillFrom(NetworkDeviceItem item)
     {
       HasChanged = _dataContainer.FillFrom(
                                      item.DataContainer,
                                      _utils, (dataPropName) => { });
+      if (HasChanged)
+        NotifyDataPropertyChanged("DataContainer");
       return this;
     }
     /// <summary>
