@@ -231,12 +231,11 @@ namespace Fendavel.MInfraIS2.Info
 			this.WANUpTime = CMIOB_BaseOb.Merge4ToString(this.WANUpTime, source.WANUpTime, ref changesBitMask);
 			this.Connection_Status = CMIOB_BaseOb.Merge4ToString(this.Connection_Status, source.Connection_Status, ref changesBitMask);
 			this.StatusExtData = MergeRouterStatusExtData(this.StatusExtData, source.StatusExtData, ref changesBitMask);
-			// This runs after the flat fields are merged, and the DeviceInfo setter then copies
-			// Modelname, Firmwareversion, ProvisioningCode and UpTime from the merged DeviceInfo
-			// over the values just merged above. If the merged DeviceInfo is null, the setter
-			// leaves those fields as they are, and the next read of DeviceInfo creates an empty
-			// instance.
-			this.DeviceInfo = MergeDeviceInfo_GetInfo(this.DeviceInfo, source.DeviceInfo, ref changesBitMask);
+			// Stored in the backing field, not through the DeviceInfo setter, so an empty DeviceInfo
+			// does not copy null over the Modelname, Firmwareversion, ProvisioningCode and UpTime
+			// just merged above. If the merged DeviceInfo is null, the next read of DeviceInfo
+			// creates an empty instance.
+			this._DeviceInfo = MergeDeviceInfo_GetInfo(this.DeviceInfo, source.DeviceInfo, ref changesBitMask);
 			this.Adapter_RefList = Adapter_RefList.MergeAdapter_RefList(this.Adapter_RefList, source.Adapter_RefList, ref changesBitMask);
 
 			this.LastAuthErrorInfo = CMIOB_BaseOb.MergeStrings(this.LastAuthErrorInfo, source.LastAuthErrorInfo, ref changesBitMask);
@@ -370,7 +369,7 @@ namespace Fendavel.MInfraIS2.Info
 
 		/// <summary>
 		/// This follows the same null rules as MergeRouterStatusExtData. A null source clears the
-		/// target, so the caller's DeviceInfo setter then leaves the flat fields unchanged.
+		/// target; the caller keeps the flat fields it merged either way.
 		/// </summary>
 		DeviceInfo_GetInfo MergeDeviceInfo_GetInfo(DeviceInfo_GetInfo childTarget, DeviceInfo_GetInfo childSource, ref int ChangesBitMask)
 		{
