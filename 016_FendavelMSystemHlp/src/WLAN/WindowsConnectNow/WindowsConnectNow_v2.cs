@@ -97,10 +97,10 @@ namespace Fendavel.MSystemHlp.WLAN.WindowsConnectNow
         WCN_TYPE_APPSESSIONKEY,
         WCN_TYPE_WEPTRANSMITKEY,
         WCN_TYPE_UUID,
-        WCN_TYPE_CURRENT_SSID,
         WCN_TYPE_PRIMARY_DEVICE_TYPE_CATEGORY,
         WCN_TYPE_PRIMARY_DEVICE_TYPE_SUBCATEGORY_OUI,
         WCN_TYPE_PRIMARY_DEVICE_TYPE_SUBCATEGORY,
+        WCN_TYPE_CURRENT_SSID,
         /// <summary>
         /// Count of the members above (91), not an attribute type itself; usable as a loop bound or
         /// array length.
