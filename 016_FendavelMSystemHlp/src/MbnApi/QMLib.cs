@@ -115,8 +115,8 @@ namespace MbnApi
     }
 
     /// <summary>
-    /// Vtable order matters here too; only the leading members are declared, so later native
-    /// methods are absent rather than misaligned.
+    /// Vtable order matters here too: every native method up to GetConnection is declared in its
+    /// place, so the ones called land on their own slot.
     /// </summary>
     [ComImport, Guid("DCBBBAB6-2001-4BBB-AAEE-338E368AF6FA"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IMbnInterface
@@ -131,7 +131,15 @@ namespace MbnApi
         [MethodImpl(MethodImplOptions.InternalCall)]
         MBN_READY_STATE GetReadyState();
         [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.VariantBool)]
+        bool InEmergencyMode();
+        [MethodImpl(MethodImplOptions.InternalCall)]
         MBN_PROVIDER GetHomeProvider();
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_RECORD)]
+        MBN_PROVIDER[] GetPreferredProviders();
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void SetPreferredProviders([In, MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_RECORD)] MBN_PROVIDER[] preferredProviders, out uint requestID);
         /// <summary>
         /// age receives how old the provider list is, so callers can judge whether the visible
         /// providers are stale.
@@ -139,6 +147,8 @@ namespace MbnApi
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.SafeArray, SafeArraySubType = VarEnum.VT_RECORD)]
         MBN_PROVIDER[] GetVisibleProviders(out uint age);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        void ScanNetwork(out uint requestID);
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         IMbnConnection GetConnection();
