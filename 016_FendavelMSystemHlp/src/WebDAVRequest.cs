@@ -7,6 +7,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Diagnostics;
+using System.Threading;
 
 namespace Fendavel.MSystemHlp
 {
@@ -287,6 +288,7 @@ namespace Fendavel.MSystemHlp
             byte[] bytes = null;
             Stream requestStream = null;
             HttpWebRequest request = null;
+            bool timedOut = false;
             String responseString = null;
             
             try
@@ -306,8 +308,8 @@ namespace Fendavel.MSystemHlp
                 // Closes the connection after every call, so a cancelled or failed request leaves
                 // no pooled connection behind.
                 request.KeepAlive = false;
-                // Timeout covers only synchronous calls; the Begin/End calls used here do not
-                // enforce it, so an aborter is the way to stop a request that hangs.
+                // Timeout covers only synchronous calls; for the Begin/End calls used here a
+                // wait on the response aborts the request once the timeout has passed.
                 request.Timeout = timeout;
                 request.AllowWriteStreamBuffering = true;
 
@@ -386,7 +388,7 @@ namespace Fendavel.MSystemHlp
 
                         DebugOut("Starting WebDAV HTTP request");
 
-                        request.BeginGetResponse(asynchronousResult =>
+                        IAsyncResult responseResult = request.BeginGetResponse(asynchronousResult =>
                         {
                             try
                             {
@@ -420,7 +422,7 @@ namespace Fendavel.MSystemHlp
                                 }
                                 catch (WebException wEx)      // catch WebExceptions first: if for example request was canceled gracefully (= request.Abort())
                                 {
-                                    if (wEx.Status == WebExceptionStatus.RequestCanceled)    // requerst was canceled = aborted: do a graceful cleanup only
+                                    if (wEx.Status == WebExceptionStatus.RequestCanceled && !timedOut)    // requerst was canceled = aborted: do a graceful cleanup only
                                     {
 
                                         DebugOut("Request aborted. Abort");
@@ -432,8 +434,8 @@ namespace Fendavel.MSystemHlp
                                             response.Close();
                                         }
 
-                                        // As with the write phase, an abort returns without
-                                        // calling the callback.
+                                        // As with the write phase, an abort by the caller
+                                        // returns without calling the callback.
                                         return;
                                     }
                                     DebugOut("Catched Exception: {0}", wEx.Message);
@@ -467,6 +469,16 @@ namespace Fendavel.MSystemHlp
                                 DebugOut("catched Exception: {0}", outerEx.Message);
                             }
                         }, null);
+                        // A request still unanswered when the timeout passes is aborted, and the
+                        // callback gets the cancel as its exception.
+                        ThreadPool.RegisterWaitForSingleObject(responseResult.AsyncWaitHandle, (state, isTimedOut) =>
+                        {
+                            if (isTimedOut)
+                            {
+                                timedOut = true;
+                                request.Abort();
+                            }
+                        }, null, timeout, true);
                     }
                     catch (Exception myEx)
                     {
