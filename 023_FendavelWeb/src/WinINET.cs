@@ -816,6 +816,7 @@ namespace Fendavel.Web
             Stream requestStream = null;
 
             HttpWebRequest request = null;
+            bool timedOut = false;
 
             String responseString = null;
             try
@@ -829,7 +830,8 @@ namespace Fendavel.Web
                 // affects this request.
                 request.KeepAlive = false;
 
-                // timeout for write requests
+                // timeout for write requests; the asynchronous calls below ignore it, so a wait on
+                // the response aborts the request once it has passed
                 request.Timeout = timeout;
 
                 // stream buffering enabled
@@ -932,7 +934,7 @@ namespace Fendavel.Web
 
 
                             // now the response
-                            request.BeginGetResponse(delegate(IAsyncResult asynchronousResult)
+                            IAsyncResult responseResult = request.BeginGetResponse(delegate(IAsyncResult asynchronousResult)
                                 {
                                     try
                                     {
@@ -964,7 +966,7 @@ namespace Fendavel.Web
                                         }
                                         catch (WebException webExcep)
                                         {
-                                            if (WebExceptionStatus.RequestCanceled == webExcep.Status)
+                                            if (WebExceptionStatus.RequestCanceled == webExcep.Status && !timedOut)
                                             {
                                                 DebugOut("Request aborted. Abort");
 
@@ -1017,6 +1019,16 @@ namespace Fendavel.Web
                                                  "catched Exception: {0}", e.Message);
                                     }
                                 }, null);
+                            // an unanswered request is aborted when the timeout passes, and the
+                            // callback gets the cancel as its exception
+                            ThreadPool.RegisterWaitForSingleObject(responseResult.AsyncWaitHandle, (state, isTimedOut) =>
+                                {
+                                    if (isTimedOut)
+                                    {
+                                        timedOut = true;
+                                        request.Abort();
+                                    }
+                                }, null, timeout, true);
                         }
                         catch (Exception e)
                         {
