@@ -340,6 +340,7 @@ namespace Fendavel.Web
                             catch (Exception)
                             {
                                 err = SystemErrorCodes.ERROR_INVALID_ADDRESS;
+                                StopDownloadFile();
                                 if (m_localStream != null)
                                 {
                                     m_localStream.Close();
@@ -351,11 +352,13 @@ namespace Fendavel.Web
                             bStarted = m_req.MakeRequest(uri, proxySettings);
                         }
 
-                        // Either Start or MakeRequest failing ends up here. The empty file created
-                        // above is removed so that a retry does not hit ERROR_ALREADY_EXISTS.
+                        // Either Start or MakeRequest failing ends up here. The request is stopped
+                        // and cleared, and the empty file created above is removed, so that a
+                        // retry hits neither ERROR_OPEN_FILES nor ERROR_ALREADY_EXISTS.
                         if (!bStarted)
                         {
                             err = SystemErrorCodes.ERROR_GEN_FAILURE;
+                            StopDownloadFile();
                             if (m_localStream != null)
                             {
                                 m_localStream.Close();
