@@ -1017,6 +1017,7 @@ namespace Fendavel.Web
 
             private static IntPtr m_pOverlapRouteChange = IntPtr.Zero;
             private static Thread m_routeChangeScanner;
+            private static Thread m_routeChangeStoppedScanner;
 
             private static List<RouteChangeNotificationEventHandler> m_routeChangeNotificationEventDelegates = new List<RouteChangeNotificationEventHandler>();
 
@@ -1121,6 +1122,32 @@ namespace Fendavel.Web
                 SystemErrorCodes rc = SystemErrorCodes.ERROR_SUCCESS;
                 try
                 {
+                    // A listener that was asked to stop is waited for before a new one starts, so
+                    // only one thread uses the shared events and overlapped block. The lock is
+                    // released while waiting so the old listener can finish a notification.
+                    while (null != m_routeChangeStoppedScanner)
+                    {
+                        Thread stoppedScanner = m_routeChangeStoppedScanner;
+                        Monitor.Exit(m_routeChangeNotifyLock);
+                        try
+                        {
+                            stoppedScanner.Join();
+                        }
+                        finally
+                        {
+                            Monitor.Enter(m_routeChangeNotifyLock);
+                        }
+                        if (stoppedScanner == m_routeChangeStoppedScanner)
+                        {
+                            m_routeChangeStoppedScanner = null;
+                            m_mtxStopRouteChangeWorker.Reset();
+                        }
+                        if (m_routeChangeNotificationEventDelegates.Count > 0)
+                        {
+                            // Another subscriber started a listener while this one waited.
+                            return rc;
+                        }
+                    }
                     // Clears any signal left from an earlier worker, so the new thread does not
                     // see a stale change as soon as it starts.
                     m_mtxRouteChange.Reset();
@@ -1140,9 +1167,9 @@ namespace Fendavel.Web
             } // func
 
             /// <summary>
-            /// Only signals the stop event and drops the thread reference. It does not wait for the
-            /// thread to exit and always returns success. The thread then cancels its own request
-            /// and frees its overlapped block.
+            /// Only signals the stop event and keeps the thread for the next start to wait for. It
+            /// does not wait for the thread to exit and always returns success. The thread then
+            /// cancels its own request and frees its overlapped block.
             /// </summary>
             private static SystemErrorCodes StopRouteChangeWorker()
             {
@@ -1155,6 +1182,7 @@ namespace Fendavel.Web
                 {
                     Debugout("unexpected null ref, m_mtxStopRouteChangeWorker = null");
                 }
+                m_routeChangeStoppedScanner = m_routeChangeScanner;
                 m_routeChangeScanner = null;
                 return rc;
             } // func
@@ -1286,6 +1314,7 @@ namespace Fendavel.Web
 
             private static IntPtr m_pOverlapAddrChange = IntPtr.Zero;
             private static Thread m_addrChangeScanner;
+            private static Thread m_addrChangeStoppedScanner;
 
             private static List<AddrChangeNotificationEventHandler> m_addrChangeNotificationEventDelegates = new List<AddrChangeNotificationEventHandler>();
 
@@ -1368,6 +1397,32 @@ namespace Fendavel.Web
                 SystemErrorCodes rc = SystemErrorCodes.ERROR_SUCCESS;
                 try
                 {
+                    // A listener that was asked to stop is waited for before a new one starts, so
+                    // only one thread uses the shared events and overlapped block. The lock is
+                    // released while waiting so the old listener can finish a notification.
+                    while (null != m_addrChangeStoppedScanner)
+                    {
+                        Thread stoppedScanner = m_addrChangeStoppedScanner;
+                        Monitor.Exit(m_addrChangeNotifyLock);
+                        try
+                        {
+                            stoppedScanner.Join();
+                        }
+                        finally
+                        {
+                            Monitor.Enter(m_addrChangeNotifyLock);
+                        }
+                        if (stoppedScanner == m_addrChangeStoppedScanner)
+                        {
+                            m_addrChangeStoppedScanner = null;
+                            m_mtxStopAddrChangeWorker.Reset();
+                        }
+                        if (m_addrChangeNotificationEventDelegates.Count > 0)
+                        {
+                            // Another subscriber started a listener while this one waited.
+                            return rc;
+                        }
+                    }
                     // Drops a leftover signal from a previous worker before the new thread starts
                     // waiting.
                     m_mtxAddrChange.Reset();
@@ -1398,6 +1453,7 @@ namespace Fendavel.Web
                 {
                     Debugout("unexpected null ref, m_mtxStopAddrChangeWorker = null");
                 }
+                m_addrChangeStoppedScanner = m_addrChangeScanner;
                 m_addrChangeScanner = null;
                 return rc;
             } // func
