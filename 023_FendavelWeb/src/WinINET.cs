@@ -421,8 +421,7 @@ namespace Fendavel.Web
             try
             {
                 // The expected size is taken once, from the first callback whose counter is still
-                // 0. A server that sends no length leaves ContentLength at -1, and that -1 then
-                // never equals m_bytesTotal.
+                // 0. A server that sends no length leaves ContentLength at -1.
                 if (0 == m_bytesExpected)
                 {
                     m_bytesExpected = args.Response.ContentLength;
@@ -467,10 +466,10 @@ namespace Fendavel.Web
             m_localStream = null;
 
             bool bSuccess = false;
-            // Success needs both a successful request and a byte count equal to the expected
-            // length; a zero-byte file passes only when the server also reported 0. Anything else
-            // deletes the partial file.
-            if (args.Success && (m_bytesTotal == m_bytesExpected))
+            // Success needs a successful request and, where the server sent a length, a byte
+            // count equal to it; a zero-byte file passes only when the server reported 0 or no
+            // length. Anything else deletes the partial file.
+            if (args.Success && (m_bytesExpected < 0 || m_bytesTotal == m_bytesExpected))
             {
                 bSuccess = true;
             }
